@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Text;
+using Android.Widget;
+
+using Java.IO;
+using Application = Android.App.Application;
+using Console = System.Console;
+using R = FenviRio.Resource;
+
+using ObviLio.Classes;
+using ObviLio.Data;
+using ObviLio.Utilities;
+using ObviLio.Cache;
+
+namespace FenviRio.Classes
+{
+	public class GALMEREXSettings : ObviLioSettings
+	{
+		/// <summary>
+		/// Menu labels are loaded from resources once, when the class is first used; their order
+		/// matches the switch in AppMenuItemsFragment.
+		/// </summary>
+		public static string[] applicationMenus = {
+				Application.Context.Resources.GetString(Resource.String.menu_PreCheck),
+				Application.Context.Resources.GetString(Resource.String.menu_Inspections),
+				Application.Context.Resources.GetString(Resource.String.menu_Mileage),
+				Application.Context.Resources.GetString(Resource.String.menu_Defect),
+			};
+
+		public string search = Application.Context.Resources.GetString(Resource.String.word_search);
+
+		#region "Converting signatures to Base64"
+		/// <summary>
+		/// Returns an empty string when the file is missing or empty.
+		/// </summary>
+		public static string ConvertSignaturesToBase64(string fileName)
+		{
+			string result = string.Empty;
+			var filePath = fileName;
+
+			using (var imageFile = new Java.IO.File(filePath))
+			{
+				if (imageFile.Exists())
+				{
+					using (var fs = new FileStream(filePath, FileMode.Open))
+					{
+						int numBytesToRead = (int)fs.Length;
+						if (numBytesToRead > 0)
+						{
+							byte[] bytes = new byte[numBytesToRead];
+
+							// A single Read can return fewer bytes than asked for; the return
+							// value is not checked here.
+							fs.Read(bytes, 0, numBytesToRead);
+							result = Convert.ToBase64String(bytes);
+						}
+					}
+				}
+			}
+			return result;
+		}
+		#endregion
+
+		public static bool GetIsLocationAllowed()
+		{
+			bool isLocationAllwoed = false;
+
+			var _preference = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
+			if (_preference != null)
+				isLocationAllwoed = _preference.GetBoolean("PREF_LOCATION_ALLOWED", true);
+
+			return isLocationAllwoed && !IsLocationCancelled;
+		}
+
+		public static float GetLastLatitude()
+		{
+			var _preference = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
+			if (_preference != null)
+			{
+				return _preference.GetFloat("PREF_LOCATION_LAT", 0);
+			}
+
+			return 0;
+		}
+		public static float GetLastLongitude()
+		{
+			var _preference = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
+			if (_preference != null)
+			{
+				return _preference.GetFloat("PREF_LOCATION_LONG", 0);
+			}
+
+			return 0;
+		}
+		/// <summary>
+		/// Uses the cached user when there is one; otherwise tries a stored login from preferences
+		/// and caches the result.
+		/// </summary>
+		public static async Task<bool> IsUserLoggedIn(ISharedPreferences _preference)
+		{
+			bool IsUserLogin = false;
+			AppUser user = null;
+			try
+			{
+				user = GlobalCache.Resolve<AppUser>();
+				if (user != null)
+					IsUserLogin = true;
+			}
+			catch (System.Exception ex)
+			{
+				Android.Util.Log.Debug("IsUserLoggedIn", "Exception" + ex.Message);
+				IsUserLogin = false;
+			}
+
+			try
+			{
+				if (user == null)
+				{
+					string UserName;
+					string Password;
+					string SiteId;
+					if (_preference != null)
+					{
+						Password = _preference.GetString("PASSWORD", null);
+
+						// No stored password means the user logged out, because LogOutUser removes
+						// only PASSWORD.
+						if (string.IsNullOrWhiteSpace(Password))
+						{
+							IsUserLogin = false;
+						}
+						else
+						{
+							UserName = _preference.GetString("USERNAME", null);
+							SiteId = _preference.GetString("SITEID", null);
+
+							if (string.IsNullOrWhiteSpace(UserName) || string.IsNullOrWhiteSpace(SiteId))
+							{
+								IsUserLogin = false;
+							}
+							else
+							{
+								user = (await Task.Factory.StartNew(() =>
+								{
+									return GetAppUserAsync(UserName, Password, SiteId);
+								})).Result;
+
+								if (user == null)
+								{
+									IsUserLogin = false;
+								}
+								else
+								{
+									IsUserLogin = true;
+								}
+								//Only ONE user can login per device and same is cached
+								GlobalCache.Register<AppUser>(user);
+							}
+						}
+					}
+					else
+					{
+						IsUserLogin = false;
+					}
+				}
+
+			}
+			catch (System.Exception ex)
+			{
+				Android.Util.Log.Debug("IsUserLoggedIn", "Exception: " + ex.Message);
+			}
+			return IsUserLogin;
+		}
+
+		public static void LogOutUser(ISharedPreferences _preference)
+		{
+			try
+			{
+				if (_preference != null)
+				{
+					var edit = _preference.Edit();
+					if (edit != null)
+					{
+						edit.Remove("PASSWORD");
+						edit.Commit();
+					}
+				}
+				AppUser user = GlobalCache.Resolve<AppUser>();
+				if (user != null)
+					user = null;
+				// Registers null so later IsUserLoggedIn calls find no cached user and check the
+				// stored password.
+				GlobalCache.Register<AppUser>(user);
+			}
+			catch (System.Exception ex)
+			{
+				ConsoleWriter.WriteException(ex);
+			}
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using Android.Net;
+using Android.App;
+using FenviRio.Classes;
+
+namespace FenviRio
+{
+    public class NetworkStatusMonitor
+    {
+        private static NetworkState _state;
+        /// <summary>
+        /// Every read queries the system again, so the value is never stale. It must be read on a
+        /// thread where a system call is acceptable.
+        /// </summary>
+        public static NetworkState State
+        {
+            get
+            {
+                UpdateNetworkStatus();
+                return _state;
+            }
+        }
+
+        public static void UpdateNetworkStatus()
+        {
+            // Starts at Unknown. A null ConnectivityManager would throw at the next line before
+            // any other state is set.
+            _state = NetworkState.Unknown;
+            var connectivityManager = Android.App.Application.Context.GetSystemService("connectivity") as ConnectivityManager;
+            NetworkInfo activeConnection = connectivityManager.ActiveNetworkInfo;
+            if (activeConnection == null)
+            {
+                _state = NetworkState.Disconnected;
+                return;
+            }
+            if (activeConnection.IsConnectedOrConnecting)
+            {
+                // Any connected type other than WiFi, Ethernet for example, is reported as
+                // MobileData.
+                _state = (activeConnection.Type == ConnectivityType.Wifi) ? NetworkState.WiFi : NetworkState.MobileData;
+            }
+            else
+            {
+                _state = NetworkState.Disconnected;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FenviRio
+{
+    public partial class Resource : global::_Microsoft.Android.Resource.Designer.ResourceConstant
+    {
+    }
+}
