@@ -13,7 +13,6 @@ using Android.Content.PM;
 using AndroidX.Core.App;
 using Microsoft.Maui.Platform;
 
-using FenviRio.Properties;
 using ObviLio.Utilities;
 using ObviLio.Services;
 using ObviLio.Data;

@@ -10,7 +10,6 @@ using Java.IO;
 using AndroidX.Core.App;
 using Android.Views;
 using ObviLio.Utilities;
-using static Android.Hardware.Camera;
 using Console = System.Console;
 using ObviLio.Data;
 using FenviRio.Classes;

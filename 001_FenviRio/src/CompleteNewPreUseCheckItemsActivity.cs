@@ -10,13 +10,11 @@ using Android.Views;
 using Android.Widget;
 using ObviLio.Cache;
 using ObviLio.Data;
-using ObviLio.Repository.Abstract;
 using FenviRio.Activities;
 using FenviRio.Adapters;
 using FenviRio.Classes;
 using System;
 using AndroidX.Core.App;
-using FenviRio.Utilities;
 using AndroidX.Fragment.App;
 using System.Threading.Tasks;
 

@@ -9,7 +9,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Util;
 using Android.Views;
-using Android.Views.Animations;
 using Android.Widget;
 
 using AndroidX.Core.App;
@@ -22,14 +21,11 @@ using FenviRio.Classes;
 using Android.Locations;
 using Android.Net;
 using Android.Provider;
-using Android.Telephony;
-using ObviLio.Adapters;
-using R2CDroid;
-using R2CDroid.Classes;
 using System.IO;
 using System.Diagnostics;
 using Java.IO;
 using ObviLio.Cache;
+using Cache = ObviLio.Cache;
 using ObviLio.Utilities;
 using ObviLio.Data;
 using ObviLio.Services;
@@ -41,7 +37,6 @@ using File = Java.IO.File;
 
 using Console = System.Console;
 using Environment = Android.OS.Environment;
-using ObviLio.Reference;
 using FenviRio;
 using FenviRio.Helpers;
 

@@ -36,8 +36,8 @@ namespace FenviRio
             if (activeConnection.IsConnectedOrConnecting)
             {
                 // Any connected type other than WiFi, Ethernet for example, is reported as
-                // MobileData.
-                _state = (activeConnection.Type == ConnectivityType.Wifi) ? NetworkState.WiFi : NetworkState.MobileData;
+                // ConnectedData.
+                _state = (activeConnection.Type == ConnectivityType.Wifi) ? NetworkState.ConnectedWifi : NetworkState.ConnectedData;
             }
             else
             {

@@ -10,18 +10,13 @@ using FenviRio.Classes;
 using ObviLio.Data;
 using ObviLio.Cache;
 using ObviLio.Utilities;
-using Android.Appwidget;
 using Android.Graphics.Drawables;
 using Android.Graphics;
 using AndroidX.ExifInterface.Media;
 using AndroidX.Fragment.App;
 using FenviRio.Fragments;
 using ZXing.Net.Maui;
-using Microsoft.Maui.Layouts;
-using Microsoft.Maui.Storage;
-using static AndroidX.Core.Graphics.Drawable.IconCompat;
 using System.Net.Mail;
-using Microsoft.Maui.Controls.Platform;
 using Microsoft.Maui.Platform;
 
 namespace FenviRio

@@ -10,12 +10,10 @@ namespace FenviRio
 	using Android.Graphics;
 	using Android.OS;
 	using Android.Text;
-	using Android.Text.Method;
 	using Android.Util;
 	using Android.Views;
 	using Android.Widget;
 	using AndroidX.Core.App;
-	using Base;
 	using ObviLio.Cache;
 	using ObviLio.Data;
 	using ObviLio.Services;
@@ -24,7 +22,6 @@ namespace FenviRio
 	using FenviRio.Classes;
 	using FenviRio.Helpers;
 	using Java.Lang;
-	using Java.Security;
 
 	[Activity(Label = "SELRALIN GALMEREX", LaunchMode = LaunchMode.SingleTask, Theme = "@style/MyTheme", Icon = "@drawable/ic_launcher"
 	  , ParentActivity = typeof(ReportDefectDescriptionActivity), WindowSoftInputMode = SoftInput.AdjustResize

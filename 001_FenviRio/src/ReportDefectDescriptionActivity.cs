@@ -25,7 +25,6 @@ using ObviLio.Utilities;
 
 using System.Runtime;
 
-using Keys = FenviRio.Classes.Keys;
 
 namespace FenviRio
 {

@@ -13,7 +13,6 @@ using ObviLio.Cache;
 using ObviLio.Utilities;
 using ObviLio.Services;
 using Android.Locations;
-using Keys = FenviRio.Classes.Keys;
 
 namespace FenviRio
 {

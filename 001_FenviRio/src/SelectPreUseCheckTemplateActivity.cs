@@ -64,7 +64,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogLogoutBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogLogoutTitle);
 
-            AlertDialog.Builder alert = new AlertDialog.Builder(this)
+            var alert = new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
             {
@@ -93,7 +93,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogHomeBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogHomeTitle);
 
-            AlertDialog.Builder alert = new AlertDialog.Builder(this)
+            var alert = new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
@@ -214,7 +214,7 @@ namespace FenviRio
             if (service == null)
             {
 
-                AlertDialog.Builder alert_unknown_error = new AlertDialog.Builder(this)
+                var alert_unknown_error = new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_alert)
                 .SetNeutralButton(Resources.GetString(Resource.String.buttonOk), (sender, EventArgs) =>
                 {
@@ -306,7 +306,7 @@ namespace FenviRio
             else
             {
 
-                AlertDialog.Builder alert_unknown_error = new AlertDialog.Builder(this)
+                var alert_unknown_error = new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_alert)
                 .SetNeutralButton(Resources.GetString(Resource.String.buttonOk), (s, ea) =>
                 {
@@ -327,7 +327,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogBackBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogBackTitle);
 
-            AlertDialog.Builder alert = new AlertDialog.Builder(this)
+            var alert = new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
             {

@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Content;
 using Android.Views;
 using Android.Views.InputMethods;
-using Android.Database;
 using Android.Provider;
 using Android.Locations;
 using Microsoft.Maui.Platform;
@@ -17,7 +16,6 @@ using AndroidX.Core.App;
 
 using ObviLio;
 using ObviLio.Data;
-using ObviLio.Data.SELRALIN;
 using ObviLio.Utilities;
 using ObviLio.Services;
 using ObviLio.Cache;
@@ -140,7 +138,7 @@ namespace FenviRio
                 string body = Resources.GetString(Resource.String.SearchErrorBody);
                 string title = Resources.GetString(Resource.String.SearchErrorTitle);
 
-                AlertDialog.Builder alert = new AlertDialog.Builder(this)
+                var alert = new AlertDialog.Builder(this)
                     .SetIcon(Resource.Drawable.ic_alert)
                     .SetNeutralButton(message, (sender1, EventArgs) =>
                     {
@@ -242,7 +240,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogHomeBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogHomeTitle);
 
-            AlertDialog.Builder alert = new AlertDialog.Builder(this)
+            var alert = new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
@@ -314,7 +312,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogBackBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogBackTitle);
 
-            AlertDialog.Builder alert = new AlertDialog.Builder(this)
+            var alert = new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
             {
@@ -337,7 +335,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogLogoutBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogLogoutTitle);
 
-            AlertDialog.Builder alert = new AlertDialog.Builder(this)
+            var alert = new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
             {

@@ -64,7 +64,7 @@ namespace FenviRio
             pickDate.Enabled = false;
             dateDisplay.Enabled = false;
 
-            var imm = (InputMethodManager)GetSystemService(BaseContext.InputMethodService);
+            var imm = (InputMethodManager)GetSystemService(Context.InputMethodService);
             imm.HideSoftInputFromWindow(regNumber.WindowToken, HideSoftInputFlags.NotAlways);
             Window.SetSoftInputMode(SoftInput.StateHidden);
 
@@ -184,7 +184,7 @@ namespace FenviRio
         /// </summary>
         public void startButtonOnClick()
         {
-            var imm = (InputMethodManager)GetSystemService(BaseContext.InputMethodService);
+            var imm = (InputMethodManager)GetSystemService(Context.InputMethodService);
             imm.HideSoftInputFromWindow(regNumber.WindowToken, HideSoftInputFlags.NotAlways);
             if (String.IsNullOrWhiteSpace(regNumber.Text) || String.IsNullOrWhiteSpace(dateDisplay.Text))
             {

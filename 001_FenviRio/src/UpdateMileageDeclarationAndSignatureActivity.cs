@@ -10,7 +10,6 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.Locations;
 using Android.OS;
-using Android.Text.Method;
 using Android.Text;
 using Android.Util;
 using Android.Views;
@@ -26,7 +25,6 @@ using ObviLio.ViewModels;
 
 using FenviRio.Helpers;
 
-using Java.Interop;
 using Java.IO;
 using Java.Util;
 

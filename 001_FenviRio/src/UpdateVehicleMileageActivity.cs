@@ -11,7 +11,6 @@ using Android.Widget;
 using AndroidX.Core.App;
 using ObviLio.Cache;
 using ObviLio.Data;
-using ObviLio.Ext;
 using ObviLio.Services;
 using ObviLio.Utilities;
 using ObviLio.ViewModels;

@@ -14,7 +14,6 @@ using FenviRio.Helpers;
 using ObviLio.Data;
 using ObviLio.Utilities;
 using System;
-using ObviLio.Enums;
 using ObviLio.ViewModels;
 using Android.Util;
 using Java.IO;

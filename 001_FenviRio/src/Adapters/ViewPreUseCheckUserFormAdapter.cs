@@ -6,7 +6,6 @@ using Android.Widget;
 using FenviRio.Activities;
 using FenviRio.Classes;
 using FenviRio.Helpers;
-using ObviLio.Enums;
 using Android.Graphics;
 using ObviLio.Data;
 using Android.Util;

@@ -13,7 +13,6 @@ using R = FenviRio.Resource;
 using System;
 using System.Text;
 
-using ObviLio.Classes;
 using ObviLio.Utilities;
 
 using String = FenviRio.Resource.String;

@@ -17,7 +17,6 @@ using Application = Android.App.Application;
 using Console = System.Console;
 using R = FenviRio.Resource;
 
-using ObviLio.Classes;
 using ObviLio.Data;
 using ObviLio.Utilities;
 using ObviLio.Cache;

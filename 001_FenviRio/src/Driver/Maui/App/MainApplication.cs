@@ -7,7 +7,6 @@ using FenviRio.Services;
 using ObviLio.Utilities;
 using Microsoft.Maui;
 using Microsoft.Maui.Hosting;
-using Microsoft.Maui.Media;
 using System.Globalization;
 
 namespace Driver.Maui.App
