@@ -450,10 +450,11 @@ namespace FenviRio
         }
         preusecheckitemsListView.SetSelection((int)offsetIndex);
 
-        // After a fail with vehicle images, the fail button is pressed again for the next item;
-        // this recurses through changeAnswer while the adapter flag stays set.
+        // When the next item is the vehicle image, the fail button is pressed for it once; the
+        // adapter flag is lowered first so later answers do not fail the item after it.
         if (preusecheckitemsAdapter.isVehicleImage)
         {
+          preusecheckitemsAdapter.isVehicleImage = false;
           if (changeTo != (int)CheckStatus.FAIL || offsetIndex != -1)
           {
             failButton.PerformClick();

@@ -161,6 +161,7 @@ namespace FenviRio.Classes
 								else
 								{
 									IsUserLogin = true;
+									GlobalCache.Resolve<AppConfig>().SiteID = SiteId;
 								}
 								//Only ONE user can login per device and same is cached
 								GlobalCache.Register<AppUser>(user);

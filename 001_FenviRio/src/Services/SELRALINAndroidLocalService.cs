@@ -56,7 +56,7 @@ namespace FenviRio.Services
             return preUseCheckUserForm;
         }
 
-        public new async Task SyncLocalToServer(PreUseCheckUserForm preUseCheckUserForm, bool isLocationRequired = true, bool debugRequest = false, bool downloadPDF = false, string pdfDownloadPath = null)
+        public override async Task SyncLocalToServer(PreUseCheckUserForm preUseCheckUserForm, bool isLocationRequired = true, bool debugRequest = false, bool downloadPDF = false, string pdfDownloadPath = null)
         {            
             if (isLocationRequired && Classes.GALMEREXSettings.GetIsLocationAllowed())
             {
@@ -76,7 +76,7 @@ namespace FenviRio.Services
             await base.SyncLocalToServer(preUseCheckUserForm, isLocationRequired,  debugRequest, downloadPDF, downloadPath);
         }
 
-        public async Task<int> DownLoadReportPDF(PreUseCheckUserForm preUseCheckUserForm, string documentsPath)
+        public override async Task<int> DownLoadReportPDF(PreUseCheckUserForm preUseCheckUserForm, string documentsPath)
         {
             return await DownLoadReportPDF(preUseCheckUserForm);
         }
@@ -84,7 +84,7 @@ namespace FenviRio.Services
         /// <summary>
         /// Report PDFs are written to the public Downloads folder.
         /// </summary>
-        public async Task<int> DownLoadReportPDF(PreUseCheckUserForm preUseCheckUserForm)
+        public override async Task<int> DownLoadReportPDF(PreUseCheckUserForm preUseCheckUserForm)
         {
             string pathToDownloadFile = global::Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).Path;           
             return await base.DownLoadReportPDF(preUseCheckUserForm, pathToDownloadFile);
