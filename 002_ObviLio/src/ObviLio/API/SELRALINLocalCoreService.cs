@@ -1,6 +1,5 @@
 using ObviLio.Data;
 using ObviLio.DB;
-using ObviLio.DB.Interfaces;
 using ObviLio.Services;
 using ObviLio.Utilities;
 using ObviLio.Operational_Data;

@@ -23,7 +23,7 @@ namespace ObviLio.DB
         static readonly Type[] Tables = { typeof(AppUser), typeof(PreUseCheckUserForm), typeof(PreUseCheckUserFormItem), typeof(PreUseCheckUserFormItemIssue),
             typeof(PreUseCheckTemplateForm), typeof(PreUseCheckTemplateItem), typeof(PreUseCheckTemplateItemReference) };
 
-        public static string DatabasePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), FileName);
+        public static string DatabasePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), FileName);
 
         public static SQLiteAsyncConnection GetConnection(CancellationToken cancellationToken = default)
         {
@@ -33,7 +33,6 @@ namespace ObviLio.DB
             {
                 if (connection == null || connectionPath != path)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(path));
                     connection = new SQLiteAsyncConnection(path);
                     connectionPath = path;
                     initialized = false;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ObviLio.Cache;
 using ObviLio.Data;
-using ObviLio.DB;
+using ObviLio.Services;
 using ObviLio.Operational_Data;
 
 namespace ObviLio.Utilities
@@ -60,13 +60,11 @@ namespace ObviLio.Utilities
         }
 
         /// <summary>
-        /// The stored user, or null; names, sites and passwords compare without case, as the
-        /// local login does.
+        /// The stored user, or null.
         /// </summary>
-        public static async Task<AppUser> GetAppUserAsync(string username, string password, string siteId)
+        public static Task<AppUser> GetAppUserAsync(string username, string password, string siteId)
         {
-            var users = await Database.GetConnection().QueryAsync<AppUser>("SELECT * FROM AppUser WHERE Username=? COLLATE NOCASE AND SiteID=? COLLATE NOCASE ORDER BY _id DESC", username, siteId);
-            return users.FirstOrDefault(u => string.Equals(u.Password, password, StringComparison.OrdinalIgnoreCase));
+            return ServiceContainer.Resolve<ILoginService>().GetAppUserAsync(username, password, siteId);
         }
     }
 }

@@ -1,0 +1,9 @@
+namespace ObviLio.ViewModels
+{
+    /// <summary>
+    /// Registered at start-up; the item screens keep their items on the form itself.
+    /// </summary>
+    public class PreUseCheckUserFormItemsViewModel
+    {
+    }
+}
