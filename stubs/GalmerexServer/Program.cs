@@ -1,0 +1,2 @@
+// Stands in for the hosted GALMEREX web services (Authentication.asmx, Data.asmx, Report.aspx): starts them.
+GalmerexServer.Server.Build(args).Run();
