@@ -48,14 +48,15 @@ namespace AndroidStandIn
             return n != null && n.Contains("id/") ? n.Substring(n.IndexOf("id/") + 3) : v.StandInName;
         }
 
-        // "name" or "name#k" (the k-th, from 0, of the views of that name); shown views first.
+        // "name" or "name#k" (the k-th, from 0, of the views of that name; else of the id-less views of that type); shown views first.
         public static View Find(View root, string idName) => OnUi(() =>
         {
             int k = 0, hash = idName.LastIndexOf('#');
             if (hash > 0 && int.TryParse(idName.Substring(hash + 1), out k)) idName = idName.Substring(0, hash);
             var all = new List<View>();
-            void Collect(View v) { if (NameOf(v) == idName) all.Add(v); if (v is ViewGroup g) foreach (var c in g.StandInChildren) Collect(c); }
-            Collect(root);
+            void Collect(View v, Func<View, bool> match) { if (match(v)) all.Add(v); if (v is ViewGroup g) foreach (var c in g.StandInChildren) Collect(c, match); }
+            Collect(root, v => NameOf(v) == idName);
+            if (all.Count == 0) Collect(root, v => NameOf(v) == null && (v.StandInKind ?? v.GetType().Name) == idName);
             return all.Where(v => v.Shown).Concat(all.Where(v => !v.Shown)).ElementAtOrDefault(k);
         });
 
@@ -108,15 +109,29 @@ namespace AndroidStandIn
             else throw new InvalidOperationException($"{Screen.NameOf(list)} is not a list");
         });
 
-        // A stroke in the view's coordinates: DOWN at the first point, MOVE for the rest, UP at the last.
+        // A stroke in the view's coordinates: DOWN at the first point, MOVE for the rest, UP at the last. As Android, the
+        // stroke goes to the deepest view under the first point that takes the DOWN, in its own coordinates.
         public static void Draw(View v, (float x, float y)[] points) => Act(v, () =>
         {
             if (points.Length == 0) return;
-            v.Dispatch(new MotionEvent(MotionEventActions.Down, points[0].x, points[0].y));
-            foreach (var p in points.Skip(1)) v.Dispatch(new MotionEvent(MotionEventActions.Move, p.x, p.y));
+            var (t, dx, dy) = Down(v, points[0].x, points[0].y);
+            if (t == null) return;
+            foreach (var p in points.Skip(1)) t.Dispatch(new MotionEvent(MotionEventActions.Move, p.x - dx, p.y - dy));
             var last = points[points.Length - 1];
-            v.Dispatch(new MotionEvent(MotionEventActions.Up, last.x, last.y));
+            t.Dispatch(new MotionEvent(MotionEventActions.Up, last.x - dx, last.y - dy));
         });
+
+        static (View, float, float) Down(View v, float x, float y)
+        {
+            if (v is ViewGroup g)
+                foreach (var c in Enumerable.Reverse(g.StandInChildren))
+                    if (c.Visibility == ViewStates.Visible && x >= c.Left && x < c.Right && y >= c.Top && y < c.Bottom)
+                    {
+                        var (t, dx, dy) = Down(c, x - c.Left, y - c.Top);
+                        if (t != null) return (t, dx + c.Left, dy + c.Top);
+                    }
+            return v.Dispatch(new MotionEvent(MotionEventActions.Down, x, y)) ? (v, 0, 0) : (null, 0, 0);
+        }
 
         static void Act(View v, Action a) => Screen.OnUi(() =>
         {

@@ -188,14 +188,13 @@ namespace Android.Widget
     public abstract class AbsListView : AdapterView
     {
         IListAdapter adapter;
-        internal int First;
         protected AbsListView(Context context) : base(context) { }
         internal override IAdapter Items => adapter;
         internal override bool Linear => true;
         internal override bool Scrolls => true;
         public virtual IListAdapter Adapter { get => adapter; set { var old = adapter; adapter = value; Attach(old, value); } }
-        // In touch mode a list has no selection: this scrolls to the row.
-        public override void SetSelection(int position) => First = position;
+        // In touch mode a list has no selection, this only scrolls; the text screen shows every row, so nothing moves.
+        public override void SetSelection(int position) { }
     }
     public class ListView : AbsListView
     {
