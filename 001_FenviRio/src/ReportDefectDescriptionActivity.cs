@@ -223,7 +223,7 @@ namespace FenviRio
                         // Base64 grows the data by a third, for example 3,000 PNG bytes become a
                         // 4,000-character string. The size check works on this encoded length.
                         var base64 = System.Convert.ToBase64String(photo);
-                        if (this.CalculateBitMapSize(base64.Length) && bitmap == null)
+                        if (this.CalculateBitMapSize(base64.Length) == false)
                         {
                             this.DisplayMaxImageSizeReached();
                             return;
