@@ -171,7 +171,7 @@ namespace AndroidStandIn
             lock (Stack) foreach (var a in gone) { a.Finishing = true; Stack.Remove(a); }
             if (gone.Contains(top) && top.State == Life.Resumed) top.LcPause();
             foreach (var a in gone) if (a.ResultTo != null && Stack.Contains(a.ResultTo)) a.ResultTo.LcResult(a.RequestCode, Result.Canceled, null);
-            if (gone.Contains(top) && Top != null && Camera.Pending == null) BringUp(Top);
+            if (gone.Contains(top) && Top != null && !Top.Finishing && Camera.Pending == null) BringUp(Top);
             foreach (var a in gone.OrderByDescending(x => x == top))
             {
                 if (a.State != Life.Stopped && a.State != Life.Created) { if (a.State == Life.Resumed) a.LcPause(); a.LcStop(); }
@@ -189,16 +189,27 @@ namespace AndroidStandIn
         }
 
         // Activity.navigateUpTo: finishes up to the target if it is in the stack (else just the source); a single-top target is kept.
-        internal static void NavigateUpTo(Activity source, Intent up) => UiThread.Post(() =>
+        // As on Android, a source that has just called Finish is still in the task, and from the call on the activities from it down to the target are finishing.
+        internal static void NavigateUpTo(Activity source, Intent up)
         {
-            int from = Stack.IndexOf(source);
-            if (from < 0) return;
-            int to = Stack.FindLastIndex(from, a => a.GetType() == up.Component && a != source);
-            if (to < 0) { Remove(new List<Activity> { source }); return; }
-            var parent = Stack[to];
+            Activity parent;
+            lock (Stack)
+            {
+                int from = Stack.IndexOf(source);
+                if (from < 0) return;
+                int to = Stack.FindLastIndex(from, a => a.GetType() == up.Component && a != source);
+                parent = to < 0 ? null : Stack[to];
+                for (int i = to < 0 ? from : to + 1; i <= from; i++) Stack[i].Finishing = true;
+            }
+            UiThread.Post(() => NavigateUp(source, parent, up));
+        }
+
+        static void NavigateUp(Activity source, Activity parent, Intent up)
+        {
+            if (parent == null || !Stack.Contains(parent)) { if (Stack.Contains(source)) Remove(new List<Activity> { source }); return; }
             var mode = parent.GetType().GetCustomAttribute<ActivityAttribute>()?.LaunchMode ?? Android.Content.PM.LaunchMode.Multiple;
             ClearTo(parent, mode != Android.Content.PM.LaunchMode.Multiple || up.Flags.HasFlag(ActivityFlags.ClearTop), up);
-        });
+        }
 
         // Finishes what is above target; a kept target gets the intent, else a new instance replaces it.
         static void ClearTo(Activity target, bool keep, Intent intent)
