@@ -450,12 +450,12 @@ namespace FenviRio
         }
         preusecheckitemsListView.SetSelection((int)offsetIndex);
 
-        // When the next item is the vehicle image, the fail button is pressed for it once; the
-        // adapter flag is lowered first so later answers do not fail the item after it.
+        // When the next item is the vehicle image, the fail button is pressed for it once (not after
+        // a fail, whose defect screen is opening); the flag is lowered so later answers do not.
         if (preusecheckitemsAdapter.isVehicleImage)
         {
           preusecheckitemsAdapter.isVehicleImage = false;
-          if (changeTo != (int)CheckStatus.FAIL || offsetIndex != -1)
+          if (changeTo != (int)CheckStatus.FAIL && offsetIndex != -1)
           {
             failButton.PerformClick();
           }

@@ -175,4 +175,16 @@ public class DefectCaptureTests : AppTest
         Phone.Back();
         Assert.DoesNotContain("pre_use_check_cross", Phone.Button("OK"));
     }
+
+    [Fact]
+    public void FailOnTheItemBeforeTheVehicleItemKeepsItsDefect()
+    {
+        Start("DF06FFF");
+        Phone.Tap("passButton");
+        Phone.Tap("passButton");
+        Assert.Contains("== CaptureDefectActivity", Phone.Tap("failButton"));
+        Phone.Type("defectDetails", "Leak");
+        Assert.Matches("Bodywork\"\\s+- ImageButton image=around_circled_interface_question_icon", Phone.Tap("saveDefectButton"));
+        Assert.Matches("Tail lift\"\\s+- ImageButton image=pre_use_check_cross(.|\\n)*defectDescription TextView \"Leak\"", Phone.Item(List, 2));
+    }
 }
