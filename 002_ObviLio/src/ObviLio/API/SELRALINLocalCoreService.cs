@@ -316,7 +316,7 @@ namespace ObviLio.API
                     preUseCheckTemplateForm.VehicleImage = vehicleImage;
                     preUseCheckTemplateForm.DoubleSignature = request.DoubleSignatureRequired(galmerexForm.Id, userId);
                     preUseCheckTemplateForms.Add(preUseCheckTemplateForm);
-                    SaveAnyObjectToDatabase(preUseCheckTemplateForm);
+                    SaveAnyObjectToDatabase(preUseCheckTemplateForm).Wait();
                     List<ObviLio.Data.PreUseCheckTemplateItem> preUseCheckTemplateItems = new List<ObviLio.Data.PreUseCheckTemplateItem>();
                     if (galmerexForm.Questions != null && galmerexForm.Questions.Count() > 0)
                     {
@@ -342,7 +342,7 @@ namespace ObviLio.API
                             if (!CheckIfPreUseCheckTemplateItemExists(preUseCheckTemplateFormItem.ItemId,
                                 preUseCheckTemplateFormItem.TemplateFormId))
                             {
-                                SaveAnyObjectToDatabase(preUseCheckTemplateFormItem);
+                                SaveAnyObjectToDatabase(preUseCheckTemplateFormItem).Wait();
                                 List<ObviLio.Data.PreUseCheckTemplateItemReference> preUseCheckTemplateItemReferences = new List<ObviLio.Data.PreUseCheckTemplateItemReference>();
                                 if (question.References != null && question.References.Count() > 0)
                                 {
@@ -360,7 +360,7 @@ namespace ObviLio.API
                                         if (!CheckIfPreUseCheckTemplateReferenceExists(preUseCheckTemplateItemReference.ReferenceId,
                                             preUseCheckTemplateItemReference.TemplateItemId))
                                         {
-                                            SaveAnyObjectToDatabase(preUseCheckTemplateItemReference);
+                                            SaveAnyObjectToDatabase(preUseCheckTemplateItemReference).Wait();
                                         }
                                     }
                                 }
