@@ -60,6 +60,7 @@ public class PreUseCheckTests : AppTest
         var form = Forms().Single(f => f.Reg == "VN26ABC");
         Assert.Equal((1, DateTime.Today), (form.IsSynced, form.ReportDate.Date));
         Assert.Same(report, Server.Store.Report(form.ServerId));
+        Assert.Equal(5, Database.GetConnection().Table<PreUseCheckUserFormItem>().Where(i => i.UserFormId == form.Id).CountAsync().Result);
     }
 
     [Fact]

@@ -127,7 +127,7 @@ namespace ObviLio.API
                             foreach (var preUseCheckUserFormItem in preUseCheckUserForm.UserFormItems)
                             {
                                 preUseCheckUserFormItem.UserFormId = preUseCheckUserForm.Id;
-                                var result = await SaveAnyObjectToDatabase(preUseCheckUserFormItem);
+                                var result = SaveAnyObjectToDatabase(preUseCheckUserFormItem).Result;
                                 var id = (@preUseCheckUserFormItem).Id;
                                 if (result > 0 && @preUseCheckUserFormItem.Issues != null)
                                 {
