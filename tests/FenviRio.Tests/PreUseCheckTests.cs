@@ -64,13 +64,16 @@ public class PreUseCheckTests : AppTest
     }
 
     [Fact]
-    public void EachStepRefusesWhatIsMissing()
+    public void EachStepRefusesWhatIsMissingAndTheDefectGoesWithTheCheck()
     {
         LogIn();
         Assert.Contains("\"Please enter the vehicle registration number.\"", Start("", 1));
         Phone.Button("OK");
         Phone.Type("pre_use_vehicle_reg_Input", "CR 1");
         Phone.Tap("pre_use_start_btn");
+        Phone.Tap("failButton");
+        Phone.Type("defectDetails", "Handbrake slips");
+        Phone.Tap("saveDefectButton");
         // A failed item whose defect is cancelled is left unanswered: Check all passes the others only.
         Phone.Tap("failButton");
         Phone.Back();
@@ -78,7 +81,7 @@ public class PreUseCheckTests : AppTest
         Phone.Tap("btnCheckAll");
         Assert.Contains("\"Incomplete Check\"", Phone.Tap("continueBtn"));
         Phone.Button("OK");
-        Phone.Item("preusecheckitemsListView", 0);
+        Phone.Item("preusecheckitemsListView", 1);
         Phone.Tap("passButton");
         Phone.Tap("continueBtn");
         Assert.Contains("\"Mileage Required\"", Sign(""));
@@ -88,7 +91,15 @@ public class PreUseCheckTests : AppTest
         Phone.Button("OK");
         Assert.Contains("\"I declare this car NOT roadworthy.\"", Phone.Tap("UnRoadWorthyButton"));
         Assert.Contains("\"Please sign in the signature box first.\"", Phone.Tap("SubmitReportButton"));
+        Phone.Button("Cancel");
         Assert.Empty(Server.Store.ReportsFor("CR1"));
+        Phone.Draw("SignatureLayout", (100, 100), (300, 250));
+        Phone.Tap("SubmitReportButton");
+
+        XElement report = Assert.Single(Server.Store.ReportsFor("CR1"));
+        Assert.Equal(new[] { "FAIL", "PASS", "PASS" }, report.Descendants("Answer").Select(a => a.Value));
+        Assert.Equal("Handbrake slips", Assert.Single(report.Descendants("ReportIssue")).Element("Description").Value);
+        Assert.Equal("Handbrake slips", Assert.Single(Database.GetConnection().Table<PreUseCheckUserFormItemIssue>().ToListAsync().Result).Description);
     }
 
     [Fact]
