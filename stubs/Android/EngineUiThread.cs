@@ -60,6 +60,7 @@ namespace AndroidStandIn
         static void Run()
         {
             SynchronizationContext.SetSynchronizationContext(context);
+            Inputs.InApp.Value = true;
             while (true)
             {
                 Action a;

@@ -1,0 +1,140 @@
+using SkiaSharp;
+using Xunit;
+
+namespace FenviRio.Tests;
+
+public class BrowseTests : AppTest
+{
+    public BrowseTests(ServerFixture server) : base(server) { }
+
+    // From Home: a pre-use check of the first template, its first item failed with a description and a photo, the rest passed.
+    void PreUseCheck(string reg, bool offline = false)
+    {
+        string photo = Path.Combine(Data, "photo.png");
+        using (var bmp = new SKBitmap(64, 48)) { bmp.Erase(SKColors.Red); File.WriteAllBytes(photo, bmp.Encode(SKEncodedImageFormat.Png, 100).ToArray()); }
+        if (Phone.Item("appMenuItemList", 0).Contains("templatesListView")) Phone.Item("templatesListView", 0);
+        Phone.Type("pre_use_vehicle_reg_Input", reg);
+        Phone.Tap("pre_use_start_btn");
+        Phone.Tap("failButton");
+        Phone.Type("defectDetails", "Tread worn");
+        Phone.Tap("captureDefectButton");
+        Phone.Camera(photo);
+        Phone.Tap("saveDefectButton");
+        Phone.Tap("btnCheckAll");
+        Phone.Tap("continueBtn");
+        Phone.Type("odoReading", "45210");
+        Phone.Tap("signGALMEREXBtn");
+        Phone.Tap("UnRoadWorthyButton");
+        if (Phone.Draw("SignatureLayout", (100, 100), (300, 200)).Contains("SigLayout2"))
+        {
+            Phone.Type("SecondSigName", "Sam Check");
+            Phone.Draw("SigLayout2", (100, 100), (300, 250));
+        }
+        if (offline) Phone.Network("off");
+        try { Assert.Contains("FinalPreUseCheckActivity", Phone.Tap("SubmitReportButton")); }
+        finally { Phone.Network("wifi"); }
+        Phone.Tap("btnHomeButton");
+    }
+
+    // From the Browse screen's search form.
+    string Search(string reg, string date = null)
+    {
+        Phone.Type("searchRegNumber", reg);
+        if (date != null) { Phone.Tap("chooseDate"); Phone.Type("date", date); Phone.Button("OK"); }
+        return Phone.Tap("search");
+    }
+
+    [Fact]
+    public void BrowseAndViewPastChecks()
+    {
+        LogIn();
+        PreUseCheck("AB12CDE");
+        Phone.Item("appMenuItemList", 2);
+        Phone.Type("searchRegNumber", "AB12CDE");
+        Phone.Tap("submitButton");
+        Phone.Type("odoReading", "45300");
+        Phone.Tap("signButtonInModal");
+        Phone.Tap("home_header_back_btn");
+        Phone.Item("appMenuItemList", 1);
+
+        string s = Search("AB12 CDE");
+        Assert.Contains("searchPreCheckUserForms ListView 2 rows", s);
+        Assert.Single(s.Split('\n'), l => l.Contains("button_search_pdf")); // none for the mileage row
+
+        s = Phone.Tap("button_search_report#0");
+        Assert.Contains("ViewPreUseCheckUserFormItemsActivity", s);
+        Assert.Contains("textDefect TextView \"Alex Driver [", s);
+        Assert.Contains("ListView_PreUseDefect ListView 1 rows", s);
+        s = Phone.Item("ListView_PreUseDefect", 0);
+        Assert.Contains("listview_item_defectanswer_defectreport_text TextView \"Tread worn\"", s);
+        s = Phone.Tap("listview_item_defectanswer_defect_imageview");
+        Assert.Contains("dialog \"View Defect Image\"", s);
+        Assert.Contains("image=bitmap 64x48", s);
+        Phone.Tap("action_cancel");
+        s = Phone.Tap("next");
+        Assert.Contains("odoReading EditText \"45210\" enabled=false", s);
+        Assert.Contains("checkedByText TextView \"Alex Driver [", s);
+        Assert.Contains("TermsConditionText TextView \"I declare that the vehicle is not roadworthy.\"", s);
+        Assert.Contains("signatureImage ImageView image=bitmap", s);
+
+        Phone.Tap("Backbutton");
+        Phone.Button("Cancel"); // labelled Cancel, goes back
+        Phone.Tap("back");
+        Phone.Button("Yes");
+        s = Phone.Tap("button_search_report#1");
+        Assert.Contains("ViewPreUseCheckMileageAndSignature", s);
+        Assert.Contains("odoReading EditText \"45300\" enabled=false", s);
+    }
+
+    [Fact]
+    public void DownloadAndOpenPdfReport()
+    {
+        LogIn();
+        PreUseCheck("PDF1");
+        Phone.Item("appMenuItemList", 1);
+        Search("PDF1");
+
+        string s = Phone.Tap("button_search_pdf");
+        Assert.Contains("toast: Please wait, we are downloading the pdf report.", s);
+        var pdf = Directory.GetFiles(Path.Combine(Data, "sdcard", "Download")).Single();
+        Assert.Matches(@"external: android.intent.action.VIEW content://\S+/" + Path.GetFileName(pdf) + " application/pdf", s);
+        string text = File.ReadAllText(pdf);
+        Assert.StartsWith("%PDF-", text);
+        Assert.Contains("Reg: PDF1", text);
+        Assert.Contains("Description: Tread worn", text);
+
+        s = Phone.Tap("button_search_pdf");
+        Assert.DoesNotContain("toast:", s);
+        Assert.Contains(Path.GetFileName(pdf) + " application/pdf", s);
+    }
+
+    [Fact]
+    public void SearchRulesAndCheckNotUploaded()
+    {
+        LogIn();
+        PreUseCheck("OFF1", offline: true);
+        Phone.Item("appMenuItemList", 1);
+
+        Assert.Contains("Please enter a registration number and a date.", Phone.Tap("search"));
+        Phone.Button("OK");
+        Phone.Type("dateDisplay", "");
+        Assert.Contains("Please enter a registration number and a date.", Search("OFF1"));
+        Phone.Button("OK");
+
+        Assert.Contains("1 rows", Search("OFF1", DateTime.Today.ToString("yyyy-MM-dd")));
+        Assert.Contains("toast: This check has not been sent to the server yet, so there is no report.", Phone.Tap("button_search_pdf"));
+        Assert.Contains("No checks were found for this registration and date.", Search("OFF1", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
+        Phone.Button("OK");
+
+        // Another user on this phone finds none of them.
+        Phone.Tap("homeButton");
+        Phone.Button("Yes");
+        Phone.Tap("button_Logout");
+        Phone.Button("OK");
+        Phone.Type("txtUsername", "sam");
+        Phone.Type("txtPassword", "Check-2026");
+        Phone.Tap("btnLogin");
+        Phone.Item("appMenuItemList", 1);
+        Assert.Contains("No checks were found", Search("OFF1"));
+    }
+}
