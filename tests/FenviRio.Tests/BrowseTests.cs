@@ -31,8 +31,7 @@ public class BrowseTests : AppTest
             Phone.Draw("SigLayout2", (100, 100), (300, 250));
         }
         if (offline) Phone.Network("off");
-        try { Assert.Contains("FinalPreUseCheckActivity", Phone.Tap("SubmitReportButton")); }
-        finally { Phone.Network("wifi"); }
+        Assert.Contains("FinalPreUseCheckActivity", Phone.Tap("SubmitReportButton"));
         Phone.Tap("btnHomeButton");
     }
 
@@ -112,19 +111,23 @@ public class BrowseTests : AppTest
     public void SearchRulesAndCheckNotUploaded()
     {
         LogIn();
-        PreUseCheck("OFF1", offline: true);
-        Phone.Item("appMenuItemList", 1);
+        try
+        {
+            PreUseCheck("OFF1", offline: true);
+            Phone.Item("appMenuItemList", 1);
 
-        Assert.Contains("Please enter a registration number and a date.", Phone.Tap("search"));
-        Phone.Button("OK");
-        Phone.Type("dateDisplay", "");
-        Assert.Contains("Please enter a registration number and a date.", Search("OFF1"));
-        Phone.Button("OK");
+            Assert.Contains("Please enter a registration number and a date.", Phone.Tap("search"));
+            Phone.Button("OK");
+            Phone.Type("dateDisplay", "");
+            Assert.Contains("Please enter a registration number and a date.", Search("OFF1"));
+            Phone.Button("OK");
 
-        Assert.Contains("1 rows", Search("OFF1", DateTime.Today.ToString("yyyy-MM-dd")));
-        Assert.Contains("toast: This check has not been sent to the server yet, so there is no report.", Phone.Tap("button_search_pdf"));
-        Assert.Contains("No checks were found for this registration and date.", Search("OFF1", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
-        Phone.Button("OK");
+            Assert.Contains("1 rows", Search("OFF1", DateTime.Today.ToString("yyyy-MM-dd")));
+            Assert.Contains("toast: This check has not been sent to the server yet, so there is no report.", Phone.Tap("button_search_pdf"));
+            Assert.Contains("No checks were found for this registration and date.", Search("OFF1", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")));
+            Phone.Button("OK");
+        }
+        finally { Phone.Network("wifi"); }
 
         // Another user on this phone finds none of them.
         Phone.Tap("homeButton");
