@@ -121,7 +121,13 @@ namespace AndroidX.Core.App
     public class ActivityCompat : Java.Lang.Object
     {
         // The user grants what is asked (the app overrides no result callback).
-        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) { lock (DeviceState.Permissions) DeviceState.Permissions.UnionWith(permissions); }
+        // The system's permission dialog shows the ones not granted yet; the device grants them.
+        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
+        {
+            string[] asked;
+            lock (DeviceState.Permissions) { asked = permissions.Where(p => !DeviceState.Permissions.Contains(p)).ToArray(); DeviceState.Permissions.UnionWith(asked); }
+            if (asked.Length > 0) lock (DeviceState.ExternalIntents) DeviceState.ExternalIntents.Add("permission request: " + string.Join(", ", asked) + " (granted)");
+        }
     }
 }
 namespace AndroidX.Core.Content

@@ -27,6 +27,8 @@ namespace AndroidStandIn
             get => dataDir ?? (DataDir = Path.Combine(Path.GetTempPath(), "standin-device"));
             set
             {
+                // Another phone: none of the app's permissions granted yet.
+                if (dataDir != Path.GetFullPath(value)) lock (Permissions) Permissions.Clear();
                 dataDir = Path.GetFullPath(value);
                 foreach (var d in new[] { "files", "prefs", "sdcard/Pictures", "sdcard/Download" }) Directory.CreateDirectory(Path.Combine(dataDir, d));
                 // SpecialFolder.Personal on Linux reads XDG_DOCUMENTS_DIR: the app's SQLite file goes to <data>/files, as on Android.

@@ -15,9 +15,13 @@ namespace AndroidStandIn
         // A fix reaches every registered listener on the UI thread.
         public static void Gps(double lat, double lon) => Location.Deliver(new Location { Latitude = lat, Longitude = lon });
 
-        // wifi | data | off, then the CONNECTIVITY_CHANGE broadcast.
+        // True on the UI thread and on all work it starts: the app's own calls, which the radio carries.
+        internal static readonly System.Threading.AsyncLocal<bool> InApp = new System.Threading.AsyncLocal<bool>();
+
+        // wifi | data | off, then the CONNECTIVITY_CHANGE broadcast. Off, the app's HTTP requests reach no server.
         public static void Network(string state)
         {
+            if (!(System.Net.Http.HttpClient.DefaultProxy is Radio)) System.Net.WebRequest.DefaultWebProxy = System.Net.Http.HttpClient.DefaultProxy = new Radio();
             Connectivity.Active = state switch
             {
                 "wifi" => new NetworkInfo(ConnectivityType.Wifi),
@@ -26,6 +30,14 @@ namespace AndroidStandIn
                 _ => throw new ArgumentException("network wifi|data|off")
             };
             DeviceState.Application?.SendBroadcast(new Android.Content.Intent("android.net.conn.CONNECTIVITY_CHANGE"));
+        }
+
+        // With no network the app's requests go to a closed port (the connection is refused), as a phone without a radio fails them.
+        sealed class Radio : System.Net.IWebProxy
+        {
+            public System.Net.ICredentials Credentials { get; set; }
+            public System.Uri GetProxy(System.Uri destination) => new System.Uri("http://127.0.0.1:9");
+            public bool IsBypassed(System.Uri host) => Connectivity.Active != null || !InApp.Value;
         }
 
         // The camera of the shown barcode reader sees the picture: false when it holds no code (or the reader has stopped detecting).

@@ -42,7 +42,15 @@ namespace AndroidStandIn
         }
         public static void Invoke(Action a) => Invoke<object>(() => { a(); return null; });
 
-        // Waits until the queue is empty, no async void handler is pending and nothing was posted for SettleMs.
+        // Pool threads at work now (the caller's own excepted): the app's worker tasks, e.g. a splash's login check.
+        static int PoolBusy()
+        {
+            ThreadPool.GetMaxThreads(out int max, out _);
+            ThreadPool.GetAvailableThreads(out int free, out _);
+            return max - free - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+        }
+
+        // Waits until the queue is empty, no async void handler or pool work is pending and nothing was posted for SettleMs.
         public static void RunUntilIdle()
         {
             if (IsCurrent) throw new InvalidOperationException("RunUntilIdle is called from outside the UI thread");
@@ -50,7 +58,7 @@ namespace AndroidStandIn
             lock (queue)
                 while (Stopwatch.GetElapsedTime(start).TotalMilliseconds < MaxWaitMs)
                 {
-                    bool idle = queue.Count == 0 && !busy && Volatile.Read(ref asyncOps) == 0 && ThreadPool.PendingWorkItemCount == 0;
+                    bool idle = queue.Count == 0 && !busy && Volatile.Read(ref asyncOps) == 0 && ThreadPool.PendingWorkItemCount == 0 && PoolBusy() <= 0;
                     if (idle && Stopwatch.GetElapsedTime(lastWork).TotalMilliseconds >= SettleMs) return;
                     if (!idle) lastWork = Stopwatch.GetTimestamp();
                     Monitor.Wait(queue, 20);
@@ -60,6 +68,7 @@ namespace AndroidStandIn
         static void Run()
         {
             SynchronizationContext.SetSynchronizationContext(context);
+            Inputs.InApp.Value = true;
             while (true)
             {
                 Action a;
