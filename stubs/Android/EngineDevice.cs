@@ -77,6 +77,7 @@ namespace AndroidStandIn
                 try { Activities.Remove(Stack.ToList()); } catch (Exception e) { Crash(e); }
                 foreach (var d in OpenDialogs) DismissDialog(d);
                 Broadcasts.Clear();
+                lock (Inputs.Location.Listeners) Inputs.Location.Listeners.Clear();
                 Prefs.Clear();
             });
             lock (Toasts) Toasts.Clear();

@@ -15,9 +15,6 @@ namespace AndroidStandIn
         // A fix reaches every registered listener on the UI thread.
         public static void Gps(double lat, double lon) => Location.Deliver(new Location { Latitude = lat, Longitude = lon });
 
-        // True on the UI thread and on all work it starts: the app's own calls, which the radio carries.
-        internal static readonly System.Threading.AsyncLocal<bool> InApp = new System.Threading.AsyncLocal<bool>();
-
         // wifi | data | off, then the CONNECTIVITY_CHANGE broadcast. Off, the app's HTTP requests reach no server.
         public static void Network(string state)
         {
@@ -37,7 +34,7 @@ namespace AndroidStandIn
         {
             public System.Net.ICredentials Credentials { get; set; }
             public System.Uri GetProxy(System.Uri destination) => new System.Uri("http://127.0.0.1:9");
-            public bool IsBypassed(System.Uri host) => Connectivity.Active != null || !InApp.Value;
+            public bool IsBypassed(System.Uri host) => Connectivity.Active != null || !UiThread.InApp.Value;
         }
 
         // The camera of the shown barcode reader sees the picture: false when it holds no code (or the reader has stopped detecting).

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 namespace AndroidStandIn
@@ -42,15 +43,13 @@ namespace AndroidStandIn
         }
         public static void Invoke(Action a) => Invoke<object>(() => { a(); return null; });
 
-        // Pool threads at work now (the caller's own excepted): the app's worker tasks, e.g. a splash's login check.
-        static int PoolBusy()
-        {
-            ThreadPool.GetMaxThreads(out int max, out _);
-            ThreadPool.GetAvailableThreads(out int free, out _);
-            return max - free - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-        }
+        // True on the UI thread and on all work it starts (tasks, threads, timers): the app's own code.
+        internal static readonly AsyncLocal<bool> InApp = new AsyncLocal<bool>(a => { lock (working) if (a.CurrentValue) working.Add(Thread.CurrentThread); else working.Remove(Thread.CurrentThread); });
+        static readonly HashSet<Thread> working = new HashSet<Thread>();
+        // Other threads running the app's code now, e.g. a splash's login check on a worker.
+        static int AppWorkers() { lock (working) { working.RemoveWhere(t => !t.IsAlive); return working.Count(t => t != thread && t != Thread.CurrentThread); } }
 
-        // Waits until the queue is empty, no async void handler or pool work is pending and nothing was posted for SettleMs.
+        // Waits until the queue is empty, no async void handler or app worker is pending and nothing was posted for SettleMs.
         public static void RunUntilIdle()
         {
             if (IsCurrent) throw new InvalidOperationException("RunUntilIdle is called from outside the UI thread");
@@ -58,7 +57,7 @@ namespace AndroidStandIn
             lock (queue)
                 while (Stopwatch.GetElapsedTime(start).TotalMilliseconds < MaxWaitMs)
                 {
-                    bool idle = queue.Count == 0 && !busy && Volatile.Read(ref asyncOps) == 0 && ThreadPool.PendingWorkItemCount == 0 && PoolBusy() <= 0;
+                    bool idle = queue.Count == 0 && !busy && Volatile.Read(ref asyncOps) == 0 && ThreadPool.PendingWorkItemCount == 0 && AppWorkers() == 0;
                     if (idle && Stopwatch.GetElapsedTime(lastWork).TotalMilliseconds >= SettleMs) return;
                     if (!idle) lastWork = Stopwatch.GetTimestamp();
                     Monitor.Wait(queue, 20);
@@ -68,7 +67,7 @@ namespace AndroidStandIn
         static void Run()
         {
             SynchronizationContext.SetSynchronizationContext(context);
-            Inputs.InApp.Value = true;
+            InApp.Value = true;
             while (true)
             {
                 Action a;
