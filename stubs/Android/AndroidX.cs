@@ -125,7 +125,7 @@ namespace AndroidX.Core.App
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
             string[] asked;
-            lock (DeviceState.Permissions) { asked = permissions.Where(p => !DeviceState.Permissions.Contains(p)).ToArray(); DeviceState.Permissions.UnionWith(asked); }
+            lock (DeviceState.Permissions) { asked = permissions.Where(p => !DeviceState.Permissions.Contains(p)).ToArray(); DeviceState.Permissions.UnionWith(asked); System.IO.File.AppendAllLines(DeviceState.PermissionsFile, asked); }
             if (asked.Length > 0) lock (DeviceState.ExternalIntents) DeviceState.ExternalIntents.Add("permission request: " + string.Join(", ", asked) + " (granted)");
         }
     }

@@ -21,16 +21,18 @@ namespace AndroidStandIn
         public static Android.OS.BatteryPlugged? Plugged;
         public static bool HasCamera = true;
         public static HashSet<string> Permissions { get; } = new HashSet<string>();
+        internal static string PermissionsFile => Path.Combine(DataDir, "permissions");
 
         public static string DataDir
         {
             get => dataDir ?? (DataDir = Path.Combine(Path.GetTempPath(), "standin-device"));
             set
             {
-                // Another phone: none of the app's permissions granted yet.
-                if (dataDir != Path.GetFullPath(value)) lock (Permissions) Permissions.Clear();
+                // Another phone: the permissions granted to the app on it (kept in its data folder).
+                bool other = dataDir != Path.GetFullPath(value);
                 dataDir = Path.GetFullPath(value);
                 foreach (var d in new[] { "files", "prefs", "sdcard/Pictures", "sdcard/Download" }) Directory.CreateDirectory(Path.Combine(dataDir, d));
+                if (other) lock (Permissions) { Permissions.Clear(); if (File.Exists(PermissionsFile)) Permissions.UnionWith(File.ReadAllLines(PermissionsFile)); }
                 // SpecialFolder.Personal on Linux reads XDG_DOCUMENTS_DIR: the app's SQLite file goes to <data>/files, as on Android.
                 System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(dataDir, "files"));
             }

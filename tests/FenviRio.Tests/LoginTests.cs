@@ -99,6 +99,9 @@ public class LoginTests : AppTest, IDisposable
         Steps.Until(() => Server.Store.DebugReports.Count > sent);
 
         Assert.Single(Server.Store.ReportsFor("DIAG1"));
+        // The batch upload reaches the Android service, which files the check's PDF in Download.
+        Steps.Until(() => Directory.GetFiles(Path.Combine(Data, "sdcard", "Download"), "*.pdf").Length > 0);
+        Assert.Single(Directory.GetFiles(Path.Combine(Data, "sdcard", "Download"), "*.pdf"));
         var debug = Server.Store.DebugReports.Last();
         Assert.Equal("DriverPreUseCheck", debug[1]);
         Assert.Equal("Login: sam SiteID: DEPOT1", debug[2]);
