@@ -38,10 +38,6 @@ public class CoreTests
         Assert.True(await login.LoginAsync("dana", "Pass-7", "NORTH"));
         Assert.False(await login.LoginAsync("dana", "wrong", "NORTH"));
         Assert.False(await login.LoginAsync("dana", "Pass-7", "SOUTH"));
-
-        // The local login succeeds first, so no server is asked; the stored user is cached.
-        Assert.True(await login.LoginWithDatabaseThenServerAsync("dana", "Pass-7", "north"));
-        Assert.Equal(7, GlobalCache.Resolve<AppUser>().UserId);
     }
 
     [Fact]

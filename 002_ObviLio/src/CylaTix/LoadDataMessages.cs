@@ -6,8 +6,6 @@ namespace CylaTix {
     public class GetFormRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetForm", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetFormRequestBody Body;
-        public GetFormRequest() { }
-        public GetFormRequest(CylaTix.GetFormRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -17,8 +15,6 @@ namespace CylaTix {
         public long formId;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string langCode;
-        public GetFormRequestBody() { }
-        public GetFormRequestBody(long formId, string langCode) { this.formId = formId; this.langCode = langCode; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -44,8 +40,6 @@ namespace CylaTix {
     public class GetFormWithDataRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetFormWithData", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetFormWithDataRequestBody Body;
-        public GetFormWithDataRequest() { }
-        public GetFormWithDataRequest(CylaTix.GetFormWithDataRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -57,8 +51,6 @@ namespace CylaTix {
         public long userID;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string langCode;
-        public GetFormWithDataRequestBody() { }
-        public GetFormWithDataRequestBody(long dailyCheckID, long userID, string langCode) { this.dailyCheckID = dailyCheckID; this.userID = userID; this.langCode = langCode; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -84,8 +76,6 @@ namespace CylaTix {
     public class GetAllFormsInformationRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetAllFormsInformation", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetAllFormsInformationRequestBody Body;
-        public GetAllFormsInformationRequest() { }
-        public GetAllFormsInformationRequest(CylaTix.GetAllFormsInformationRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -97,8 +87,6 @@ namespace CylaTix {
         public string langCode;
         [System.Runtime.Serialization.DataMemberAttribute(IsRequired=true, Order=2)]
         public System.Nullable<long> formId;
-        public GetAllFormsInformationRequestBody() { }
-        public GetAllFormsInformationRequestBody(string siteId, string langCode, System.Nullable<long> formId) { this.siteId = siteId; this.langCode = langCode; this.formId = formId; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -124,8 +112,6 @@ namespace CylaTix {
     public class GetFormsRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetForms", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetFormsRequestBody Body;
-        public GetFormsRequest() { }
-        public GetFormsRequest(CylaTix.GetFormsRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -135,8 +121,6 @@ namespace CylaTix {
         public string siteId;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string langCode;
-        public GetFormsRequestBody() { }
-        public GetFormsRequestBody(string siteId, string langCode) { this.siteId = siteId; this.langCode = langCode; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -162,8 +146,6 @@ namespace CylaTix {
     public class GetPreCheckFormsRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetPreCheckForms", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetPreCheckFormsRequestBody Body;
-        public GetPreCheckFormsRequest() { }
-        public GetPreCheckFormsRequest(CylaTix.GetPreCheckFormsRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -173,8 +155,6 @@ namespace CylaTix {
         public string siteId;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string langCode;
-        public GetPreCheckFormsRequestBody() { }
-        public GetPreCheckFormsRequestBody(string siteId, string langCode) { this.siteId = siteId; this.langCode = langCode; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -200,8 +180,6 @@ namespace CylaTix {
     public class SubmitFormRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="SubmitForm", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.SubmitFormRequestBody Body;
-        public SubmitFormRequest() { }
-        public SubmitFormRequest(CylaTix.SubmitFormRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -211,8 +189,6 @@ namespace CylaTix {
         public string formXML;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=1)]
         public string formType;
-        public SubmitFormRequestBody() { }
-        public SubmitFormRequestBody(string formXML, string formType) { this.formXML = formXML; this.formType = formType; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -238,8 +214,6 @@ namespace CylaTix {
     public class SubmitDebugReportRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="SubmitDebugReport", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.SubmitDebugReportRequestBody Body;
-        public SubmitDebugReportRequest() { }
-        public SubmitDebugReportRequest(CylaTix.SubmitDebugReportRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -257,8 +231,6 @@ namespace CylaTix {
         public string deviceInfo;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=5)]
         public string appVersion;
-        public SubmitDebugReportRequestBody() { }
-        public SubmitDebugReportRequestBody(string formXML, string formType, string logonDetails, string customer, string deviceInfo, string appVersion) { this.formXML = formXML; this.formType = formType; this.logonDetails = logonDetails; this.customer = customer; this.deviceInfo = deviceInfo; this.appVersion = appVersion; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -284,8 +256,6 @@ namespace CylaTix {
     public class GetLastVanImageRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetLastVanImage", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetLastVanImageRequestBody Body;
-        public GetLastVanImageRequest() { }
-        public GetLastVanImageRequest(CylaTix.GetLastVanImageRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -293,8 +263,6 @@ namespace CylaTix {
     public class GetLastVanImageRequestBody {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string reg;
-        public GetLastVanImageRequestBody() { }
-        public GetLastVanImageRequestBody(string reg) { this.reg = reg; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -320,8 +288,6 @@ namespace CylaTix {
     public class GetLastVanImageWithVanDefaultRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetLastVanImageWithVanDefault", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetLastVanImageWithVanDefaultRequestBody Body;
-        public GetLastVanImageWithVanDefaultRequest() { }
-        public GetLastVanImageWithVanDefaultRequest(CylaTix.GetLastVanImageWithVanDefaultRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -333,8 +299,6 @@ namespace CylaTix {
         public bool getDefaultIfBlank;
         [System.Runtime.Serialization.DataMemberAttribute(Order=2)]
         public long formId;
-        public GetLastVanImageWithVanDefaultRequestBody() { }
-        public GetLastVanImageWithVanDefaultRequestBody(string reg, bool getDefaultIfBlank, long formId) { this.reg = reg; this.getDefaultIfBlank = getDefaultIfBlank; this.formId = formId; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -360,8 +324,6 @@ namespace CylaTix {
     public class GetCompanySitesRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCompanySites", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetCompanySitesRequestBody Body;
-        public GetCompanySitesRequest() { }
-        public GetCompanySitesRequest(CylaTix.GetCompanySitesRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -369,8 +331,6 @@ namespace CylaTix {
     public class GetCompanySitesRequestBody {
         [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
         public long userID;
-        public GetCompanySitesRequestBody() { }
-        public GetCompanySitesRequestBody(long userID) { this.userID = userID; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -396,8 +356,6 @@ namespace CylaTix {
     public class GetFiveMostRecentChecksRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetFiveMostRecentChecks", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetFiveMostRecentChecksRequestBody Body;
-        public GetFiveMostRecentChecksRequest() { }
-        public GetFiveMostRecentChecksRequest(CylaTix.GetFiveMostRecentChecksRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -409,8 +367,6 @@ namespace CylaTix {
         public long userID;
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=2)]
         public string langCode;
-        public GetFiveMostRecentChecksRequestBody() { }
-        public GetFiveMostRecentChecksRequestBody(string assetReg, long userID, string langCode) { this.assetReg = assetReg; this.userID = userID; this.langCode = langCode; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -436,8 +392,6 @@ namespace CylaTix {
     public class GetCompanyLogoRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="GetCompanyLogo", Namespace="http://tempuri.org/", Order=0)]
         public CylaTix.GetCompanyLogoRequestBody Body;
-        public GetCompanyLogoRequest() { }
-        public GetCompanyLogoRequest(CylaTix.GetCompanyLogoRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -445,8 +399,6 @@ namespace CylaTix {
     public class GetCompanyLogoRequestBody {
         [System.Runtime.Serialization.DataMemberAttribute(Order=0)]
         public long companyID;
-        public GetCompanyLogoRequestBody() { }
-        public GetCompanyLogoRequestBody(long companyID) { this.companyID = companyID; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]

@@ -39,8 +39,6 @@ namespace SelroNo {
     public class ConnectAutoLoginRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ConnectAutoLogin", Namespace="http://tempuri.org/", Order=0)]
         public SelroNo.ConnectAutoLoginRequestBody Body;
-        public ConnectAutoLoginRequest() { }
-        public ConnectAutoLoginRequest(SelroNo.ConnectAutoLoginRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -48,8 +46,6 @@ namespace SelroNo {
     public class ConnectAutoLoginRequestBody {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string autoLoginID;
-        public ConnectAutoLoginRequestBody() { }
-        public ConnectAutoLoginRequestBody(string autoLoginID) { this.autoLoginID = autoLoginID; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -75,8 +71,6 @@ namespace SelroNo {
     public class ValidGuidRequest {
         [System.ServiceModel.MessageBodyMemberAttribute(Name="ValidGuid", Namespace="http://tempuri.org/", Order=0)]
         public SelroNo.ValidGuidRequestBody Body;
-        public ValidGuidRequest() { }
-        public ValidGuidRequest(SelroNo.ValidGuidRequestBody Body) { this.Body = Body; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]
@@ -84,8 +78,6 @@ namespace SelroNo {
     public class ValidGuidRequestBody {
         [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
         public string guid;
-        public ValidGuidRequestBody() { }
-        public ValidGuidRequestBody(string guid) { this.guid = guid; }
     }
 
     [System.Diagnostics.DebuggerStepThroughAttribute()]

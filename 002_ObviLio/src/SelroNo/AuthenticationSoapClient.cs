@@ -5,11 +5,6 @@ namespace SelroNo {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.1.0")]
     public class AuthenticationSoapClient : System.ServiceModel.ClientBase<AuthenticationSoap>, AuthenticationSoap {
         
-        public AuthenticationSoapClient(EndpointConfiguration endpointConfiguration) : 
-                base(AuthenticationSoapClient.GetBindingForEndpoint(endpointConfiguration), AuthenticationSoapClient.GetEndpointAddress(endpointConfiguration)) {
-            base.Endpoint.Name = endpointConfiguration.ToString();
-        }
-        
         public AuthenticationSoapClient(EndpointConfiguration endpointConfiguration, string remoteAddress) : 
                 base(AuthenticationSoapClient.GetBindingForEndpoint(endpointConfiguration), new System.ServiceModel.EndpointAddress(remoteAddress)) {
             base.Endpoint.Name = endpointConfiguration.ToString();
@@ -18,13 +13,6 @@ namespace SelroNo {
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
         ConnectResponse AuthenticationSoap.Connect(ConnectRequest request) {
             return base.Channel.Connect(request);
-        }
-        
-        public AuthenticationReturn Connect(string username, string password, string siteID, bool mobile) {
-            ConnectRequest inValue = new ConnectRequest();
-            inValue.Body = new ConnectRequestBody(username, password, siteID, mobile);
-            ConnectResponse retVal = ((AuthenticationSoap)(this)).Connect(inValue);
-            return retVal.Body.ConnectResult;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
@@ -79,16 +67,6 @@ namespace SelroNo {
                 httpsBindingElement.MaxReceivedMessageSize = 2147483647;
                 result.Elements.Add(httpsBindingElement);
                 return result;
-            }
-            throw new System.InvalidOperationException(string.Format("Could not find endpoint with name \'{0}\'.", endpointConfiguration));
-        }
-        
-        private static System.ServiceModel.EndpointAddress GetEndpointAddress(EndpointConfiguration endpointConfiguration) {
-            if ((endpointConfiguration == EndpointConfiguration.AuthenticationSoap)) {
-                return new System.ServiceModel.EndpointAddress("https://dev.vehiclechecks.example/GALMEREX.WebService/Authentication.asmx");
-            }
-            if ((endpointConfiguration == EndpointConfiguration.AuthenticationSoap12)) {
-                return new System.ServiceModel.EndpointAddress("https://dev.vehiclechecks.example/GALMEREX.WebService/Authentication.asmx");
             }
             throw new System.InvalidOperationException(string.Format("Could not find endpoint with name \'{0}\'.", endpointConfiguration));
         }

@@ -68,10 +68,5 @@ namespace ObviLio.Data
         public PreUseCheckUserForm()
         {
         }
-
-        public override string ToString()
-        {
-            return $"{Id} {Type} {Title} {Reg} {ReportDate:yyyy-MM-dd} IsSynced={IsSynced}";
-        }
     }
 }

@@ -23,20 +23,8 @@ namespace ObviLio.Localization
         /// </summary>
         public static string GetString(string key)
         {
-            string culture = null;
-            try
-            {
-                culture = GlobalCache.Resolve<AppConfig>()?.Culture;
-            }
-            catch (KeyNotFoundException)
-            {
-            }
-            string text;
-            if (culture == "es-ES" && es.TryGetValue(key, out text))
-            {
-                return text;
-            }
-            return en.TryGetValue(key, out text) ? text : key;
+            var texts = GlobalCache.Resolve<AppConfig>().Culture == "es-ES" ? es : en;
+            return texts.TryGetValue(key, out string text) ? text : key;
         }
     }
 }
