@@ -36,30 +36,27 @@ namespace AndroidX.Fragment.App
         sealed class Manager : FragmentManager
         {
             readonly FragmentActivity host;
-            int commits;
             internal Manager(FragmentActivity host) => this.host = host;
-            public override FragmentTransaction BeginTransaction() => new Transaction(this);
+            public override FragmentTransaction BeginTransaction() => new Transaction(host);
 
             sealed class Transaction : FragmentTransaction
             {
-                readonly Manager m;
+                readonly FragmentActivity host;
                 readonly List<(int container, Fragment fragment)> ops = new List<(int, Fragment)>();
                 bool committed;
-                internal Transaction(Manager m) => this.m = m;
+                internal Transaction(FragmentActivity host) => this.host = host;
                 public override FragmentTransaction Replace(int containerViewId, Fragment fragment) { ops.Add((containerViewId, fragment)); return this; }
-                // Applied on a later pass of the UI loop (or when the host starts), as Android commits.
+                // Applied on a later pass of the UI loop (or when the host starts); no back stack entry, so -1, as Android.
                 public override int Commit()
                 {
                     if (committed) throw new InvalidOperationException("commit already called");
                     committed = true;
-                    var host = m.host;
                     host.Pending.Add(Apply);
                     UiThread.Post(host.ExecPending);
-                    return ++m.commits;
+                    return -1;
                 }
                 void Apply()
                 {
-                    var host = m.host;
                     foreach (var (id, f) in ops)
                     {
                         var container = host.FindViewById(id) as ViewGroup
@@ -120,8 +117,7 @@ namespace AndroidX.Core.App
     }
     public class ActivityCompat : Java.Lang.Object
     {
-        // The user grants what is asked (the app overrides no result callback).
-        // The system's permission dialog shows the ones not granted yet; the device grants them.
+        // The system's dialog asks for the permissions not granted yet; the user grants them.
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
             string[] asked;
@@ -144,9 +140,9 @@ namespace AndroidX.ExifInterface.Media
     public class ExifInterface : Java.Lang.Object
     {
         readonly int orientation;
-        public ExifInterface(Java.IO.File file) : this(file.Path) { }
-        public ExifInterface(string filename)
+        public ExifInterface(Java.IO.File file)
         {
+            var filename = file.Path;
             if (!System.IO.File.Exists(filename)) throw new System.IO.FileNotFoundException(filename + " (No such file or directory)", filename);
             using var codec = SkiaSharp.SKCodec.Create(filename);
             orientation = codec == null ? 0 : (int)codec.EncodedOrigin;

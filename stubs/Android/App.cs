@@ -31,12 +31,12 @@ namespace Android.App
         public MetaDataAttribute(string name) { }
         public string Value { get; set; }
     }
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     public class Activity : ContextThemeWrapper
     {
         internal Life State;
-        internal bool Finishing, NoTitle;
+        internal bool Finishing;
         internal Activity ResultTo;
         internal int RequestCode = -1;
         PhoneWindow window;
@@ -79,7 +79,7 @@ namespace Android.App
             }
             d.Show();
         }
-        public bool RequestWindowFeature(WindowFeatures featureId) { if (featureId == WindowFeatures.NoTitle) NoTitle = true; return true; }
+        public bool RequestWindowFeature(WindowFeatures featureId) => true;
         public virtual void SetContentView(int layoutResID) => Win.SetContentView(layoutResID);
         public virtual void SetContentView(View view) => Win.SetContentView(view);
         public T FindViewById<T>(int id) where T : View => (T)Win.FindViewById(id);
@@ -105,9 +105,8 @@ namespace Android.App
 
         sealed class Bar : ActionBar
         {
-            internal bool HomeAsUp, HomeButton;
-            public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
-            public override void SetHomeButtonEnabled(bool enabled) => HomeButton = enabled;
+            public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
+            public override void SetHomeButtonEnabled(bool enabled) { }
         }
     }
     public class Application : ContextWrapper
@@ -129,19 +128,18 @@ namespace Android.App
         internal readonly Activity Owner;
         internal readonly PhoneWindow Win;
         internal string Title;
-        internal bool Cancelable = true, CanceledOnTouchOutside = true;
+        internal bool Cancelable = true;
         public Dialog(Context context) { Ctx = context; Owner = context as Activity; Win = new PhoneWindow(context); }
         public virtual void SetContentView(int layoutResID) => Win.SetContentView(layoutResID);
         public virtual void SetTitle(string title) => Title = title;
         public T FindViewById<T>(int id) where T : View => (T)Win.FindViewById(id);
         public virtual void Show() => DeviceState.ShowDialog(this);
         public virtual void Cancel() => DeviceState.DismissDialog(this);
-        public virtual void SetCanceledOnTouchOutside(bool cancel) => CanceledOnTouchOutside = cancel;
+        public virtual void SetCanceledOnTouchOutside(bool cancel) { }
     }
     public class AlertDialog : Dialog
     {
         internal string Message;
-        internal int Icon;
         readonly List<(int which, string text, EventHandler<DialogClickEventArgs> handler)> buttons = new List<(int, string, EventHandler<DialogClickEventArgs>)>();
         protected AlertDialog(Context context) : base(context) { }
         internal void AddButton(int which, string text, EventHandler<DialogClickEventArgs> handler) { buttons.RemoveAll(b => b.which == which); buttons.Add((which, text, handler)); }
@@ -169,7 +167,7 @@ namespace Android.App
             readonly Context ctx;
             readonly AlertDialog dialog;
             public Builder(Context context) { ctx = context; dialog = new AlertDialog(context); }
-            public virtual Builder SetIcon(int iconId) { dialog.Icon = iconId; return this; }
+            public virtual Builder SetIcon(int iconId) => this;
             public virtual Builder SetTitle(string title) { dialog.Title = title; return this; }
             public virtual Builder SetTitle(int titleId) => SetTitle(ctx.Resources.GetString(titleId));
             public virtual Builder SetMessage(string message) { dialog.Message = message; return this; }

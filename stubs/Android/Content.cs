@@ -106,7 +106,7 @@ namespace Android.Content
 }
 namespace Android.Content.PM
 {
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2 }
     [Flags]
     public enum ConfigChanges { KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }
     [Flags]
@@ -115,14 +115,13 @@ namespace Android.Content.PM
     {
         public abstract IList<ResolveInfo> QueryIntentActivities(Android.Content.Intent intent, PackageInfoFlags flags);
     }
-    // The apps on the device: this app's activities, a camera (when the device has one), a browser/viewer and the settings.
+    // The apps on the device: this app's activities, a camera, a browser/viewer and the settings.
     internal sealed class DevicePackageManager : PackageManager
     {
         public override IList<ResolveInfo> QueryIntentActivities(Android.Content.Intent intent, PackageInfoFlags flags)
         {
             bool found = intent.Component != null ? typeof(Android.App.Activity).IsAssignableFrom(intent.Component)
-                : intent.Action == "android.media.action.IMAGE_CAPTURE" ? DeviceState.HasCamera
-                : intent.Action == Android.Content.Intent.ActionView || intent.Action.StartsWith("android.settings.");
+                : intent.Action is "android.media.action.IMAGE_CAPTURE" or Android.Content.Intent.ActionView || intent.Action.StartsWith("android.settings.");
             return found ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
         }
     }

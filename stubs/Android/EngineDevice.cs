@@ -13,13 +13,11 @@ namespace AndroidStandIn
     public static class DeviceState
     {
         static string dataDir;
-        static Application application;
         static readonly List<Dialog> dialogs = new List<Dialog>();
         internal static readonly List<Activity> stack = new List<Activity>();
         // Battery as the sticky BATTERY_CHANGED intent reports it.
         public static int BatteryLevel = 80;
         public static Android.OS.BatteryPlugged? Plugged;
-        public static bool HasCamera = true;
         public static HashSet<string> Permissions { get; } = new HashSet<string>();
         internal static string PermissionsFile => Path.Combine(DataDir, "permissions");
 
@@ -37,7 +35,7 @@ namespace AndroidStandIn
                 System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Path.Combine(dataDir, "files"));
             }
         }
-        public static Application Application { get => application; set => application = value; }
+        public static Application Application { get; set; }
         public static Activity TopActivity { get { lock (stack) return stack.LastOrDefault(); } }
         public static IReadOnlyList<Activity> Stack { get { lock (stack) return stack.ToArray(); } }
         public static List<string> Toasts { get; } = new List<string>();
@@ -85,7 +83,7 @@ namespace AndroidStandIn
             lock (Toasts) Toasts.Clear();
             lock (ExternalIntents) ExternalIntents.Clear();
             lock (Crashes) Crashes.Clear();
-            application = null;
+            Application = null;
         }
     }
 
@@ -190,11 +188,11 @@ namespace AndroidStandIn
         {
             if (a.Finishing) return;
             a.Finishing = true;
-            UiThread.Post(() => { if (Stack.Contains(a)) Remove(new List<Activity> { a }); else if (a.State != Life.Destroyed && a.State != Life.New) a.LcDestroy(); });
+            UiThread.Post(() => { if (Stack.Contains(a)) Remove(new List<Activity> { a }); });
         }
 
         // Activity.navigateUpTo: finishes up to the target if it is in the stack (else just the source); a single-top target is kept.
-        // As on Android, a source that has just called Finish is still in the task, and from the call on the activities from it down to the target are finishing.
+        // A source that has just called Finish is still in the task; from the call on, the source down to the target are finishing.
         internal static void NavigateUpTo(Activity source, Intent up)
         {
             Activity parent;
@@ -247,8 +245,6 @@ namespace AndroidStandIn
             string line = intent.Describe();
             if (intent.Action == "android.media.action.IMAGE_CAPTURE")
             {
-                if (!DeviceState.HasCamera) throw new ActivityNotFoundException(intent);
-                if (caller == null || requestCode < 0) { lock (DeviceState.ExternalIntents) DeviceState.ExternalIntents.Add(line); return; }
                 Camera.Pending = (caller, requestCode, intent);
                 if (caller.State == Life.Resumed) caller.LcPause();
                 caller.LcStop();
@@ -256,12 +252,6 @@ namespace AndroidStandIn
             }
             lock (DeviceState.ExternalIntents) DeviceState.ExternalIntents.Add(line);
         }
-    }
-
-    // As android.content.ActivityNotFoundException: no app handles the intent.
-    internal sealed class ActivityNotFoundException : Exception
-    {
-        internal ActivityNotFoundException(Intent i) : base("No Activity found to handle " + i.Describe()) { }
     }
 
     internal enum Life { New, Created, Started, Resumed, Paused, Stopped, Destroyed }
@@ -320,7 +310,6 @@ namespace AndroidStandIn
                 {
                     "boolean" => v == "true",
                     "float" => float.Parse(v, CultureInfo.InvariantCulture),
-                    "int" => int.Parse(v, CultureInfo.InvariantCulture),
                     _ => e.Value,
                 };
             }
@@ -340,7 +329,6 @@ namespace AndroidStandIn
                 {
                     bool b => new XElement("boolean", new XAttribute("name", kv.Key), new XAttribute("value", b ? "true" : "false")),
                     float f => new XElement("float", new XAttribute("name", kv.Key), new XAttribute("value", f.ToString("R", CultureInfo.InvariantCulture))),
-                    int i => new XElement("int", new XAttribute("name", kv.Key), new XAttribute("value", i)),
                     _ => new XElement("string", new XAttribute("name", kv.Key), kv.Value),
                 }));
                 File.WriteAllText(file, "<?xml version='1.0' encoding='utf-8' standalone='yes' ?>\n" + root + "\n");

@@ -22,7 +22,6 @@ namespace AndroidStandIn
             thread = new Thread(Run) { IsBackground = true, Name = "main" };
             thread.Start();
         }
-        public static SynchronizationContext Context => context;
         public static bool IsCurrent => Thread.CurrentThread == thread;
 
         public static void Post(Action a)

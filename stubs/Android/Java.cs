@@ -6,17 +6,16 @@ namespace Java.Lang
     public class Object : IDisposable
     {
         public Object() { }
-        protected Object(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
         protected virtual void Dispose(bool disposing) { }
         public static implicit operator Object(int value) => AndroidStandIn.Boxed.Of(value);
         public static implicit operator Object(string value) => AndroidStandIn.Boxed.Of(value);
     }
-    public class Throwable : System.Exception { public Throwable() { } public Throwable(string message) : base(message) { } }
-    public class Error : Throwable { public Error() { } public Error(string message) : base(message) { } }
-    public class LinkageError : Error { public LinkageError() { } public LinkageError(string message) : base(message) { } }
-    public class IncompatibleClassChangeError : LinkageError { public IncompatibleClassChangeError() { } public IncompatibleClassChangeError(string message) : base(message) { } }
-    public class NoSuchMethodError : IncompatibleClassChangeError { public NoSuchMethodError() { } public NoSuchMethodError(string message) : base(message) { } }
+    public class Throwable : System.Exception { }
+    public class Error : Throwable { }
+    public class LinkageError : Error { }
+    public class IncompatibleClassChangeError : LinkageError { }
+    public class NoSuchMethodError : IncompatibleClassChangeError { }
     public interface ICharSequence { }
 }
 namespace Java.IO
@@ -53,7 +52,7 @@ namespace Java.IO
     }
     public abstract class OutputStream : Java.Lang.Object
     {
-        public virtual void Write(byte[] buffer) => throw new IOException("write not supported");
+        public abstract void Write(byte[] buffer);
     }
     // Each write reaches the disk at once and keeps no handle open (the app never closes these streams).
     public class FileOutputStream : OutputStream

@@ -12,7 +12,7 @@ namespace Android.OS
         public int GetInt(string key, int defaultValue) => map.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public void PutInt(string key, int value) => map[key] = value;
     }
-    public enum BuildVersionCodes { Q = 29, R = 30, S = 31, SV2 = 32, Tiramisu = 33, UpsideDownCake = 34 }
+    public enum BuildVersionCodes { Tiramisu = 33, UpsideDownCake = 34 }
     public class Build : Java.Lang.Object
     {
         internal static string manufacturer = "Google", model = "Pixel 7", product = "panther";
@@ -34,14 +34,13 @@ namespace Android.OS
     }
     public sealed class StrictMode : Java.Lang.Object
     {
-        internal static VmPolicy Policy;
-        public static void SetVmPolicy(VmPolicy policy) => Policy = policy;
+        public static void SetVmPolicy(VmPolicy policy) { }
         public sealed class VmPolicy : Java.Lang.Object
         {
             VmPolicy() { }
             public sealed class Builder : Java.Lang.Object { public Builder() { } public VmPolicy Build() => new VmPolicy(); }
         }
     }
-    public enum BatteryStatus { Unknown = 1, Charging = 2, Discharging = 3, NotCharging = 4, Full = 5 }
+    public enum BatteryStatus { Charging = 2, Discharging = 3, Full = 5 }
     [Flags] public enum BatteryPlugged { Ac = 1, Usb = 2, Wireless = 4 }
 }

@@ -19,12 +19,11 @@ namespace StandInDevice
         public string FirstScreen { get; private set; }
 
         // Boots the app as Android does: the [Application] class through its (handle, ownership) ctor, OnCreate, then the launcher activity.
-        public static Phone Start(string dataDir = null, Assembly app = null)
+        public static Phone Start(string dataDir = null)
         {
             DeviceState.Reset();
             DeviceState.DataDir = dataDir ?? DeviceState.DataDir;
-            app ??= FindApp();
-            var types = TypesOf(app);
+            var types = TypesOf(FindApp());
             var appType = types.First(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
             var launcher = types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             UiThread.Invoke(() =>
