@@ -17,7 +17,7 @@ namespace AndroidStandIn
         static Dictionary<string, int> ids;
         static Dictionary<string, string> values;
         static bool complete;
-        static readonly Dictionary<string, string> kinds = new Dictionary<string, string> { ["Boolean"] = "bool", ["Attribute"] = "attr", ["Dimension"] = "dimen", ["Animation"] = "anim" };
+        static readonly Dictionary<string, string> kinds = new Dictionary<string, string> { ["Boolean"] = "bool" };
         public static string ResDir => System.IO.Path.Combine(AppContext.BaseDirectory, "res");
 
         // "type/name" keys; framework ones as "android:type/name" (Android.Resource.Id.Home = android:id/home).
@@ -59,14 +59,7 @@ namespace AndroidStandIn
 
         public static string NameOf(int id) { Load(); return names.TryGetValue(id, out var n) ? n : null; }
 
-        // Exact name first; file-backed names are lower-case in the XML (aapt), so fall back to any casing.
-        public static int IdOf(string type, string name)
-        {
-            Load();
-            if (ids.TryGetValue(type + "/" + name, out var id)) return id;
-            var key = type + "/" + name;
-            return ids.FirstOrDefault(p => string.Equals(p.Key, key, StringComparison.OrdinalIgnoreCase)).Value;
-        }
+        public static int IdOf(string type, string name) { Load(); return ids.TryGetValue(type + "/" + name, out var id) ? id : 0; }
 
         public static string GetString(int id) => Text(Value(id, "string/"));
         public static bool GetBool(int id) => Value(id, "bool/").Trim() == "true";

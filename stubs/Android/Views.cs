@@ -9,7 +9,7 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
     [Flags] public enum SoftInput { StateUnchanged = 1, StateHidden = 2, AdjustResize = 0x10, AdjustPan = 0x20 }
     public enum WindowFeatures { NoTitle = 1 }
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, HoverMove = 7, HoverEnter = 9, HoverExit = 10 }
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, HoverMove = 7, HoverEnter = 9 }
     public enum MeasureSpecMode { Unspecified = 0, Exactly = 1073741824, AtMost = -2147483648 }
     public interface IViewParent
     {
@@ -23,7 +23,6 @@ namespace Android.Views
         internal IViewParent ParentRef;
         internal string StandInName, StandInKind;
         internal Color? Background;
-        internal Android.Graphics.Drawables.Drawable BackgroundDrawable;
         internal IOnTouchListener TouchListener;
         ViewStates visibility;
         bool enabled = true;
@@ -55,8 +54,8 @@ namespace Android.Views
         public Display Display => new Display();
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
         internal virtual View Find(int id) => Id == id ? this : null;
-        public virtual void SetBackgroundColor(Color color) { Background = color; BackgroundDrawable = null; }
-        public virtual void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable background) { BackgroundDrawable = background; Background = null; }
+        public virtual void SetBackgroundColor(Color color) => Background = color;
+        public virtual void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable background) => Background = null;
         public void SetOnTouchListener(IOnTouchListener l) => TouchListener = l;
         public void Invalidate() { }
         public virtual void RequestLayout() => Root?.Schedule();
@@ -147,9 +146,9 @@ namespace Android.Views
             return null;
         }
         // Children go in a column or a row (Linear), or on top of each other; Scrolls = unbounded along the column.
-        internal virtual bool Linear => StandInKind != null && (Scrolls || StandInKind == "RadioGroup" || StandInKind == "TableLayout");
+        internal virtual bool Linear => false;
         internal virtual bool Vertical => true;
-        internal virtual bool Scrolls => StandInKind == "ScrollView" || StandInKind == "NestedScrollView";
+        internal virtual bool Scrolls => false;
         internal override (int w, int h) Natural(int ws, int hs)
         {
             int aw = Spec.Avail(ws, Screen.Width), ah = Spec.Avail(hs, Screen.Height), w = 0, h = 0;
@@ -214,12 +213,12 @@ namespace Android.Views
         public virtual View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
         public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot) => Inflater.Inflate(ctx, resource, root, attachToRoot);
     }
-    public abstract class Window : Java.Lang.Object { internal SoftInput Mode; public virtual void SetSoftInputMode(SoftInput mode) => Mode = mode; }
+    public abstract class Window : Java.Lang.Object { public virtual void SetSoftInputMode(SoftInput mode) { } }
     public sealed class Display : Java.Lang.Object { internal Display() { } public void GetSize(Point outSize) { outSize.X = Screen.Width; outSize.Y = Screen.Height; } }
 }
 namespace Android.Views.InputMethods
 {
-    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+    [Flags] public enum HideSoftInputFlags { NotAlways = 2 }
     public sealed class InputMethodManager : Java.Lang.Object
     {
         internal InputMethodManager() { }

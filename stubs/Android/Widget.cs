@@ -13,11 +13,10 @@ namespace Android.Widget
         string text = "";
         internal string Hint;
         internal bool Password;
-        internal Color? TextColor;
         public TextView(Context context) : base(context) { }
         // As Android's TextWatchers, TextChanged fires on every set, by code or by the user.
         public virtual string Text { get => text; set { text = value ?? ""; TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs()); } }
-        public virtual void SetTextColor(Color color) => TextColor = color;
+        public virtual void SetTextColor(Color color) { }
         public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
         internal override (int w, int h) Natural(int ws, int hs)
         {
@@ -120,16 +119,15 @@ namespace Android.Widget
     public class ArrayAdapter<T> : BaseAdapter
     {
         readonly Context ctx;
-        readonly int layout;
-        readonly IList<T> items;
-        public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, (IList<T>)objects) { }
-        public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { ctx = context; layout = textViewResourceId; items = objects ?? new List<T>(); }
-        public override int Count => items.Count;
+        readonly T[] items;
+        // The app passes only framework row layouts (a plain TextView).
+        public ArrayAdapter(Context context, int textViewResourceId, T[] objects) { ctx = context; items = objects ?? new T[0]; }
+        public override int Count => items.Length;
         public override Java.Lang.Object GetItem(int position) => Boxed.Of(items[position]);
         public override long GetItemId(int position) => position;
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var tv = convertView as TextView ?? (ResourceTable.NameOf(layout)?.StartsWith("layout/") == true ? (TextView)Inflater.Inflate(ctx, layout, parent, false) : new TextView(ctx));
+            var tv = convertView as TextView ?? new TextView(ctx);
             tv.Text = items[position]?.ToString() ?? "";
             return tv;
         }
@@ -155,34 +153,24 @@ namespace Android.Widget
         {
             pending = false;
             var old = StandInChildren.ToList();
-            foreach (var c in old) c.ParentRef = null;
-            StandInChildren.Clear();
+            StandInRemoveAll();
             var shown = Shows(Items?.Count ?? 0);
-            for (int k = 0; k < shown.Length; k++) Add(Items.GetView(shown[k], k < old.Count ? old[k] : null, this));
-            RequestLayout();
+            for (int k = 0; k < shown.Length; k++)
+                if (Items.GetView(shown[k], k < old.Count ? old[k] : null, this) is View row) StandInAdd(row, row.LP ?? new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent));
         }
         internal virtual int[] Shows(int count) => Enumerable.Range(0, count).ToArray();
-        internal void Add(View row)
-        {
-            if (row == null) return;
-            if (row.ParentRef is ViewGroup g) g.StandInChildren.Remove(row);
-            row.LP ??= new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
-            row.ParentRef = this;
-            StandInChildren.Add(row);
-        }
         internal void PerformItemClick(int position)
         {
             if (position < 0 || position >= StandInChildren.Count) throw new ArgumentOutOfRangeException(nameof(position), $"no row {position} (the list has {StandInChildren.Count})");
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, StandInChildren[position], position, Items.GetItemId(position)));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(this, StandInChildren[position], position));
         }
         internal override string StandInDescribe() => Screen.Join(StandInChildren.Count + " rows", base.StandInDescribe());
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Parent = parent; View = view; Position = position; Id = id; }
+            public ItemClickEventArgs(AdapterView parent, View view, int position) { Parent = parent; View = view; Position = position; }
             public AdapterView Parent { get; }
             public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
     public abstract class AbsListView : AdapterView
