@@ -15,10 +15,10 @@ namespace AndroidStandIn
         public static void Load(Element page, Type owner, string resource)
         {
             using var s = owner.Assembly.GetManifestResourceStream(resource) ?? throw new InvalidOperationException("XAML resource not found: " + resource);
-            Fill(page, XElement.Load(s), owner);
+            Fill(page, XElement.Load(s), page, owner);
         }
 
-        static void Fill(Element e, XElement x, Type owner)
+        static void Fill(Element e, XElement x, Element page, Type owner)
         {
             foreach (var a in x.Attributes())
             {
@@ -26,7 +26,7 @@ namespace AndroidStandIn
                 var name = a.Name.LocalName;
                 if (a.Name.NamespaceName == X)
                 {
-                    if (name == "Name") { e.StandInName = a.Value; owner.GetField(a.Value, Any)?.SetValue(Page(e), e); }
+                    if (name == "Name") { e.StandInName = a.Value; owner.GetField(a.Value, Any)?.SetValue(page, e); }
                     continue;
                 }
                 var ev = e.GetType().GetEvent(name);
@@ -34,22 +34,18 @@ namespace AndroidStandIn
                 if (ev != null)
                 {
                     var m = owner.GetMethod(a.Value, Any) ?? throw new InvalidOperationException($"{owner.Name} has no method {a.Value}");
-                    ev.AddEventHandler(e, Delegate.CreateDelegate(ev.EventHandlerType, Page(e), m));
+                    ev.AddEventHandler(e, Delegate.CreateDelegate(ev.EventHandlerType, page, m));
                 }
                 else if (p != null && p.CanWrite) p.SetValue(e, Value(a.Value, p.PropertyType));
-                else e.Attrs[name] = a.Value;
             }
             foreach (var c in x.Elements())
             {
                 if (c.Name.LocalName.Contains('.')) continue;
                 var child = (Element)Activator.CreateInstance(TypeOf(c.Name), true);
-                child.Owner = Page(e);
                 e.StandInAdd(child);
-                Fill(child, c, owner);
+                Fill(child, c, page, owner);
             }
         }
-
-        static Element Page(Element e) => e.Owner ?? e;
 
         static Type TypeOf(XName n)
         {

@@ -17,35 +17,33 @@ namespace Microsoft.Maui
     }
     public abstract class MauiApplication : Android.App.Application
     {
-        internal Microsoft.Maui.Hosting.MauiApp App;
         protected MauiApplication(IntPtr handle, Android.Runtime.JniHandleOwnership ownership) : base(handle, ownership) { }
         protected abstract Microsoft.Maui.Hosting.MauiApp CreateMauiApp();
         // As MAUI: the app is built when the process starts, before any activity.
-        public override void OnCreate() { App = CreateMauiApp(); base.OnCreate(); }
+        public override void OnCreate() { CreateMauiApp(); base.OnCreate(); }
     }
     public class MauiAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity { }
 }
 namespace Microsoft.Maui.Hosting
 {
-    public sealed class MauiApp : IDisposable
+    public sealed class MauiApp
     {
         internal MauiApp(MauiAppBuilder b) => Services = new Provider(b);
         public static MauiAppBuilder CreateBuilder(bool useDefaults = true) => new MauiAppBuilder();
         public IServiceProvider Services { get; }
-        public void Dispose() { foreach (var d in ((Provider)Services).Made.Values.OfType<IDisposable>()) d.Dispose(); }
         // One instance per registered type, made on first request; null for a type never registered.
         internal sealed class Provider : IServiceProvider
         {
             readonly Dictionary<Type, Func<object>> make;
-            internal readonly Dictionary<Type, object> Made = new Dictionary<Type, object>();
+            readonly Dictionary<Type, object> made = new Dictionary<Type, object>();
             internal readonly HashSet<Type> Handlers;
             internal Provider(MauiAppBuilder b) { make = new Dictionary<Type, Func<object>>(b.Services); Handlers = new HashSet<Type>(b.Handlers); }
             public object GetService(Type t)
             {
-                lock (Made)
+                lock (made)
                 {
-                    if (Made.TryGetValue(t, out var o)) return o;
-                    return make.TryGetValue(t, out var f) ? Made[t] = f() : null;
+                    if (made.TryGetValue(t, out var o)) return o;
+                    return make.TryGetValue(t, out var f) ? made[t] = f() : null;
                 }
             }
         }
@@ -57,11 +55,8 @@ namespace Microsoft.Maui.Hosting
         internal readonly Fonts FontList = new Fonts();
         internal MauiAppBuilder() => Services[typeof(IFontCollection)] = () => FontList;
         public MauiApp Build() => new MauiApp(this);
-        internal sealed class Fonts : IFontCollection
-        {
-            internal readonly List<(string file, string alias)> List = new List<(string, string)>();
-            public IFontCollection AddFont(string filename, string alias = null) { List.Add((filename, alias)); return this; }
-        }
+        // No text is drawn with fonts here.
+        internal sealed class Fonts : IFontCollection { public IFontCollection AddFont(string filename, string alias = null) => this; }
     }
     public interface IFontCollection { IFontCollection AddFont(string filename, string alias = null); }
     public static class FontsMauiAppBuilderExtensions
@@ -93,8 +88,6 @@ namespace Microsoft.Maui.Controls
     public abstract class Element : Microsoft.Maui.IElement
     {
         internal string StandInName;
-        internal Element Owner;   // the page whose XAML made it
-        internal readonly Dictionary<string, string> Attrs = new Dictionary<string, string>();
         internal virtual IEnumerable<Element> StandInChildren => Enumerable.Empty<Element>();
         internal virtual void StandInAdd(Element child) => throw new InvalidOperationException($"{GetType().Name} takes no child element");
         internal virtual string StandInDescribe() => "";
@@ -157,16 +150,9 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class AppInfo
     {
-        // The app's android:versionName (from the manifest beside the app), else its assembly version.
-        public static string VersionString
-        {
-            get
-            {
-                var f = System.IO.Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
-                var v = System.IO.File.Exists(f) ? System.Xml.Linq.XElement.Load(f).Attribute(System.Xml.Linq.XName.Get("versionName", "http://schemas.android.com/apk/res/android"))?.Value : null;
-                return v ?? (DeviceState.Application?.GetType().Assembly.GetName().Version ?? new Version(1, 0)).ToString(2);
-            }
-        }
+        // android:versionName of the app's manifest (copied beside the app by Resources.targets).
+        public static string VersionString => System.Xml.Linq.XElement.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"))
+            .Attribute(System.Xml.Linq.XName.Get("versionName", "http://schemas.android.com/apk/res/android"))?.Value;
     }
 }
 namespace AndroidStandIn

@@ -21,16 +21,16 @@ namespace Android.Locations
         public const string GpsProvider = "gps";
         static readonly string[] Providers = { FusedProvider, GpsProvider, "network", "passive" };
         internal readonly List<ILocationListener> Listeners = new List<ILocationListener>();
-        internal bool Enabled = true;
         internal LocationManager() { }
-        public bool IsProviderEnabled(string provider) => Enabled && Providers.Contains(provider);
+        // The device has no location switch: every provider is on.
+        public bool IsProviderEnabled(string provider) => Providers.Contains(provider);
         public void RequestLocationUpdates(string provider, long minTimeMs, float minDistanceM, ILocationListener listener)
         {
             if (!Providers.Contains(provider)) throw new ArgumentException("invalid provider: " + (provider ?? "null"));
             lock (Listeners) if (!Listeners.Contains(listener)) Listeners.Add(listener);
         }
         public void RemoveUpdates(ILocationListener listener) { lock (Listeners) Listeners.Remove(listener); }
-        public string GetBestProvider(Criteria criteria, bool enabledOnly) => enabledOnly && !Enabled ? null : GpsProvider;
+        public string GetBestProvider(Criteria criteria, bool enabledOnly) => GpsProvider;
         // A fix from the device: each listener still registered when the UI thread gets to it is told.
         internal void Deliver(Location fix)
         {
