@@ -32,8 +32,6 @@ public class Store
     public UserInformation FindUser(string userName, string password, string siteID) =>
         seed.Users.FirstOrDefault(u => Same(u.User.UserName, userName) && Same(u.User.SiteID, siteID) && u.Password == password)?.User;
 
-    public UserInformation FindUser(string autologinID) => seed.Users.FirstOrDefault(u => u.User.AutologinID == autologinID)?.User;
-
     public SeedForm Form(long id) => seed.Forms.FirstOrDefault(f => f.Form.Id == id);
 
     /// <summary>

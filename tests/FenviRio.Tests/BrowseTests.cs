@@ -12,7 +12,8 @@ public class BrowseTests : AppTest
     {
         string photo = Path.Combine(Data, "photo.png");
         using (var bmp = new SKBitmap(64, 48)) { bmp.Erase(SKColors.Red); File.WriteAllBytes(photo, bmp.Encode(SKEncodedImageFormat.Png, 100).ToArray()); }
-        if (Phone.Item("appMenuItemList", 0).Contains("templatesListView")) Phone.Item("templatesListView", 0);
+        Phone.Item("appMenuItemList", 0);
+        Phone.Item("templatesListView", 0);
         Phone.Type("pre_use_vehicle_reg_Input", reg);
         Phone.Tap("pre_use_start_btn");
         Phone.Tap("failButton");
@@ -25,11 +26,9 @@ public class BrowseTests : AppTest
         Phone.Type("odoReading", "45210");
         Phone.Tap("signGALMEREXBtn");
         Phone.Tap("UnRoadWorthyButton");
-        if (Phone.Draw("SignatureLayout", (100, 100), (300, 200)).Contains("SigLayout2"))
-        {
-            Phone.Type("SecondSigName", "Sam Check");
-            Phone.Draw("SigLayout2", (100, 100), (300, 250));
-        }
+        Phone.Draw("SignatureLayout", (100, 100), (300, 200));
+        Phone.Type("SecondSigName", "Sam Check");
+        Phone.Draw("SigLayout2", (100, 100), (300, 250));
         if (offline) Phone.Network("off");
         Assert.Contains("FinalPreUseCheckActivity", Phone.Tap("SubmitReportButton"));
         Phone.Tap("btnHomeButton");

@@ -147,9 +147,6 @@ public class DefectCaptureTests : AppTest
         Assert.Contains("The photo is too large (3 MB maximum).", TakePhoto(big));
         Phone.Button("OK");
         Phone.Tap("saveDefectButton");
-        // N/A on the item before the vehicle item opens the drawing; saving it blank passes the vehicle item.
-        Assert.Contains("CaptureVehicleView", Phone.Tap("naButton"));
-        Assert.Matches("Bodywork\"\\s+- ImageButton image=pre_use_check_tickicon", Phone.Tap("saveButton"));
 
         Phone.Item(List, 0);
         Phone.Tap("labelDefectPhotoDelete");

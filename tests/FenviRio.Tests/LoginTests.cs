@@ -43,9 +43,7 @@ public class LoginTests : AppTest, IDisposable
     [Fact]
     public void WrongPasswordShowsFailureThenTheLoginButton()
     {
-        Launch();
-        Configure();
-        string failed = TypeLogin("alex", "Drive-2025");
+        string failed = LogIn("alex", "Drive-2025");
         Assert.Contains("title TextView \"Login Failed\"", failed);
         string login = Phone.Button("OK");
         Assert.Contains("== LoginActivity", login);
@@ -56,10 +54,8 @@ public class LoginTests : AppTest, IDisposable
     public void ConfigurationSavesUrlsAndLocationSwitch()
     {
         Launch();
+        Configure();
         Phone.Tap("btn_configuration");
-        Phone.Type("txtServerDataURL", Server.Root + "Data.asmx");
-        Phone.Type("txtServerAuthUrl", Server.Root + "Authentication.asmx");
-        Phone.Type("txtServerPDFUrl", Server.Root + "Report.aspx");
         Phone.Tap("togglebutton");
         Assert.Contains("== LoginActivity \"", Phone.Tap("btnSaveConfig"));
         string dialog = Phone.Tap("btn_configuration");

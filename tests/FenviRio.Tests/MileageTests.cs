@@ -28,7 +28,7 @@ public class MileageTests : AppTest
         Phone.Type("odoReading", "45678");
 
         Assert.Contains("The vehicle mileage has been updated.", Phone.Tap("signButtonInModal"));
-        for (int i = 0; i < 50 && Server.Store.ReportsFor("MI26LES").Count == 0; i++) Phone.Wait(100);
+        Steps.Until(() => Server.Store.ReportsFor("MI26LES").Count > 0);
         var report = Assert.Single(Server.Store.ReportsFor("MI26LES"));
         Assert.Equal("ReportOdometer", report.Name.LocalName);
         Assert.Equal("Mileage", (string)report.Element("Type"));

@@ -20,17 +20,6 @@ public class ReportDefectTests : AppTest
         return file;
     }
 
-    /// <summary>
-    /// Logs in and opens the description screen for a typed registration.
-    /// </summary>
-    string Describe(string reg)
-    {
-        LogIn();
-        Phone.Item("appMenuItemList", 3);
-        Phone.Type("reg", reg);
-        return Phone.Tap("startButton");
-    }
-
     [Fact]
     public void DefectIsReportedAndUploaded()
     {
@@ -59,7 +48,7 @@ public class ReportDefectTests : AppTest
         Phone.Draw("SignatureLayout", (100, 100), (300, 200), (500, 120));
         Assert.Contains("== FinalPreUseCheckActivity", Phone.Tap("SubmitReportButton"));
 
-        for (int i = 0; i < 100 && Server.Store.ReportsFor("AB12CDE").Count == 0; i++) Phone.Wait(100);
+        Steps.Until(() => Server.Store.ReportsFor("AB12CDE").Count > 0);
         var r = Assert.Single(Server.Store.ReportsFor("AB12CDE"));
         Assert.Equal("ReportDefect", r.Name.LocalName);
         Assert.Equal("Defect", (string)r.Element("Type"));
@@ -76,7 +65,10 @@ public class ReportDefectTests : AppTest
     [Fact]
     public void PhotoOverThreeMegabytesIsRefused()
     {
-        Describe("LM05 XYZ");
+        LogIn();
+        Phone.Item("appMenuItemList", 3);
+        Phone.Type("reg", "LM05 XYZ");
+        Phone.Tap("startButton");
         Phone.Tap("captureDefectButton");
         string s = Phone.Camera(Photo(3000, 400));
         Assert.Contains("Please choose a smaller image", s);

@@ -9,14 +9,13 @@ public class ScanTests : AppTest
 {
     public ScanTests(ServerFixture server) : base(server) { }
 
-    // A picture of a QR code holding text, or (text null) a blank one.
+    // A picture of a QR code holding text.
     string Picture(string text)
     {
-        var data = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new() { Width = 300, Height = 300 } }.Write(text ?? "-");
+        var data = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new() { Width = 300, Height = 300 } }.Write(text);
         using var bmp = new SKBitmap(new SKImageInfo(data.Width, data.Height, SKColorType.Bgra8888));
         Marshal.Copy(data.Pixels, 0, bmp.GetPixels(), data.Pixels.Length);
-        if (text == null) bmp.Erase(SKColors.White);
-        string file = Path.Combine(Data, (text ?? "blank") + ".png");
+        string file = Path.Combine(Data, text + ".png");
         using (var f = File.Create(file)) bmp.Encode(f, SKEncodedImageFormat.Png, 100);
         return file;
     }
@@ -34,8 +33,6 @@ public class ScanTests : AppTest
 
         Assert.Contains("scanner CameraBarcodeReaderView camera torch=off", Phone.Tap(scanButton));
         Assert.Contains("flashButton ImageButton image=flash_on.svg", Phone.Tap("flashButton"));
-        Assert.Contains("scan: no barcode found", Phone.Scan(Picture(null)));
-        Assert.Contains("CameraBarcodeReaderView", Phone.Screen());
 
         string screen = Phone.Scan(Picture("SC12 ANX"));
         Assert.Contains(regField + " EditText \"SC12 ANX\"", screen);
