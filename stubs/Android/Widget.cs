@@ -141,8 +141,10 @@ namespace Android.Widget
         internal abstract IAdapter Items { get; }
         public virtual Java.Lang.Object SelectedItem => Items != null && Selected >= 0 && Selected < Items.Count ? Items.GetItem(Selected) : null;
         public abstract void SetSelection(int position);
+        // As on Android, a list given an adapter drops its rows, so the new adapter is handed no old row to reuse.
         internal void Attach(IAdapter old, IAdapter now)
         {
+            StandInRemoveAll();
             (old as BaseAdapter)?.Observers.Remove(this);
             (now as BaseAdapter)?.Observers.Add(this);
             Changed();

@@ -107,6 +107,27 @@ public class BrowseTests : AppTest
     }
 
     [Fact]
+    public void SecondSearchRowOpensOnlyItsOwnCheck()
+    {
+        LogIn();
+        PreUseCheck("TWO2");
+        Phone.Item("appMenuItemList", 2);
+        Phone.Type("searchRegNumber", "ONE1");
+        Phone.Tap("submitButton");
+        Phone.Type("odoReading", "1111");
+        Phone.Tap("signButtonInModal");
+        Phone.Tap("home_header_back_btn");
+        Phone.Item("appMenuItemList", 1);
+        Search("ONE1");
+        Search("TWO2");
+
+        // The first search's row would open its mileage screen under this check.
+        Assert.Contains("== ViewPreUseCheckUserFormItemsActivity", Phone.Tap("button_search_report"));
+        Phone.Tap("back");
+        Assert.Contains("== BrowsePreCheckUserFormsActivity", Phone.Button("Yes"));
+    }
+
+    [Fact]
     public void SearchRulesAndCheckNotUploaded()
     {
         LogIn();
