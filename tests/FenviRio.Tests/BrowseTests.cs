@@ -34,6 +34,17 @@ public class BrowseTests : AppTest
         Phone.Tap("btnHomeButton");
     }
 
+    // From Home: a mileage update, back to Home.
+    void MileageUpdate(string reg, string reading)
+    {
+        Phone.Item("appMenuItemList", 2);
+        Phone.Type("searchRegNumber", reg);
+        Phone.Tap("submitButton");
+        Phone.Type("odoReading", reading);
+        Phone.Tap("signButtonInModal");
+        Phone.Tap("home_header_back_btn");
+    }
+
     // From the Browse screen's search form.
     string Search(string reg, string date = null)
     {
@@ -47,12 +58,7 @@ public class BrowseTests : AppTest
     {
         LogIn();
         PreUseCheck("AB12CDE");
-        Phone.Item("appMenuItemList", 2);
-        Phone.Type("searchRegNumber", "AB12CDE");
-        Phone.Tap("submitButton");
-        Phone.Type("odoReading", "45300");
-        Phone.Tap("signButtonInModal");
-        Phone.Tap("home_header_back_btn");
+        MileageUpdate("AB12CDE", "45300");
         Phone.Item("appMenuItemList", 1);
 
         string s = Search("AB12 CDE");
@@ -111,12 +117,7 @@ public class BrowseTests : AppTest
     {
         LogIn();
         PreUseCheck("TWO2");
-        Phone.Item("appMenuItemList", 2);
-        Phone.Type("searchRegNumber", "ONE1");
-        Phone.Tap("submitButton");
-        Phone.Type("odoReading", "1111");
-        Phone.Tap("signButtonInModal");
-        Phone.Tap("home_header_back_btn");
+        MileageUpdate("ONE1", "1111");
         Phone.Item("appMenuItemList", 1);
         Search("ONE1");
         Search("TWO2");
