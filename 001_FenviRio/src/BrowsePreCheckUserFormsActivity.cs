@@ -157,8 +157,9 @@ namespace FenviRio
 				{
 					DateTime searchDate = DateTime.Now;
 					// The text was written by UpdateDisplay with the short date pattern, so it
-					// parses back under the same culture.
-					DateTime.TryParse(dateDisplay.Text, out searchDate);
+					// parses back under the same culture; typed text that does not parse searches today.
+					if (!DateTime.TryParse(dateDisplay.Text, out searchDate))
+						searchDate = DateTime.Today;
 					SearchPreCheckUserForms(searchDate);
 				}
 				catch(Exception ex)
@@ -187,7 +188,10 @@ namespace FenviRio
 					// picked at 14:30 becomes that day at 14:30.
 					date = date + DateTime.Now.TimeOfDay;
 
-					var result = await service.GetPreUseCheckUserFormsByRegistrationNDateAsync(vrfRegNumber, date); 
+					// A failed search is logged and shows nothing, like a null result.
+					System.Collections.Generic.List<PreUseCheckUserForm> result = null;
+					try { result = await service.GetPreUseCheckUserFormsByRegistrationNDateAsync(vrfRegNumber, date); }
+					catch (Exception ex) { ConsoleWriter.WriteException(ex); }
 
 					// A null result shows nothing, while an empty list shows the no-records
 					// dialog.

@@ -161,7 +161,9 @@ namespace FenviRio
 						if (preUseCheckUserFormItem.Issues != null && preUseCheckUserFormItem.Issues.Count() > 0 && preUseCheckUserFormItem.Issues.ElementAt(0) != null)
 						{
 							photo = preUseCheckUserFormItem.Issues.ElementAt(0).Photo;
-							LoadPhotoIntoImageView(photo);
+							// An issue without a photo yet leaves the view empty.
+							if (!string.IsNullOrWhiteSpace(photo))
+								LoadPhotoIntoImageView(photo);
 						}
 					}
 				}

@@ -59,7 +59,7 @@ namespace FenviRio
 			
 				new AlertDialog.Builder(this)
 					.SetIcon(Resource.Drawable.ic_logo)
-						.SetNeutralButton(no, (s, ea) =>
+						.SetNeutralButton(yes, (s, ea) =>
 						{
 							if (_preference == null)
 							{
@@ -69,7 +69,7 @@ namespace FenviRio
 							GALMEREXSettings.LogOutUser(_preference);
 							NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
 						})
-						.SetNegativeButton(yes, (s, ea) => { })
+						.SetNegativeButton(no, (s, ea) => { })
 						.SetMessage(logOutDialogMsg)
 						.SetTitle(logOutDialogTitle)
 						.Show();

@@ -163,7 +163,8 @@ namespace FenviRio
 						{
 							editor.PutString("USERNAME", loginViewModel.Username);
 							editor.PutString("SITEID", loginViewModel.SiteID); 
-							editor.PutString("PASSWORD", loginViewModel.Password);
+							// A hash, not the password: the stored login only has to match the stored user.
+							editor.PutString("PASSWORD", Classes.GALMEREXSettings.HashPassword(loginViewModel.Password, loginViewModel.Username, loginViewModel.SiteID));
 							editor.Commit();
 						}
                         try
@@ -198,6 +199,9 @@ namespace FenviRio
 				catch (Exception exc)
 				{
 					ConsoleWriter.WriteException(exc);
+					// The login button comes back so the user can try again.
+					login.Visibility = ViewStates.Visible;
+					progressIndicator.Visibility = ViewStates.Invisible;
 				}
             }
         }

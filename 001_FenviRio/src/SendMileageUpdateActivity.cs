@@ -214,9 +214,9 @@ namespace FenviRio
             DateTime dateTime = DateTime.Now;
 
             // The text was written with the current culture's "d" pattern, and TryParse reads it
-            // with the same culture. On failure TryParse sets dateTime to DateTime.MinValue, not
-            // Now.
-            DateTime.TryParse(dateDisplay.Text, out dateTime);
+            // with the same culture. Typed text that does not parse falls back to now.
+            if (!DateTime.TryParse(dateDisplay.Text, out dateTime))
+                dateTime = DateTime.Now;
             preUseCheckUserForm.ReportDate = dateTime;
             preUseCheckUserForm.TimeStamp = dateTime;
 

@@ -119,6 +119,10 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
         // into it.
         CreateDirectoryForSignature();
         LoadSignatureView();
+        // OnResume asks this provider for updates, which fill the form's coordinates, unless the
+        // user has turned location off.
+        if (FenviRio.Classes.GALMEREXSettings.GetIsLocationAllowed())
+            InitializeLocationManager();
     }
 
     #region Location

@@ -59,7 +59,7 @@ namespace FenviRio
 
             var alert = new AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertStay, (sender, EventArgs) =>
+            alert.SetNeutralButton(alertLeave, (sender, EventArgs) =>
             {
                 if (_preference == null)
                 {
@@ -70,7 +70,7 @@ namespace FenviRio
                 ObviLioSettings.DisposePreUseCheckUserForm();
                 AndroidX.Core.App.NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
             });
-            alert.SetNegativeButton(alertLeave, (s, ea) => { });
+            alert.SetNegativeButton(alertStay, (s, ea) => { });
             alert.SetMessage(alertConfirmMessage);
             alert.SetTitle(alertConfirmTitle);
             alert.Show();

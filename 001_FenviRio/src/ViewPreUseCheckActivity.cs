@@ -15,8 +15,9 @@ namespace FenviRio
             RequestWindowFeature(WindowFeatures.NoTitle);
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.viewpreusecheck);
-            ActionBar.SetDisplayHomeAsUpEnabled(true);
-            ActionBar.SetHomeButtonEnabled(true);
+            // The no-title window has no action bar, so there is no Up arrow to set up.
+            ActionBar?.SetDisplayHomeAsUpEnabled(true);
+            ActionBar?.SetHomeButtonEnabled(true);
             var title = Intent.GetStringExtra("Title");
             var image = Intent.GetStringExtra("Image");
             // Uses a default heading when the caller passes no title or a blank one.

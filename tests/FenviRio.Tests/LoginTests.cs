@@ -23,6 +23,7 @@ public class LoginTests : AppTest, IDisposable
     public void StoredLoginResumesAtHomeWithItsSite()
     {
         LogIn();
+        Assert.DoesNotContain("Drive-2026", Steps.Prefs(Data));
         Launch();
         Assert.Contains("SplashActivity", Phone.FirstScreen);
         Assert.Contains("== HomeActivity", Phone.Screen());
@@ -87,7 +88,7 @@ public class LoginTests : AppTest, IDisposable
         LogIn("sam", "Check-2026");
         Phone.SaveUnsentCheck("DIAG1");
         Phone.Tap("btnLogout");
-        Phone.Button("No");
+        Phone.Button("Yes");
         Phone.Tap("btn_configuration");
         int sent = Server.Store.DebugReports.Count;
         Phone.Network("wifi");

@@ -40,6 +40,20 @@ public class MileageTests : AppTest
     }
 
     [Fact]
+    public void UnreadableTypedDateIsTakenAsNow()
+    {
+        LogIn();
+        Phone.Item("appMenuItemList", 2);
+        Phone.Type("searchRegNumber", "DT 1");
+        Phone.Type("dateDisplay", "not a date");
+        Phone.Tap("submitButton");
+        Phone.Type("odoReading", "100");
+        Phone.Tap("signButtonInModal");
+        Steps.Until(() => Server.Store.ReportsFor("DT1").Count > 0);
+        Assert.Equal(DateTime.Today, DateTime.Parse((string)Assert.Single(Server.Store.ReportsFor("DT1")).Element("ReportDate")).Date);
+    }
+
+    [Fact]
     public void EmptyRegistrationDateOrReadingIsRefused()
     {
         LogIn();
@@ -76,6 +90,8 @@ public class MileageTests : AppTest
         Phone.Type("odoReading", "20");
         Phone.Tap("signButtonInModal");
         Phone.Tap("logout_header_back_btn");
-        Assert.Contains("== LoginActivity", Phone.Button("Stay"));
+        Assert.Contains("== UpdatedVehicleMileageActivity", Phone.Button("Stay"));
+        Phone.Tap("logout_header_back_btn");
+        Assert.Contains("== LoginActivity", Phone.Button("Leave"));
     }
 }

@@ -1,6 +1,8 @@
 using System.Xml.Linq;
+using ObviLio.Cache;
 using ObviLio.Data;
 using ObviLio.DB;
+using ObviLio.Utilities;
 using Xunit;
 
 namespace FenviRio.Tests;
@@ -132,7 +134,9 @@ public class PreUseCheckTests : AppTest
         Assert.Equal(saved, Forms().Single(f => f.Reg == "FL8").Signature);
 
         Phone.Tap("btnHomeButton");
-        Start("FL 9");
+        // Online with the data service failing, the stored template opens as well.
+        GlobalCache.Resolve<AppConfig>().ServerURL = "https://127.0.0.1:1/Data.asmx";
+        Assert.Contains("== CompleteNewPreUseCheckItemsActivity", Start("FL 9"));
         Phone.Tap("passButton");
         Phone.Tap("continueBtn");
         Sign("312");

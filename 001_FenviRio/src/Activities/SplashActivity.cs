@@ -31,9 +31,6 @@ namespace FenviRio.Activities
 			RequestWindowFeature(WindowFeatures.NoTitle);
 			SetContentView(Resource.Layout.activity_Login);
 
-			// Sleeps on the UI thread, so the app is unresponsive for these 3 seconds before
-			// routing starts.
-			Thread.Sleep(3000);
  			StartSELRALINActivity();
 		}
 
@@ -46,6 +43,8 @@ namespace FenviRio.Activities
 
 			Thread thread = new Thread(async () =>
 			{
+				// The splash shows for 3 seconds before routing starts; the wait is off the UI thread.
+				Thread.Sleep(3000);
                 // The login check is read from shared preferences off the UI thread; only the
                 // activity switch goes back through RunOnUiThread.
                 if (await Task.Factory.StartNew(() =>

@@ -216,7 +216,8 @@ namespace FenviRio.Adapters
             itemWrapper.SmallTitle.Text = itemWrapper.Title.Text = item.Title;
             itemWrapper.ItemId.Text = "Q" + item.order.ToString() + ": ";
 
-            // Set reference for VOSA 
+            // Set reference for VOSA; a reused row is emptied first for an item without one.
+            itemWrapper.VosaRefText.Text = itemWrapper.ItemIdText.Text = "";
             if ((item.References != null))
             {
                 if (item.References.Count() > 0 && item.References.ElementAt(0) != null)

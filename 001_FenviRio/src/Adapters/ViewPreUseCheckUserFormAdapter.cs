@@ -173,6 +173,8 @@ namespace FenviRio.Adapters
 			// Prefixes the question order, e.g. order 3 gives "Q3: ".
 			viewHolder.ItemId.Text = "Q" + preUseCheckFormItem.order.ToString() + ": ";
 
+			// A reused row is emptied first for an item without references.
+			viewHolder.VosaRefText.Text = viewHolder.ItemIdText.Text = "";
 			if (preUseCheckFormItem.References != null && preUseCheckFormItem.References.Count > 0 &&
 				preUseCheckFormItem.References[0] != null)
 			{

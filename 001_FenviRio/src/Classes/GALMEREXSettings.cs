@@ -132,8 +132,8 @@ namespace FenviRio.Classes
 					{
 						Password = _preference.GetString("PASSWORD", null);
 
-						// No stored password means the user logged out, because LogOutUser removes
-						// only PASSWORD.
+						// PASSWORD holds the hash LoginActivity stores. None means the user logged
+						// out, because LogOutUser removes only PASSWORD.
 						if (string.IsNullOrWhiteSpace(Password))
 						{
 							IsUserLogin = false;
@@ -151,8 +151,10 @@ namespace FenviRio.Classes
 							{
 								user = (await Task.Factory.StartNew(() =>
 								{
-									return GetAppUserAsync(UserName, Password, SiteId);
+									return ServiceContainer.Resolve<ObviLio.Services.ILoginService>().GetAppUserAsync(UserName, SiteId);
 								})).Result;
+								if (user != null && HashPassword(user.Password, UserName, SiteId) != Password)
+									user = null;
 
 								if (user == null)
 								{
@@ -180,6 +182,17 @@ namespace FenviRio.Classes
 				Android.Util.Log.Debug("IsUserLoggedIn", "Exception: " + ex.Message);
 			}
 			return IsUserLogin;
+		}
+
+		/// <summary>
+		/// What the stored login keeps in place of the password: PBKDF2 (SHA-256) of the password,
+		/// salted with the user name and site.
+		/// </summary>
+		public static string HashPassword(string password, string userName, string siteId)
+		{
+			byte[] hash = System.Security.Cryptography.Rfc2898DeriveBytes.Pbkdf2(password ?? string.Empty,
+				Encoding.UTF8.GetBytes(userName + "|" + siteId), 100000, System.Security.Cryptography.HashAlgorithmName.SHA256, 32);
+			return Convert.ToBase64String(hash);
 		}
 
 		public static void LogOutUser(ISharedPreferences _preference)

@@ -84,7 +84,7 @@ namespace FenviRio.Fragments
 				try
 				{
 					// DownloadTemplateForms is async void, so this catch only sees exceptions
-					// thrown before its first await; later failures are logged inside it.
+					// thrown before its first await; later failures are handled inside it.
 					DownloadTemplateForms();
 				}
 				catch
@@ -107,22 +107,22 @@ namespace FenviRio.Fragments
 					return service.DoSyncWithServer();
 				});
 
-				// DoSyncWithServer returns a task, so StartNew yields a nested task and Result
-				// waits for the inner one.
-				if (synced.Result)
+				// DoSyncWithServer returns a task, so StartNew yields a nested task; the inner one is
+				// awaited too, so the UI thread does not wait for the sync.
+				if (await synced)
 				{
 					LoadPreUseCheckTemplateFormsAsync(GlobalCache.Resolve<AppConfig>().SiteID);
 				}
 				else
 				{
-					// A failed sync is only logged, so in that case the template forms are not
-					// opened.
+					// A failed sync is logged, and the templates already stored are opened.
 					throw new Exception("Result from syncing with server is false");
 				}
 			}
 			catch (Exception e)
 			{
 				Android.Util.Log.Error("DownloadTemplateForms", e?.ToString() ?? "");
+				LoadPreUseCheckTemplateFormsAsync(GlobalCache.Resolve<AppConfig>().SiteID);
 			}
 		}
 		public async void LoadPreUseCheckTemplateFormsAsync(string siteID)

@@ -240,8 +240,8 @@ namespace FenviRio.Helpers
                             try
                             {
                                 file.CreateNewFile();
-                                Java.IO.OutputStream os = new Java.IO.FileOutputStream(file);
-                                os.Write(stream.ToArray());
+                                using (Java.IO.OutputStream os = new Java.IO.FileOutputStream(file))
+                                    os.Write(stream.ToArray());
                             }
                             catch (Exception ex)
                             {

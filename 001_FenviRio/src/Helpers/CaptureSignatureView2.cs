@@ -71,9 +71,8 @@ namespace FenviRio.Helpers
 
             base.OnSizeChanged(w, h, oldw, oldh);
 
-            // This local value sizes the bitmap. The myHeight field, used for touch clamping and
-            // clearCanvasCache, is a separate value.
-            int myHeight = ((View) Parent).Height; //Get available height from parent view
+            // The myHeight field sizes the bitmap and is used for touch clamping and clearCanvasCache.
+            myHeight = ((View) Parent).Height; //Get available height from parent view
             if (myHeight <= 0)
                 myHeight = 20;
 
@@ -81,7 +80,8 @@ namespace FenviRio.Helpers
             if (mBitmap != null)
             {	
 				// Existing ink is stretched to the new size.
-				mBitmap = Bitmap.CreateScaledBitmap(mBitmap, (int)myWidth, myHeight, true);
+				mBitmap = Bitmap.CreateScaledBitmap(mBitmap, (int)myWidth, (int)myHeight, true);
+				mCanvas = new Canvas(mBitmap); // later strokes are cached in the new bitmap
             }
 			
         }
@@ -247,8 +247,8 @@ namespace FenviRio.Helpers
                         {
                     
                             file.CreateNewFile();
-                            Java.IO.OutputStream os = new Java.IO.FileOutputStream(file);
-                            os.Write(stream.ToArray());
+                            using (Java.IO.OutputStream os = new Java.IO.FileOutputStream(file))
+                                os.Write(stream.ToArray());
                             
                         }
                     }

@@ -68,6 +68,7 @@ namespace FenviRio.Helpers
             if (myHeight <= 0)
                 myHeight = 20;
 
+            Bitmap oldBitmap = _Bitmap;
             if (_Bitmap == null)
             {
                 _Bitmap = Bitmap.CreateBitmap(w, h > 0 ? h : myHeight, Bitmap.Config.Argb8888);
@@ -85,6 +86,9 @@ namespace FenviRio.Helpers
             {
                 _Canvas.SetBitmap(_Bitmap);
             }
+            // The scaled copy replaces the old ink layer, whose pixels are released.
+            if (oldBitmap != null && oldBitmap != _Bitmap)
+                oldBitmap.Recycle();
         }
 
         /// <summary>
@@ -194,15 +198,17 @@ namespace FenviRio.Helpers
         {
             IsEmpty = true; 
 			paths.Clear();
-            // Clears only the ink layer. The vehicle image is redrawn by OnDraw.
-            _Canvas.DrawColor(Color.White);
+            // Clears only the ink layer back to transparent. The vehicle image is redrawn by OnDraw.
+            _Canvas.DrawColor(Color.Transparent, PorterDuff.Mode.Clear);
             Invalidate();
         }
 
         public byte[] getBytes(){
             byte[] data;
             using (var stream = new System.IO.MemoryStream()){
-                getBitmap().Compress(Bitmap.CompressFormat.Png, 100, stream);                                     
+                var bitmap = getBitmap();
+                bitmap.Compress(Bitmap.CompressFormat.Png, 100, stream);                                     
+                bitmap.Recycle();
                 data = stream.ToArray(); 
             }
 
@@ -295,7 +301,7 @@ namespace FenviRio.Helpers
             layoutParams.Width = _width;
 			this.LayoutParameters = layoutParams;
             if (_width < 600)
-				this.LineThickness = 5;
+				_paint.StrokeWidth = this.LineThickness = 5;
 
 
 		}

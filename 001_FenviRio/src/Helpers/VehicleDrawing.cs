@@ -85,10 +85,11 @@ namespace FenviRio.Helpers
                 newHeight = 20;
             }
             myWidth = w;
+            myHeight = newHeight;
             if (mBitmap != null)
             {
-                // Rescaling keeps what is already in the bitmap; myHeight is not updated here, so
-                // touch clamping still uses the old height.
+                // Rescaling keeps what is already in the bitmap; touch clamping and a cleared
+                // bitmap use the new height.
                 mBitmap = Bitmap.CreateScaledBitmap(mBitmap, (int)myWidth, newHeight, true);
             }
         }
@@ -263,7 +264,8 @@ namespace FenviRio.Helpers
                                 // CreateNewFile returns false if the file already exists, and the
                                 // write then goes into the existing file.
                                 ioFile.CreateNewFile();
-                                new Java.IO.FileOutputStream(ioFile).Write(ms.ToArray());
+                                using (var os = new Java.IO.FileOutputStream(ioFile))
+                                    os.Write(ms.ToArray());
                             }
                         }
                 }

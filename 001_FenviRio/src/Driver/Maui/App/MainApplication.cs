@@ -100,7 +100,7 @@ namespace Driver.Maui.App
                     }
                 }
                 //Initialize to default, but allow changes in settings
-                bool isLocationAllowed = prefs.GetBoolean("PREF_LOCATION_ALLOWED", true);
+                bool isLocationAllowed = prefs.GetBoolean("PREF_LOCATION_ALLOWED", config.IsLocationAllowed);
                 config.IsLocationAllowed = isLocationAllowed;
                 // The value is written back on every launch, even when it is unchanged.
                 var editLocation = prefs.Edit();
