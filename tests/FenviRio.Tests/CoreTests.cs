@@ -37,6 +37,7 @@ public class CoreTests
 
         Assert.True(await login.LoginAsync("dana", "Pass-7", "NORTH"));
         Assert.False(await login.LoginAsync("dana", "wrong", "NORTH"));
+        Assert.False(await login.LoginAsync("dana", "pass-7", "NORTH"));
         Assert.False(await login.LoginAsync("dana", "Pass-7", "SOUTH"));
     }
 
@@ -99,6 +100,30 @@ public class CoreTests
         Assert.True(items[1].Issues[0].SafetyRelated);
         Assert.Empty(await service.GetPreUseCheckUserFormsByRegistrationNDateAsync("AB12CDE", day.AddDays(-1)));
         Assert.Empty(await service.GetPreUseCheckUserFormsByRegistrationNDateAsync("ZZ99ZZZ", day.AddHours(12)));
+    }
+
+    [Fact]
+    public async Task DefectFormFromCacheKeepsItsItemAndIssueTogether()
+    {
+        // Another form first, so the defect's id is not 1.
+        await service.SaveAnyObjectToDatabase(new PreUseCheckUserForm { Type = "Mileage", Reg = "OTHER1" });
+        var form = new PreUseCheckUserForm { Type = "Defect", Reg = "DF77XYZ", ReportDate = new DateTime(2026, 4, 7) };
+        form.UserFormItems.Add(new PreUseCheckUserFormItem
+        {
+            Title = "Driver reported defect",
+            Issues = new List<PreUseCheckUserFormItemIssue> { new PreUseCheckUserFormItemIssue { Description = "Oil leak" } },
+        });
+        GlobalCache.Register(form);
+
+        service.SaveReportDefectFormLocallyFromCache();
+
+        List<PreUseCheckUserFormItem> items = null;
+        for (int i = 0; i < 100 && items?.FirstOrDefault()?.Issues?.Count != 1; i++)
+        {
+            await Task.Delay(50);
+            items = await service.GetPreUseCheckUserFormItemsAsync(form.Id);
+        }
+        Assert.Equal("Oil leak", Assert.Single(Assert.Single(items).Issues).Description);
     }
 
     [Fact]

@@ -87,6 +87,16 @@ public class ServerTests : IClassFixture<ServerFixture>
         Assert.Equal("ReportCheck", report.Name.LocalName);
         Assert.Equal("VN12ABC", (string)report.Element("Reg"));
         Assert.Equal(new[] { "Tyres", "Bodywork" }, report.Descendants("ReportItem").Select(i => (string)i.Element("Title")));
+
+        // A sync asked for while one runs waits for a later pass, and the running form is sent once.
+        var running = await SavedCheck("VN56GHI");
+        var waiting = await SavedCheck("VN78JKL");
+        var first = service.SyncLocalToServer(running);
+        await service.SyncLocalToServer(waiting);
+        await service.SyncLocalToServer(running);
+        await first;
+        Assert.Single(server.Store.ReportsFor("VN56GHI"));
+        Assert.Empty(server.Store.ReportsFor("VN78JKL"));
     }
 
     [Fact]
@@ -104,9 +114,9 @@ public class ServerTests : IClassFixture<ServerFixture>
     }
 
     /// <summary>
-    /// Logs alex in through the server, saves a finished check and syncs it; returns it as stored.
+    /// Logs alex in through the server and saves a finished check, not yet synced.
     /// </summary>
-    async Task<PreUseCheckUserForm> SyncedCheck(string reg)
+    async Task<PreUseCheckUserForm> SavedCheck(string reg)
     {
         Assert.True(await new LoginService().LoginWithDatabaseThenServerAsync("alex", "Drive-2026", "DEPOT1"));
         var now = DateTime.Now;
@@ -124,7 +134,15 @@ public class ServerTests : IClassFixture<ServerFixture>
             Issues = new List<PreUseCheckUserFormItemIssue> { new PreUseCheckUserFormItemIssue { Description = "Dent on the side door", Photo = "iVBORw0KGgo=" } },
         });
         foreach (var item in form.UserFormItems) await service.SaveAnyObjectToDatabase(item);
+        return form;
+    }
 
+    /// <summary>
+    /// A saved check, synced; returns it as stored.
+    /// </summary>
+    async Task<PreUseCheckUserForm> SyncedCheck(string reg)
+    {
+        var form = await SavedCheck(reg);
         await service.SyncLocalToServer(form);
 
         PreUseCheckUserForm stored = null;

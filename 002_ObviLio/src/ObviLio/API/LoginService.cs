@@ -77,7 +77,7 @@ namespace ObviLio.API
                     if (t.Result != null && t.Result.Count > 0)
                     {
                         AppUser user = t.Result[0];
-                        if (user != null && user.Username.ToLower() == username.ToLower() && user.Password.ToLower() == password.ToLower() && user.SiteID.ToLower() == siteID.ToLower())
+                        if (user != null && user.Username.ToLower() == username.ToLower() && user.Password == password && user.SiteID.ToLower() == siteID.ToLower())
                         {
                             return true;
                         }

@@ -135,7 +135,7 @@ namespace ObviLio.API
                                     foreach (var issue in @preUseCheckUserFormItem.Issues)
                                     {
                                         issue.ItemId = id;
-                                        SaveAnyObjectToDatabase(issue);
+                                        SaveAnyObjectToDatabase(issue).Wait();
                                     }
                                 }                                
                             }
@@ -162,14 +162,15 @@ namespace ObviLio.API
                 {
                     foreach (var preUseCheckUserFormItem in @preUseCheckUserForm.UserFormItems)
                     {
-                        preUseCheckUserFormItem.UserFormId = Id;
+                        // Insert returns the row count; the new id is set on the inserted object.
+                        preUseCheckUserFormItem.UserFormId = preUseCheckUserForm.Id;
                         var rItem = await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(preUseCheckUserFormItem));
                         var UserFormItemId = rItem.Result;
                         if (UserFormItemId > 0 && @preUseCheckUserFormItem.Issues != null && @preUseCheckUserFormItem.Issues.Count() > 0)
                         {
                             foreach (var issue in @preUseCheckUserFormItem.Issues)
                             {
-                                issue.ItemId = UserFormItemId;
+                                issue.ItemId = preUseCheckUserFormItem.Id;
                                  await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(issue));
                             }
                         }
@@ -202,7 +203,10 @@ namespace ObviLio.API
                 {
                     galmerexForms = (await request.GetAllFormsInformationAsync(siteID, GlobalCache.Resolve<AppConfig>().Culture, null)).Body.GetAllFormsInformationResult;
                 }
-                CheckForOutdatedForms(siteID, galmerexForms);
+                if (galmerexForms?.Forms != null)
+                {
+                    CheckForOutdatedForms(siteID, galmerexForms);
+                }
 
                 if (galmerexForms != null)
                 {
@@ -279,7 +283,7 @@ namespace ObviLio.API
                 galmerexForms = request.GetAllFormsInformation(siteID, GlobalCache.Resolve<AppConfig>().Culture, galmerexForm.Id);
             }
             catch (System.SystemException e) { Console.WriteLine(e); }
-            return galmerexForms.Forms[0];
+            return galmerexForms.Forms?.FirstOrDefault();
         }
         //This method will save a template to local DB.
         private void SaveTemplateToLocal(GALMEREXForm galmerexForm, string siteID)
@@ -675,16 +679,17 @@ namespace ObviLio.API
         }
 
         static bool syncRunning = false;
-        object syncLock = new object();
+        static object syncLock = new object();
         ObviLio.Utilities.DebugInformation debugInformation = new ObviLio.Utilities.DebugInformation();
         public virtual async Task SyncLocalToServer(ObviLio.Data.PreUseCheckUserForm preUseCheckUserForm, bool isLocationRequired = true, bool debugRequest = false, bool downloadPDF = false, string pdfDownloadPath = null)
         {
             string xmlString;
             bool IsFailed = false;
             LoadDataSoapClient _webService = null;
+            // Only the call that raised syncRunning lowers it again.
+            bool syncInProgress = false;
             try
             {
-                bool syncInProgress = false;
                 lock (syncLock)
                 {
                     if (syncRunning) syncInProgress = true;
@@ -802,7 +807,7 @@ namespace ObviLio.API
             }
             finally
             {
-                syncRunning = false;
+                if (!syncInProgress) syncRunning = false;
             }
             
         }
@@ -849,8 +854,10 @@ namespace ObviLio.API
 
             try
             {
-                WebClient client = new WebClient();
-                client.DownloadFile(source, filePath);
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(source, filePath);
+                }
                 return 1;
             }
             catch (Exception ex) {

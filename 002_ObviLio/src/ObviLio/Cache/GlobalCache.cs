@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,10 +11,11 @@ namespace ObviLio.Cache
         static readonly object lockerCache = new object();
         private GlobalCache()
         {
-            CachedObjects = new Dictionary<Type, Lazy<object>>();
+            CachedObjects = new ConcurrentDictionary<Type, Lazy<object>>();
         }
 
-        private Dictionary<Type, Lazy<object>> CachedObjects { get; set; }
+        // Concurrent: the UI thread and background tasks register and resolve at the same time.
+        private ConcurrentDictionary<Type, Lazy<object>> CachedObjects { get; set; }
 
         private static GlobalCache Instance
         {
@@ -71,7 +73,7 @@ namespace ObviLio.Cache
                 {
                     foreach (Type key in keysToRemove)
                     {
-                        Instance.CachedObjects.Remove(key);
+                        Instance.CachedObjects.TryRemove(key, out _);
                     }
                 }
             }
@@ -90,7 +92,7 @@ namespace ObviLio.Cache
 
                 foreach (Type key in keysToRemove)
                 {
-                    Instance.CachedObjects.Remove(key);
+                    Instance.CachedObjects.TryRemove(key, out _);
                 }
             }
             catch (Exception ex)
