@@ -77,13 +77,13 @@ namespace FenviRio
 		
 		private void backButton_Click(object sender, System.EventArgs e)
 		{
-			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
-			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
 			string dialogMessage = Resources.GetString(Resource.String.navigateUpPreUseGalmerex);
 			string dialogTitle = Resources.GetString(Resource.String.dialog_default_title);
 
-			// The neutral button carries the leaving action and the negative button only
-			// dismisses, whatever their labels say. The same layout is used in every dialog here.
+			// The neutral button (OK) carries the leaving action and the negative button (Cancel)
+			// only dismisses. The same layout is used in every dialog here.
 			new AlertDialog.Builder(this)
 				.SetIcon(Resource.Drawable.alert)
 				.SetNeutralButton(NeutralButtonTxt, (s, ea) =>
@@ -111,8 +111,8 @@ namespace FenviRio
 
 		private void LogoutAlert()
 		{
-			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
-			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
 			string dialogMessage = Resources.GetString(Resource.String.logoutMessage);
 			string dialogTitle = Resources.GetString(Resource.String.login_alert_dialog_title);
 
@@ -140,8 +140,8 @@ namespace FenviRio
 
 		private void homeButton_Click(object sender, System.EventArgs e)
 		{
-			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
-			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
 			string dialogMessage = Resources.GetString(Resource.String.goHomeMessage);
 			string dialogTitle = Resources.GetString(Resource.String.home_alert_dialog_title);
 
@@ -266,8 +266,8 @@ namespace FenviRio
 
         public override void OnBackPressed()
 		{
-			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
-			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NeutralButtonTxt = Resources.GetString(Resource.String.dialog_alert_btn_ok);
+			string NegativeButtonTxt = Resources.GetString(Resource.String.dialog_alert_cancel);
 			string dialogMessage = Resources.GetString(Resource.String.navigateUpPreUseGalmerex);
 			string dialogTitle = Resources.GetString(Resource.String.dialog_default_title);
 

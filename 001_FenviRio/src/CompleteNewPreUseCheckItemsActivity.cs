@@ -693,8 +693,9 @@ namespace FenviRio
         return GALMEREXSettings.IsUserLoggedIn(SharedPreferences);
       });
 
-      // loggedin is the task returned by StartNew, so Result is the boolean login state.
-      if (!loggedin.Result == true)
+      // loggedin is the task returned by IsUserLoggedIn; it is awaited, so the UI thread does
+      // not wait for it.
+      if (!await loggedin == true)
       {
         NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
       }

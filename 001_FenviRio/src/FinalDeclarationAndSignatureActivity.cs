@@ -234,7 +234,10 @@ namespace FenviRio
                         // credentials. All view and form changes are posted back with
                         // RunOnUiThread, because views may only be touched on the UI thread.
                         Thread t = new Thread((ThreadStart)(async () => {
-                            var result = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID);
+                            // A failed lookup is logged and counts as no user.
+                            AppUser result = null;
+                            try { result = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID); }
+                            catch (Exception ex) { ConsoleWriter.WriteException(ex); }
 
                             user = result;
                             if (user != null)
@@ -255,12 +258,12 @@ namespace FenviRio
                                         preUseCheckUserForm.Signature = string.Empty;
                                         signatureContainer.Visibility = ViewStates.Visible;
                                         signatureImage.Visibility = ViewStates.Gone;
+                                        // A canvas already added (clear canvas was pressed first) is not added again.
                                         if (signatureView == null)
                                         {
                                             signatureView = new CaptureSignatureView(this);
+                                            signatureContainer.AddView(signatureView, LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
                                         }
-
-                                        signatureContainer.AddView(signatureView, LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.MatchParent);
                                     }
                                     else
                                     {
@@ -615,7 +618,11 @@ namespace FenviRio
 
         void saveCanvasLabel_Click(Object sender, EventArgs e)
         {
+            // Only a drawn signature is saved; an empty canvas gets SaveSignature's error alone.
+            bool drawn = signatureView != null && !signatureView.IsCanvasEmpty();
             SaveSignature();
+            if (!drawn)
+                return;
 
             new AlertDialog.Builder(this).SetIcon(Android.Resource.Drawable.IcDialogInfo)
                        .SetNeutralButton(Resources.GetString(Resource.String.app_ok), delegate
@@ -987,10 +994,10 @@ namespace FenviRio
 
             // The login check runs off the UI thread. If the user is no longer logged in, the
             // screen returns to login.
-            bool HasAppUserLoggedIn = (await Task.Factory.StartNew(() =>
+            bool HasAppUserLoggedIn = await (await Task.Factory.StartNew(() =>
             {
                 return GALMEREXSettings.IsUserLoggedIn(SharedPreferences);
-            })).Result;
+            }));
 
             if (!HasAppUserLoggedIn)
             {

@@ -97,9 +97,8 @@ namespace FenviRio
             }
 
             parameters = listView.LayoutParameters;
-            // Dividers are added for every item, not only the measured ones. For example, 10 items
-            // with 2-pixel dividers add 18 pixels above the height of the 5 measured rows.
-            parameters.Height = listViewHeight + (listView.DividerHeight * (listAdapter.Count - 1));
+            // Dividers are added between the measured rows only, and none for an empty list.
+            parameters.Height = listViewHeight + (listView.DividerHeight * Math.Max(count - 1, 0));
             listView.LayoutParameters = parameters;
             listView.RequestLayout();
         }

@@ -52,12 +52,12 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_logo)
-                    .SetNeutralButton(no, (s, ea) =>
+                    .SetNeutralButton(yes, (s, ea) =>
                     {
                         Classes.GALMEREXSettings.LogOutUser(SharedPreferences);
                         base.OnBackPressed();
                     })
-                    .SetNegativeButton(yes, (s, ea) => { })
+                    .SetNegativeButton(no, (s, ea) => { })
                     .SetMessage(logOutDialogMsg)
                     .SetTitle(logOutDialogTitle)
                     .Show();

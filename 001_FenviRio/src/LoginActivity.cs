@@ -421,8 +421,18 @@ namespace FenviRio
 
 		private async void SendDebugInformation(DebugInformation debugInfo)
 		{ 
-			var _service = ServiceContainer.Resolve<IR2CLocalService>();
-			await _service.SendDebugInformation(debugInfo);
+			// Nothing is said to be sent when nothing was (no information gathered, or a failure).
+			try
+			{
+				var _service = ServiceContainer.Resolve<IR2CLocalService>();
+				if (!await _service.SendDebugInformation(debugInfo))
+					return;
+			}
+			catch (Exception exc)
+			{
+				ConsoleWriter.WriteException(exc);
+				return;
+			}
 
 			string okay = this.Resources.GetString(Resource.String.btn_okay);
 			new AlertDialog.Builder(this)
@@ -452,17 +462,17 @@ namespace FenviRio
 		}
 
 		private async void UpdateServerUrls(string ServerDataUrl, string ServerAuthUrl, string ServerPDFURL, bool IsLocationAllowed)
-		{/*  this method will clear cache and local database as it will receive brand new data.*/
+		{/*  this method will clear cache and local database when a server URL changes, as it will receive brand new data.*/
 
 			progressIndicator.Visibility = ViewStates.Visible;
 			AppConfig config = GlobalCache.Resolve<AppConfig>();
 			IR2CLocalService _service = ServiceContainer.Resolve<IR2CLocalService>();
 			if (config != null)
 			{
-				/*Flush database and cache, no need to check because it is done in URL Validation*/
+				/*Flush database and cache when a server URL changes; only the location switch keeps the data*/
 				try
 				{
-					if (_service != null)
+					if (_service != null && ((config.ServerURL.Trim() != ServerDataUrl.Trim()) || (config.AuthServerURL.Trim() != ServerAuthUrl.Trim()) || (config.ServerPDFURL.Trim() != ServerPDFURL.Trim())))
 					{
 						await Task.Factory.StartNew(() => _service.FlushDatabase());
 					}
@@ -480,6 +490,7 @@ namespace FenviRio
 						config.ServerURL = ServerDataUrl;
 						config.AuthServerURL = ServerAuthUrl;
 						config.ServerPDFURL = ServerPDFURL;
+						config.IsLocationAllowed = IsLocationAllowed;
 						if (_editor != null)
 						{
 							_editor.PutString("SERVER_DATA_URL", ServerDataUrl);

@@ -8,16 +8,20 @@ namespace FenviRio
     public class NetworkStatusMonitor
     {
         private static NetworkState _state;
+        private static readonly object stateLock = new object();
         /// <summary>
         /// Every read queries the system again, so the value is never stale. It must be read on a
-        /// thread where a system call is acceptable.
+        /// thread where a system call is acceptable; reads on two threads take turns.
         /// </summary>
         public static NetworkState State
         {
             get
             {
-                UpdateNetworkStatus();
-                return _state;
+                lock (stateLock)
+                {
+                    UpdateNetworkStatus();
+                    return _state;
+                }
             }
         }
 

@@ -144,7 +144,9 @@ namespace FenviRio
 						// area.
 						new System.Threading.Thread(async () =>
 						{
-							user = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID);
+							// A failed lookup is logged and counts as no user.
+							try { user = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID); }
+							catch (System.Exception ex) { ConsoleWriter.WriteException(ex); }
 							if (user != null)
 							{
 								RunOnUiThread(() =>
@@ -435,12 +437,15 @@ namespace FenviRio
 		}
 
 		/// <summary>
-		/// The "saved" dialog appears even when SaveSignature refused an empty canvas or found no
-		/// signature view. In that case it shows right after the empty-canvas alert.
+		/// The "saved" dialog appears only when a drawn signature was saved; an empty canvas gets
+		/// SaveSignature's alert alone.
 		/// </summary>
 		private void saveCanvasLabel_Click(object sender, EventArgs e)
 		{
+			bool drawn = signatureView != null && !signatureView.IsCanvasEmpty();
 			SaveSignature();
+			if (!drawn)
+				return;
 			var ok = Resources.GetString(Resource.String.Ok);
 			var msgSaveSignatureMobile = Resources.GetString(Resource.String.MsgSaveSignatureMobile);
 			var save = Resources.GetString(Resource.String.Save);

@@ -144,8 +144,8 @@ namespace FenviRio
 
             var alert = new Android.App.AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertStay, (s, ea) => { AndroidX.Core.App.NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity))); });
-            alert.SetNegativeButton(alertLeave, (s, ea) => { });
+            alert.SetNeutralButton(alertLeave, (s, ea) => { AndroidX.Core.App.NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity))); });
+            alert.SetNegativeButton(alertStay, (s, ea) => { });
             alert.SetMessage(alertConfirmMessage);
             alert.SetTitle(alertConfirmTitle);
             alert.Show();
@@ -165,12 +165,12 @@ namespace FenviRio
 
             var alert = new Android.App.AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertStay, (sender, EventArgs) =>
+            alert.SetNeutralButton(alertLeave, (sender, EventArgs) =>
             {
                 GALMEREXSettings.LogOutUser(SharedPreferences);
                 AndroidX.Core.App.NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
             });
-            alert.SetNegativeButton(alertLeave, (s, ea) => { });
+            alert.SetNegativeButton(alertStay, (s, ea) => { });
             alert.SetMessage(alertConfirmMessage);
             alert.SetTitle(alertConfirmTitle);
             alert.Show();
@@ -282,11 +282,11 @@ namespace FenviRio
 
             var alert = new Android.App.AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertStay, (sender, EventArgs) =>
+            alert.SetNeutralButton(alertLeave, (sender, EventArgs) =>
             {
                 base.OnBackPressed();
             });
-            alert.SetNegativeButton(alertLeave, (s, ea) => { });
+            alert.SetNegativeButton(alertStay, (s, ea) => { });
             alert.SetMessage(alertConfirmMessage);
             alert.SetTitle(alertConfirmTitle);
             alert.Show();

@@ -283,7 +283,10 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
                     var thread = new Thread(async () =>
                     {
-                        var usr = await ObviLioSettings.GetAppUserAsync(login.Username, login.Password, login.SiteID);
+                        // A failed fetch is logged and leaves the screen as it is.
+                        AppUser usr = null;
+                        try { usr = await ObviLioSettings.GetAppUserAsync(login.Username, login.Password, login.SiteID); }
+                        catch (Exception ex) { ConsoleWriter.WriteException(ex); }
                         user = usr;
 
                         if (user != null)
@@ -616,13 +619,16 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
     }
 
     /// <summary>
-    /// The success dialog shows after SaveSignature whatever happened inside it. On an empty
-    /// canvas, the "empty" alert and this one both appear.
+    /// The success dialog shows only when a drawn signature was saved. On an empty canvas, the
+    /// "empty" alert alone appears.
     /// </summary>
     private void saveCanvasLabel_Click(object sender, EventArgs e)
     {
         /* Save Signature */
+        bool drawn = signatureView != null && !signatureView.IsCanvasEmpty();
         SaveSignature();
+        if (!drawn)
+            return;
 
         var btnOkResult = Resources.GetString(Resource.String.alert_btn_ok);
         var alertMessage = Resources.GetString(Resource.String.signatureSavedMessage);
@@ -894,15 +900,15 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
                 FileCreationMode.Private);
         }
 
-        // IsUserLoggedIn yields a task, so the await returns that inner task and Result waits for
-        // it to finish.
+        // IsUserLoggedIn yields a task, so the await returns that inner task, which is awaited
+        // in turn.
         var isPrefLoggedIn = await Task.Factory.StartNew(() =>
         {
             return FenviRio.Classes.GALMEREXSettings.IsUserLoggedIn(_preference);
         });
 
         // A logged-out user is sent to login before any location updates are requested.
-        if (!isPrefLoggedIn.Result)
+        if (!await isPrefLoggedIn)
         {
             NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
         }

@@ -82,16 +82,16 @@ namespace FenviRio
             string OKButtonText = Resources.GetString(Resource.String.OKButtonText);
             string messageString = Resources.GetString(Resource.String.BackBottonMessage);
             string titleString = Resources.GetString(Resource.String.TitleString);
-            // The neutral button carries the cancel text but performs the leave action, and the
-            // negative button carries the OK text and only closes the dialog; the same layout is
-            // used in every confirmation dialog on these screens.
+            // The neutral button (OK) performs the leave action, and the negative button (Cancel)
+            // only closes the dialog; the same layout is used in every confirmation dialog on
+            // these screens.
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate
+                .SetNeutralButton(OKButtonText, delegate
                 {
                     Finish();
                 })
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
 
                 .SetMessage(messageString)
                 .SetTitle(titleString)
@@ -111,12 +111,12 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.LogoutMessage);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate 
+                .SetNeutralButton(OKButtonText, delegate 
                 {
                     GALMEREXSettings.LogOutUser(SharedPreferences);
                     NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
                 })
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
 
                 .SetMessage(messageString)
                 .SetTitle(titleString)
@@ -131,11 +131,11 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.ContinueString);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate
+                .SetNeutralButton(OKButtonText, delegate
                 {
                     NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity)));
                 })
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
 
                 .SetMessage(messageString)
                 .SetTitle(titleString)
@@ -276,7 +276,10 @@ namespace FenviRio
                     // stays where it is.
                     Thread loginThread = new Thread(async () =>
                     {
-                        var appUser = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID);
+                        // A failed lookup is logged and counts as no user.
+                        AppUser appUser = null;
+                        try { appUser = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID); }
+                        catch (Exception ex) { ConsoleWriter.WriteException(ex); }
                         user = appUser;
                         if (user != null)
                         {
@@ -312,14 +315,14 @@ namespace FenviRio
 
             InitializeLocationManager(1000, true);
 
-            // IsUserLoggedIn returns a Task, so StartNew yields a nested task, and .Result reads
-            // the inner result.
+            // IsUserLoggedIn returns a Task, so StartNew yields a nested task, and the inner one is
+            // awaited too, so the UI thread does not wait for it.
             var result = await Task.Factory.StartNew(() =>
             {
                 return GALMEREXSettings.IsUserLoggedIn(SharedPreferences);
             });
 
-            if (!result.Result)
+            if (!await result)
             {
                 NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
             }
@@ -341,12 +344,12 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.TitleString);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate
+                .SetNeutralButton(OKButtonText, delegate
                 {
                     base.OnBackPressed();
                 }
                 )
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
                 .SetMessage(messageString)
                 .SetTitle(titleString)
                 .Show();

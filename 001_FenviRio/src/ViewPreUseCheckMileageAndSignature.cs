@@ -165,7 +165,7 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.LogoutMessage);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate
+                .SetNeutralButton(OKButtonText, delegate
                 {
                     // The preferences are loaded lazily because this class does not inherit the
                     // SharedPreferences of the base activity.
@@ -177,7 +177,7 @@ namespace FenviRio
                     ObviLioSettings.DisposePreUseCheckUserForms();
                     NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
                 })
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
 
                 .SetMessage(messageString)
                 .SetTitle(titleString)
@@ -192,11 +192,11 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.TitleString);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate
+                .SetNeutralButton(OKButtonText, delegate
                 {
                     Finish();
                 })
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
 
                 .SetMessage(messageString)
                 .SetTitle(titleString)
@@ -211,7 +211,7 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.ContinueString);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate 
+                .SetNeutralButton(OKButtonText, delegate 
                 {
                     // Going home ends the viewing of this check, so the cached forms are cleared
                     // before navigating.
@@ -219,7 +219,7 @@ namespace FenviRio
                     ObviLioSettings.DisposePreUseCheckUserForms();
                     NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity)));
                 })
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
 
                 .SetMessage(messageString)
                 .SetTitle(titleString)
@@ -250,12 +250,12 @@ namespace FenviRio
             string titleString = Resources.GetString(Resource.String.TitleString);
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(cancelButtonText, delegate
+                .SetNeutralButton(OKButtonText, delegate
                 {
                     base.OnBackPressed();
                 }
                 )
-                .SetNegativeButton(OKButtonText, delegate { })
+                .SetNegativeButton(cancelButtonText, delegate { })
                 .SetMessage(messageString)
                 .SetTitle(titleString)
                 .Show();

@@ -82,7 +82,7 @@ public class BrowseTests : AppTest
         Assert.Contains("signatureImage ImageView image=bitmap", s);
 
         Phone.Tap("Backbutton");
-        Phone.Button("Cancel"); // labelled Cancel, goes back
+        Phone.Button("OK");
         Phone.Tap("back");
         Phone.Button("Yes");
         s = Phone.Tap("button_search_report#1");

@@ -37,6 +37,10 @@ public class LoginTests : AppTest, IDisposable
         Assert.Contains("== HomeActivity", LogIn("sam", "Check-2026"));
         Phone.Tap("button_Logout");
         Phone.Button("OK");
+        // Switching location alone keeps the stored user.
+        Phone.Tap("btn_configuration");
+        Phone.Tap("togglebutton");
+        Phone.Tap("btnSaveConfig");
         Phone.Network("off");
         Assert.Contains("== HomeActivity", TypeLogin("sam", "Check-2026"));
     }

@@ -82,7 +82,9 @@ public class MileageTests : AppTest
         Assert.Contains("== HomeActivity", Phone.Button("Yes"));
         ToReading("HB1");
         Phone.Tap("Backbutton");
-        Assert.Contains("== SendMileageUpdateActivity", Phone.Button("Cancel"));
+        Assert.Contains("== UpdateVehicleMileageActivity", Phone.Button("Cancel"));
+        Phone.Tap("Backbutton");
+        Assert.Contains("== SendMileageUpdateActivity", Phone.Button("OK"));
         Phone.Tap("submitButton");
         Phone.Type("odoReading", "10");
         Assert.Contains("== HomeActivity", Phone.Tap("signButtonInModal") + Phone.Tap("home_header_back_btn"));

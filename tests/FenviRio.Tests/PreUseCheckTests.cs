@@ -71,6 +71,8 @@ public class PreUseCheckTests : AppTest
         LogIn();
         Assert.Contains("\"Please enter the vehicle registration number.\"", Start("", 1));
         Phone.Button("OK");
+        Phone.Back();
+        Assert.Contains("== StartNewPreUseCheckActivity \"", Phone.Button("Stay"));
         Phone.Type("pre_use_vehicle_reg_Input", "CR 1");
         Phone.Tap("pre_use_start_btn");
         Phone.Tap("failButton");
@@ -86,6 +88,14 @@ public class PreUseCheckTests : AppTest
         Phone.Item("preusecheckitemsListView", 1);
         Phone.Tap("passButton");
         Phone.Tap("continueBtn");
+        // On the mileage screen, Cancel in the Back, Home and Logout dialogs stays there.
+        foreach (string button in new[] { "backBtn", "homeBtn", "logoutBtn" })
+        {
+            Phone.Tap(button);
+            Assert.Contains("== CaptureVehicleMileageActivity \"", Phone.Button("Cancel"));
+        }
+        Phone.Back();
+        Assert.Contains("== CaptureVehicleMileageActivity \"", Phone.Button("Cancel"));
         Assert.Contains("\"Mileage Required\"", Sign(""));
         Phone.Button("OK");
         Sign("900");

@@ -90,7 +90,9 @@ public class SessionTests : AppTest, IDisposable
         Phone.Tap("btnLogin");
         Assert.Contains("== HomeActivity", Launch().Screen());
         Assert.Contains("Are you sure you want to log out?", Phone.Back());
-        Assert.Contains("(no activity: the app is closed)", Phone.Button("No"));
+        Assert.Contains("== HomeActivity", Phone.Button("No"));
+        Phone.Back();
+        Assert.Contains("(no activity: the app is closed)", Phone.Button("Yes"));
 
         login = Launch().Screen();
         Assert.Contains("== LoginActivity", login);

@@ -178,15 +178,17 @@ namespace FenviRio.Adapters
 						if (_service != null)
 						{
 							// The item lookup runs on a separate thread; StartActivity is called
-							// from that thread without going back to the UI thread.
+							// from that thread without going back to the UI thread. The items go to
+							// the form tapped here, even if another row is tapped meanwhile.
+							var form = ObviLioSettings.PreUseCheckUserForm;
 							Thread thread = new Thread(async () =>
 							{
 								var result =
-									await _service.GetPreUseCheckUserFormItemsAsync(ObviLioSettings.PreUseCheckUserForm.Id);
+									await _service.GetPreUseCheckUserFormItemsAsync(form.Id);
 								// With no items returned, nothing opens and no message is shown.
 								if (result != null && result.Count > 0)
 								{
-									ObviLioSettings.PreUseCheckUserForm.UserFormItems = result;
+									form.UserFormItems = result;
 
 									Intent intent =
 										new Intent(_context, typeof(ViewPreUseCheckUserFormItemsActivity));
