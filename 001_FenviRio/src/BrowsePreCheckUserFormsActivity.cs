@@ -157,7 +157,7 @@ namespace FenviRio
 				{
 					DateTime searchDate = DateTime.Now;
 					// The text was written by UpdateDisplay with the short date pattern, so it
-					// parses back under the same culture; typed text that does not parse searches today.
+					// parses back under the same culture.
 					if (!DateTime.TryParse(dateDisplay.Text, out searchDate))
 						searchDate = DateTime.Today;
 					SearchPreCheckUserForms(searchDate);

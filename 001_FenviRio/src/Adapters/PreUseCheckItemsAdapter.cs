@@ -216,8 +216,8 @@ namespace FenviRio.Adapters
             itemWrapper.SmallTitle.Text = itemWrapper.Title.Text = item.Title;
             itemWrapper.ItemId.Text = "Q" + item.order.ToString() + ": ";
 
-            // Set reference for VOSA; a reused row is emptied first for an item without one.
-            itemWrapper.VosaRefText.Text = itemWrapper.ItemIdText.Text = "";
+            // Set reference for VOSA 
+            itemWrapper.VosaRefText.Text = itemWrapper.ItemIdText.Text = ""; // a reused row may still show another item's reference
             if ((item.References != null))
             {
                 if (item.References.Count() > 0 && item.References.ElementAt(0) != null)

@@ -132,8 +132,8 @@ namespace FenviRio.Classes
 					{
 						Password = _preference.GetString("PASSWORD", null);
 
-						// PASSWORD holds the hash LoginActivity stores. None means the user logged
-						// out, because LogOutUser removes only PASSWORD.
+						// No stored password means the user logged out, because LogOutUser removes
+						// only PASSWORD.
 						if (string.IsNullOrWhiteSpace(Password))
 						{
 							IsUserLogin = false;

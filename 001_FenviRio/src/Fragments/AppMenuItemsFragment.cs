@@ -84,7 +84,7 @@ namespace FenviRio.Fragments
 				try
 				{
 					// DownloadTemplateForms is async void, so this catch only sees exceptions
-					// thrown before its first await; later failures are handled inside it.
+					// thrown before its first await; later failures are logged inside it.
 					DownloadTemplateForms();
 				}
 				catch

@@ -198,7 +198,7 @@ namespace FenviRio.Helpers
         {
             IsEmpty = true; 
 			paths.Clear();
-            // Clears only the ink layer back to transparent. The vehicle image is redrawn by OnDraw.
+            // Clears only the ink layer. The vehicle image is redrawn by OnDraw.
             _Canvas.DrawColor(Color.Transparent, PorterDuff.Mode.Clear);
             Invalidate();
         }

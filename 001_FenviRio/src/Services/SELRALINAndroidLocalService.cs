@@ -30,15 +30,12 @@ namespace FenviRio.Services
                     var formTemplate = formTemplates.ElementAt(0);
 
                     Android.Graphics.Bitmap vehiclebitmap = null;
-                    if (!string.IsNullOrEmpty(formTemplate.VehicleImage))
-                    {
-                        var fileStream = new MemoryStream(Convert.FromBase64String(formTemplate.VehicleImage))  { Position = 0 };
-                        vehiclebitmap = Android.Graphics.BitmapFactory.DecodeStream(fileStream);
-                        fileStream.Close();
-                    }
+                    var fileStream = new MemoryStream(Convert.FromBase64String(formTemplate.VehicleImage ?? ""))  { Position = 0 };
+                    vehiclebitmap = Android.Graphics.BitmapFactory.DecodeStream(fileStream);
+                    fileStream.Close();
                     // The decoded vehicle picture goes into the global cache so CaptureVehicleView
-                    // can show it. Without it (a template with no picture), that view falls back to
-                    // the bundled rigidtruck drawable.
+                    // can show it. Without it, that view falls back to the bundled rigidtruck
+                    // drawable.
                     ObviLio.Cache.GlobalCache.Register<Android.Graphics.Bitmap>(vehiclebitmap);
 
                     preUseCheckUserForm = new PreUseCheckUserForm()
