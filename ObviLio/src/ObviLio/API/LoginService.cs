@@ -19,23 +19,23 @@ namespace ObviLio.API
             // check the username and Password in local database
             // if not found then pass to Authentication Service
 
-            bool isLocalLoginSuccess = false;
+            bool isLoginSuccess = false;
 
             try
             {
                 //this will login Locally Only
-                isLocalLoginSuccess = await LoginAsync(userName, password, siteID, cancellationToken);
+                isLoginSuccess = await LoginAsync(userName, password, siteID, cancellationToken);
                 
-                if (!isLocalLoginSuccess)
+                if (!isLoginSuccess)
                 {
                     //this will login to server through webservice and save in Local Database
-                    isLocalLoginSuccess = await LoginWithServerAsync(userName, password, siteID,cancellationToken);
+                    isLoginSuccess = await LoginWithServerAsync(userName, password, siteID,cancellationToken);
 
                 }
 
                 
 
-                if (isLocalLoginSuccess)
+                if (isLoginSuccess)
                 {
                     AppUser user = await ObviLioSettings.GetAppUserAsync(userName, password, siteID);
 
@@ -64,7 +64,7 @@ namespace ObviLio.API
 
 
 
-            return isLocalLoginSuccess;
+            return isLoginSuccess;
         }
 
         public async Task<bool> LoginAsync(string username, string password, string siteID, CancellationToken cancellationToken = default)
@@ -149,7 +149,7 @@ namespace ObviLio.API
 
         public async Task<bool> LoginWithServerAsync(string username, string password, string siteID, CancellationToken cancellationToken = default)
         {
-            bool isAutheticated = false;
+            bool isAuthenticated = false;
            
 
 
@@ -178,21 +178,21 @@ namespace ObviLio.API
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    isAutheticated = false;
+                    isAuthenticated = false;
                 }
 
 
                 if (authObject == null)
                 {
-                    isAutheticated = false;
+                    isAuthenticated = false;
                 }
                 else if (!authObject.Authenticated)
                 {
-                    isAutheticated = false;
+                    isAuthenticated = false;
                 }
                 else if (authObject.UserInformation == null)
                 {
-                    isAutheticated = false;
+                    isAuthenticated = false;
                 }
                 else
                 {
@@ -214,19 +214,19 @@ namespace ObviLio.API
                     };
 
                   
-                    int isAdded = 0;
+                    int rowsAdded = 0;
 
                     if (user != null)
                     {
-                        var _service = ServiceContainer.Resolve<IR2CLocalService>();
+                        var service = ServiceContainer.Resolve<IR2CLocalService>();
 
-                        if (_service != null)
+                        if (service != null)
                         {
-                            Task<int> task = await Task.Factory.StartNew(() => _service.SaveLoggedInUser(user));
+                            Task<int> task = await Task.Factory.StartNew(() => service.SaveLoggedInUser(user));
 
                             if (task.Result > 0)
                             {
-                                isAdded = task.Result;
+                                rowsAdded = task.Result;
                             }
                         }
                       
@@ -234,9 +234,9 @@ namespace ObviLio.API
 
                     }
 
-                    if (isAdded > 0)
+                    if (rowsAdded > 0)
                     {
-                        isAutheticated = true;
+                        isAuthenticated = true;
                     }
 
                 }
@@ -246,7 +246,7 @@ namespace ObviLio.API
 
 
 
-            return isAutheticated;
+            return isAuthenticated;
         }
 
        

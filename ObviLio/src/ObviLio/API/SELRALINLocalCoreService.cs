@@ -41,8 +41,8 @@ namespace ObviLio.API
                 return 0;
             }
             var updateResult = await UpdateAnyObjectToDatabase(preUseCheckUserForm);
-            var userFormID = @preUseCheckUserForm.Id;
-            foreach (var item in @preUseCheckUserForm.UserFormItems)
+            var userFormID = preUseCheckUserForm.Id;
+            foreach (var item in preUseCheckUserForm.UserFormItems)
             {
                 if (item.UserFormId == userFormID)
                 {
@@ -62,9 +62,9 @@ namespace ObviLio.API
             {
                 return 0;
             }
-            var updateResult = (await UpdateAnyObjectToDatabase(preUseCheckUserFormItem));
-            var itemId = (preUseCheckUserFormItem).Id;
-            foreach (var item in @preUseCheckUserFormItem.Issues)
+            var updateResult = await UpdateAnyObjectToDatabase(preUseCheckUserFormItem);
+            var itemId = preUseCheckUserFormItem.Id;
+            foreach (var item in preUseCheckUserFormItem.Issues)
             {
                 item.ItemId = itemId;
                 UpdatePreUseCheckUserFormItemIssue(item);
@@ -78,7 +78,7 @@ namespace ObviLio.API
                 return 0;
             }
             Task<int> issueResult = null;
-            if(@preUseCheckUserFormItemIssue.Status == 1)
+            if(preUseCheckUserFormItemIssue.Status == (int)PreUseUFItemIssueStatus.Open)
             {
                 issueResult = await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(preUseCheckUserFormItemIssue));
             }
@@ -105,8 +105,7 @@ namespace ObviLio.API
             if (user == null) {
                 return 0;
             }
-            var result = await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(user));
-            return result.Result;
+            return (await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(user))).Result;
         }
 
         //This method performs a save from cache to Local DB.
@@ -118,8 +117,8 @@ namespace ObviLio.API
             {
                 if (preUseCheckUserForm != null)
                 {     
-                    preUseCheckUserForm.IsSynced = 2;
-                    if (SaveAnyObjectToDatabase(@preUseCheckUserForm).Result > 0)
+                    preUseCheckUserForm.IsSynced = (int)SyncStatus.NOT_SYNCED;
+                    if (SaveAnyObjectToDatabase(preUseCheckUserForm).Result > 0)
                     {
                         if (preUseCheckUserForm.UserFormItems != null)
                         {
@@ -128,11 +127,11 @@ namespace ObviLio.API
                             {
                                 preUseCheckUserFormItem.UserFormId = preUseCheckUserForm.Id;
                                 var result = SaveAnyObjectToDatabase(preUseCheckUserFormItem).Result;
-                                var id = (@preUseCheckUserFormItem).Id;
-                                if (result > 0 && @preUseCheckUserFormItem.Issues != null)
+                                var id = preUseCheckUserFormItem.Id;
+                                if (result > 0 && preUseCheckUserFormItem.Issues != null)
                                 {
                                     Console.WriteLine($"Found [{preUseCheckUserFormItem.Issues.Count}] issues to save for userFormItem [{id}]");
-                                    foreach (var issue in @preUseCheckUserFormItem.Issues)
+                                    foreach (var issue in preUseCheckUserFormItem.Issues)
                                     {
                                         issue.ItemId = id;
                                         SaveAnyObjectToDatabase(issue).Wait();
@@ -156,27 +155,26 @@ namespace ObviLio.API
             if (preUseCheckUserForm != null)
             {
                 Console.WriteLine("ObviLio.API.SELRALINLocalService.SaveReportDefectFormLocallyFromCache");
-                preUseCheckUserForm.IsSynced = 2;
-                var Id = (await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(preUseCheckUserForm))).Result;
-                if (Id > 0 && @preUseCheckUserForm.UserFormItems != null && @preUseCheckUserForm.UserFormItems.Count() > 0)
+                preUseCheckUserForm.IsSynced = (int)SyncStatus.NOT_SYNCED;
+                var formRows = (await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(preUseCheckUserForm))).Result;
+                if (formRows > 0 && preUseCheckUserForm.UserFormItems != null && preUseCheckUserForm.UserFormItems.Count() > 0)
                 {
-                    foreach (var preUseCheckUserFormItem in @preUseCheckUserForm.UserFormItems)
+                    foreach (var preUseCheckUserFormItem in preUseCheckUserForm.UserFormItems)
                     {
                         // Insert returns the row count; the new id is set on the inserted object.
                         preUseCheckUserFormItem.UserFormId = preUseCheckUserForm.Id;
-                        var rItem = await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(preUseCheckUserFormItem));
-                        var UserFormItemId = rItem.Result;
-                        if (UserFormItemId > 0 && @preUseCheckUserFormItem.Issues != null && @preUseCheckUserFormItem.Issues.Count() > 0)
+                        var itemRows = (await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(preUseCheckUserFormItem))).Result;
+                        if (itemRows > 0 && preUseCheckUserFormItem.Issues != null && preUseCheckUserFormItem.Issues.Count() > 0)
                         {
-                            foreach (var issue in @preUseCheckUserFormItem.Issues)
+                            foreach (var issue in preUseCheckUserFormItem.Issues)
                             {
                                 issue.ItemId = preUseCheckUserFormItem.Id;
                                  await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(issue));
                             }
                         }
-                        if (UserFormItemId > 0 && @preUseCheckUserFormItem.References != null && @preUseCheckUserFormItem.References.Count() > 0)
+                        if (itemRows > 0 && preUseCheckUserFormItem.References != null && preUseCheckUserFormItem.References.Count() > 0)
                         {
-                            foreach (var reference in @preUseCheckUserFormItem.References)
+                            foreach (var reference in preUseCheckUserFormItem.References)
                             {
                                  await Task.Factory.StartNew(() => SaveAnyObjectToDatabase(reference));
                             }
@@ -190,18 +188,18 @@ namespace ObviLio.API
             IR2CLocalService service = ServiceContainer.Resolve<IR2CLocalService>();
             try
             {
-                LoadDataSoapClient request = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
+                LoadDataSoapClient client = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
                 GALMEREXForms galmerexForms;
                 Console.WriteLine("ObviLio.API.SELRALINLocalService.DownloadTemplatesFromServer - [" + siteID + "]");
 
                 if (CheckIfPreUseCheckTemplatesExist(siteID))
                 {
                     //Fetch main details first
-                    galmerexForms = request.GetForms(siteID, GlobalCache.Resolve<AppConfig>().Culture);
+                    galmerexForms = client.GetForms(siteID, GlobalCache.Resolve<AppConfig>().Culture);
                 }
                 else
                 {
-                    galmerexForms = (await request.GetAllFormsInformationAsync(siteID, GlobalCache.Resolve<AppConfig>().Culture, null)).Body.GetAllFormsInformationResult;
+                    galmerexForms = (await client.GetAllFormsInformationAsync(siteID, GlobalCache.Resolve<AppConfig>().Culture, null)).Body.GetAllFormsInformationResult;
                 }
                 if (galmerexForms?.Forms != null)
                 {
@@ -233,7 +231,7 @@ namespace ObviLio.API
                         }
                         else
                         {
-                            galmerexFormInfo = (galmerexForm);
+                            galmerexFormInfo = galmerexForm;
                         }
                         //End of Download any remaining questions for this template
 
@@ -251,27 +249,27 @@ namespace ObviLio.API
         }
         public void CheckForOutdatedForms(string siteID, GALMEREXForms galmerexForms)
         {
-            var i = Task.Run(() => GetExistingPreUseCheckTemplates(siteID)).Result;
-            List<long> shouldBeRemoved = new List<long>();
+            var localForms = Task.Run(() => GetExistingPreUseCheckTemplates(siteID)).Result;
+            List<long> templateIdsToRemove = new List<long>();
             Console.WriteLine("ObviLio.API.SELRALINLocalService.CheckForOutdatedForms - [" + siteID + "]");
-            foreach (PreUseCheckTemplateForm form in i)
+            foreach (PreUseCheckTemplateForm form in localForms)
             {
-                bool shouldStay = true;
+                bool isMissingOnServer = true;
                 foreach (GALMEREXForm remoteForm in galmerexForms.Forms)
                 {
                     if (form.TemplateFormId == remoteForm.Id)
                     {
-                        shouldStay = false;
+                        isMissingOnServer = false;
                         break;
                     }
                 }
-                if (shouldStay)
+                if (isMissingOnServer)
                 {
-                    shouldBeRemoved.Add(form.TemplateFormId);
+                    templateIdsToRemove.Add(form.TemplateFormId);
                 }
             }
 
-            DeleteLocalForm(shouldBeRemoved, new CancellationToken());
+            DeleteLocalForm(templateIdsToRemove, new CancellationToken());
         }
         public GALMEREXForm GetFormInfo(GALMEREXForm galmerexForm, string siteID)
         {
@@ -279,8 +277,8 @@ namespace ObviLio.API
             try
             {
                 Console.WriteLine("Downloading # " + galmerexForm.Id);
-                LoadDataSoapClient request = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
-                galmerexForms = request.GetAllFormsInformation(siteID, GlobalCache.Resolve<AppConfig>().Culture, galmerexForm.Id);
+                LoadDataSoapClient client = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
+                galmerexForms = client.GetAllFormsInformation(siteID, GlobalCache.Resolve<AppConfig>().Culture, galmerexForm.Id);
             }
             catch (System.SystemException e) { Console.WriteLine(e); }
             return galmerexForms.Forms?.FirstOrDefault();
@@ -288,12 +286,12 @@ namespace ObviLio.API
         //This method will save a template to local DB.
         private void SaveTemplateToLocal(GALMEREXForm galmerexForm, string siteID)
         {
-            LoadDataSoapClient request = null;
+            LoadDataSoapClient client = null;
             List<ObviLio.Data.PreUseCheckTemplateForm> preUseCheckTemplateForms = new List<ObviLio.Data.PreUseCheckTemplateForm>();
             try
             {
                 Console.WriteLine($"ObviLio.API.SELRALINLocalService.SaveTemplateToLocal - [{siteID}/{galmerexForm.Name}]");
-                request = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
+                client = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
                 AppUser user = GlobalCache.Resolve<AppUser>();
                 long userId = 0;
                 if (user != null)
@@ -316,9 +314,8 @@ namespace ObviLio.API
                         ReportDate = DateTime.Now,
                     };
                     //Get latest vehicle image from the server
-                    string vehicleImage = request.GetLastVanImageWithVanDefault("", true, galmerexForm.Id);
-                    preUseCheckTemplateForm.VehicleImage = vehicleImage;
-                    preUseCheckTemplateForm.DoubleSignature = request.DoubleSignatureRequired(galmerexForm.Id, userId);
+                    preUseCheckTemplateForm.VehicleImage = client.GetLastVanImageWithVanDefault("", true, galmerexForm.Id);
+                    preUseCheckTemplateForm.DoubleSignature = client.DoubleSignatureRequired(galmerexForm.Id, userId);
                     preUseCheckTemplateForms.Add(preUseCheckTemplateForm);
                     SaveAnyObjectToDatabase(preUseCheckTemplateForm).Wait();
                     List<ObviLio.Data.PreUseCheckTemplateItem> preUseCheckTemplateItems = new List<ObviLio.Data.PreUseCheckTemplateItem>();
@@ -476,9 +473,9 @@ namespace ObviLio.API
         public async Task<ObviLio.Data.PreUseCheckTemplateForm> GetTemplateFromLocalDb(long formId)
         {
             Console.WriteLine($"ObviLio.API.SELRALINLocalService.GetTemplateFromLocalDb - [formId={formId}]");
-            var itemExists = ObviLio.DB.Database.GetConnection().Table<ObviLio.Data.PreUseCheckTemplateForm>().Where(i => i.TemplateFormId == formId).FirstOrDefaultAsync();
-            itemExists.Wait();
-            return await itemExists;
+            var templateTask = ObviLio.DB.Database.GetConnection().Table<ObviLio.Data.PreUseCheckTemplateForm>().Where(i => i.TemplateFormId == formId).FirstOrDefaultAsync();
+            templateTask.Wait();
+            return await templateTask;
         }
         public Task<List<PreUseCheckTemplateForm>> GetExistingPreUseCheckTemplates(string siteID)
         {
@@ -521,7 +518,7 @@ namespace ObviLio.API
             try
             {
                 user = GlobalCache.Resolve<ObviLio.Data.AppUser>();
-                LoadDataSoapClient request = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
+                LoadDataSoapClient client = new LoadDataSoapClient(LoadDataSoapClient.EndpointConfiguration.LoadDataSoap12, GlobalCache.Resolve<AppConfig>().ServerURL);
             }
             catch (Exception) { }
             if (string.IsNullOrWhiteSpace(registrationText))
@@ -593,11 +590,11 @@ namespace ObviLio.API
             }
             return preUseCheckUserFormItems;
         }
-        private async void MantainLastFiveChecksInDatabase(CancellationToken cancellationToken = default(CancellationToken))
+        private async void MaintainLastFiveChecksInDatabase(CancellationToken cancellationToken = default(CancellationToken))
         {
             AppUser user = null;
             int count = 0;
-            Console.WriteLine("ObviLio.API.SELRALINLocalService.MantainLastFiveChecksInDatabase");
+            Console.WriteLine("ObviLio.API.SELRALINLocalService.MaintainLastFiveChecksInDatabase");
             try {
                 user = GlobalCache.Resolve<ObviLio.Data.AppUser>();
             } catch (Exception) { }
@@ -671,7 +668,7 @@ namespace ObviLio.API
                     var tasks = preUseCheckUserFormCollection.Select(preUseCheckUserForm => SyncLocalToServer(preUseCheckUserForm, false, debugRequest, true)).ToArray();
                     await Task.WhenAll(tasks);
                 }
-                await Task.Factory.StartNew(() => MantainLastFiveChecksInDatabase());
+                await Task.Factory.StartNew(() => MaintainLastFiveChecksInDatabase());
             }catch(Exception ex)
             {
                 ConsoleWriter.WriteException(ex);
@@ -697,7 +694,7 @@ namespace ObviLio.API
                 }
                 if (syncInProgress && preUseCheckUserForm.IsSynced == 4)//4 - Ready to sync
                 {
-                    preUseCheckUserForm.IsSynced = 2;
+                    preUseCheckUserForm.IsSynced = (int)SyncStatus.NOT_SYNCED;
                     await UpdatePreUseCheckUserForm(preUseCheckUserForm);
                     return;
                 }
@@ -717,7 +714,7 @@ namespace ObviLio.API
                     try
                     {
                         //Marking as syncing to avoid SyncLocalToServer to be executed for this form.
-                        preUseCheckUserForm.IsSynced = 3;//3-SYNCING
+                        preUseCheckUserForm.IsSynced = (int)SyncStatus.SYNC_IN_PROGRESS;
 
                         if (await UpdatePreUseCheckUserForm(preUseCheckUserForm) > 0)
                         {
@@ -753,8 +750,8 @@ namespace ObviLio.API
                                     {
                                         if (report != null && report.UserId != 0)
                                         {
-                                            debugInformation.CustomerName = "User ID - " + (report.UserId).ToString();
-                                            debugInformation.LoginDetails = "Login: " + report.UserName.ToString() + " SiteID: " + report.SiteID.ToString();
+                                            debugInformation.CustomerName = "User ID - " + report.UserId.ToString();
+                                            debugInformation.LoginDetails = "Login: " + report.UserName + " SiteID: " + report.SiteID;
                                         }
                                         else
                                         {
@@ -789,12 +786,12 @@ namespace ObviLio.API
                     }
                     finally
                     {
-                        if (IsFailed || preUseCheckUserForm.IsSynced == 3)
+                        if (IsFailed || preUseCheckUserForm.IsSynced == (int)SyncStatus.SYNC_IN_PROGRESS)
                         {
                             IsFailed = false;
                             Console.Write("Sync failed - setting form [" + preUseCheckUserForm.ToString() +
                                 "] back to NOT_SYNCED");
-                            preUseCheckUserForm.IsSynced = 2; //Mark as not sunced
+                            preUseCheckUserForm.IsSynced = (int)SyncStatus.NOT_SYNCED;
                             UpdatePreUseCheckUserForm(preUseCheckUserForm);
                         }
 
@@ -817,7 +814,7 @@ namespace ObviLio.API
             Console.WriteLine($"ObviLio.API.SELRALINLocalService.SetPreUseCheckFormAsSynced - [downloadPDF={downloadPDF}]");
             if (preUseCheckUserForm != null)
             {
-                preUseCheckUserForm.IsSynced = 1;// set as syned
+                preUseCheckUserForm.IsSynced = (int)SyncStatus.SYNCED;
                 var preUseCheckFormResponse = await Task.Factory.StartNew(() => UpdateAnyObjectToDatabase(preUseCheckUserForm));
                 if (preUseCheckFormResponse.Result > 0 & downloadPDF == true)
                 {
@@ -839,15 +836,14 @@ namespace ObviLio.API
                 return 0;
             }
             //Getting User Details
-            var staffResult = await Task.Factory.StartNew(() => service.GetAppUserAsync(preUseCheckUserForm.UserName, preUseCheckUserForm.SiteID));
-            var staff = staffResult.Result;
+            var staff = (await Task.Factory.StartNew(() => service.GetAppUserAsync(preUseCheckUserForm.UserName, preUseCheckUserForm.SiteID))).Result;
             if (staff == null)
             {
                 return 0;
             }
-            string downloadFilePath = $"{preUseCheckUserForm.Id}_Report_{preUseCheckUserForm.CheckStartTime:yyyyMMddHHmm}.pdf";
+            string downloadFileName = $"{preUseCheckUserForm.Id}_Report_{preUseCheckUserForm.CheckStartTime:yyyyMMddHHmm}.pdf";
             //Download PDF file
-            string filePath = Path.Combine(documentsPath, downloadFilePath);
+            string filePath = Path.Combine(documentsPath, downloadFileName);
             //pdf generation api, all 4 paramaters are required.
             Uri source = new Uri(string.Format((string.IsNullOrWhiteSpace(GlobalCache.Resolve<AppConfig>().ServerPDFURL) ? "SERVER_PDF_URL" : GlobalCache.Resolve<AppConfig>().ServerPDFURL) + "?id={0}&username={1}&pin={2}&siteid={3}",
                 preUseCheckUserForm.ServerId, preUseCheckUserForm.UserName, staff.Password, staff.SiteID));
@@ -882,7 +878,7 @@ namespace ObviLio.API
             List<ObviLio.Data.PreUseCheckUserForm> preUseCheckUserFormCollection = new List<ObviLio.Data.PreUseCheckUserForm>();
             //Find all localy saved preusecheckforms that havent been synced yet
             // IsSynce - 0- "", 1- synced, 2- not synced
-            var formsToSync = preUseCheckUserForms.Where(f => f.IsSynced == 2 || f.IsSynced == 3);
+            var formsToSync = preUseCheckUserForms.Where(f => f.IsSynced == (int)SyncStatus.NOT_SYNCED || f.IsSynced == (int)SyncStatus.SYNC_IN_PROGRESS);
             //Find all not synced items for this form.
             if (formsToSync != null)
             {
@@ -948,10 +944,10 @@ namespace ObviLio.API
         private string SerializeToXml(ObviLio.Operational_Data.IReport report, XmlWriterSettings settings)
         {
             string xmlString = String.Empty;
-            Type requestType = (report).GetType();
+            Type reportType = report.GetType();
             if (report != null)
             {
-                var xmlSerializer = new XmlSerializer(requestType);
+                var xmlSerializer = new XmlSerializer(reportType);
                 using (StringWriter textWriter = new StringWriter())
                 {
                     using (var xmlWriter = XmlWriter.Create(textWriter, settings))
@@ -975,9 +971,9 @@ namespace ObviLio.API
             }
         }
 
-        public async void DeleteLocalForm(List<long> formId, CancellationToken cancellationToken)
+        public async void DeleteLocalForm(List<long> formIds, CancellationToken cancellationToken)
         {
-            var existForms = await ObviLio.DB.Database.GetConnection(cancellationToken).Table<ObviLio.Data.PreUseCheckTemplateForm>().Where(i => formId.Contains(i.TemplateFormId)).ToListAsync();
+            var existForms = await ObviLio.DB.Database.GetConnection(cancellationToken).Table<ObviLio.Data.PreUseCheckTemplateForm>().Where(i => formIds.Contains(i.TemplateFormId)).ToListAsync();
             foreach (var form in existForms)
             {
                 await ObviLio.DB.Database
