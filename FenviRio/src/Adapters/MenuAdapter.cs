@@ -54,7 +54,7 @@ namespace FenviRio.Adapters
             {
                 // Rows are inflated from the application context, so activity theme attributes do
                 // not apply to them.
-                row = convertView as View ?? LayoutInflater.From(fragment.Activity.ApplicationContext).Inflate(R.Layout.appmenuitemlist_fragment, parent, false);
+                row = convertView ?? LayoutInflater.From(fragment.Activity.ApplicationContext).Inflate(R.Layout.appmenuitemlist_fragment, parent, false);
                 // If inflation fails there is no row, so the list gets null.
                 if (row == null) return null;
                 myHolder = new MenuAdapterWrapper

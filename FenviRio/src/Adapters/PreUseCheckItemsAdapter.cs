@@ -79,7 +79,7 @@ namespace FenviRio.Adapters
             View v = convertView;
             if (v == null)
             {
-                v = convertView ?? ((Android.App.Activity)m_Context).LayoutInflater.Inflate(Resource.Layout.pre_use_check_items_list_item, null);
+                v = convertView ?? m_Context.LayoutInflater.Inflate(Resource.Layout.pre_use_check_items_list_item, null);
                 if (v == null)
                 {
                     return null;
@@ -151,7 +151,7 @@ namespace FenviRio.Adapters
                 // is raised. It is never cleared in this class.
                 if(m_PreUseCheckUserFormItems.Count() > position + 1)
                 {  // image case
-                    if (m_PreUseCheckUserFormItems.ElementAt(position + 1).Type == 11)
+                    if (m_PreUseCheckUserFormItems.ElementAt(position + 1).Type == (int)PreUseCheckUserFormItemTypeEnum.Vehicle)
                     {  // if the next one is vehicle wrap
                         isVehicleImage = true;
                     }
@@ -301,11 +301,11 @@ namespace FenviRio.Adapters
             // icon.
             if (item.Answer.HasValue)
             {
-                if (item.Answer == 1)
+                if (item.Answer == (int)CheckStatus.PASS)
                     itemWrapper.Answer.SetImageResource(Resource.Drawable.pre_use_check_tickicon);
-                else if (item.Answer == 0)
+                else if (item.Answer == (int)CheckStatus.FAIL)
                     itemWrapper.Answer.SetImageResource(Resource.Drawable.pre_use_check_cross);
-                else if (item.Answer == 2)
+                else if (item.Answer == (int)CheckStatus.NODE)
                     itemWrapper.Answer.SetImageResource(Resource.Drawable.put_nan_icon);
             }
     
@@ -328,8 +328,8 @@ namespace FenviRio.Adapters
             }
             if (curForm == null) return;
 
-            TextView headerDefectText = sender as TextView;
-            if (headerDefectText == null)
+            TextView label = sender as TextView;
+            if (label == null)
             {
                 return;
             }
@@ -337,7 +337,7 @@ namespace FenviRio.Adapters
             // If the tag is missing, int.Parse receives an empty string and throws, which means
             // the handler relies on GetView having tagged the label. The index is also read at
             // click time, so it has to still match the current list.
-            int index = int.Parse(headerDefectText.Tag?.ToString() ?? "");
+            int index = int.Parse(label.Tag?.ToString() ?? "");
             PreUseCheckUserFormItem puCurItem = m_PreUseCheckUserFormItems.ElementAt(index);
             if (puCurItem != null)
             {
@@ -368,30 +368,30 @@ namespace FenviRio.Adapters
 
         private void labelDefectPhotoView_Click(object sender, EventArgs e)
         {
-            TextView headerDefectText = sender as TextView;
-            if (headerDefectText == null)
+            TextView label = sender as TextView;
+            if (label == null)
             {
                 return;
             }
 
-            int index = int.Parse(headerDefectText.Tag?.ToString() ?? ""); ;
+            int index = int.Parse(label.Tag?.ToString() ?? ""); ;
 
-            PreUseCheckUserFormItem ppItem = m_PreUseCheckUserFormItems.ElementAt(index);
-            if (ppItem != null)
+            PreUseCheckUserFormItem item = m_PreUseCheckUserFormItems.ElementAt(index);
+            if (item != null)
             {
-                ShowDefectImageDialog(ppItem);
+                ShowDefectImageDialog(item);
             }
         }
 
         private void labelDefectTextDelete_Click(object sender, EventArgs e)
         {
-            TextView headerDefectPhoto = sender as TextView;
-            if (headerDefectPhoto == null)
+            TextView label = sender as TextView;
+            if (label == null)
             {
                 return;
             }
 
-            int index = int.Parse(headerDefectPhoto.Tag?.ToString() ?? "");
+            int index = int.Parse(label.Tag?.ToString() ?? "");
 
             PreUseCheckUserFormItem item = m_PreUseCheckUserFormItems.ElementAt(index);
             if (item != null)
@@ -413,32 +413,32 @@ namespace FenviRio.Adapters
 
         private void labelDefectTextEdit_Click(object sender, EventArgs e)
         {
-            TextView headerDefectPhotoView = sender as TextView;
-            if (headerDefectPhotoView == null)
+            TextView label = sender as TextView;
+            if (label == null)
             {
                 return;
             }
 
-            int index = int.Parse(headerDefectPhotoView.Tag?.ToString() ?? "");
+            int index = int.Parse(label.Tag?.ToString() ?? "");
             PreUseCheckUserFormItem puItem = m_PreUseCheckUserFormItems.ElementAt(index);
             if (puItem != null)
             {
-                ShowEditDefefctDialog(puItem);
+                ShowEditDefectDialog(puItem);
             }
         }
 
-        private void ShowEditDefefctDialog(PreUseCheckUserFormItem preUseCheckUserFormItem)
+        private void ShowEditDefectDialog(PreUseCheckUserFormItem preUseCheckUserFormItem)
         {
             Dialog dialog = new Dialog(m_Context);
             dialog.SetContentView(Resource.Layout.defect_content_edit_dialog);
             dialog.SetTitle("Edit Defect Description");
 
-            EditText editTextKeywordToBlock = dialog.FindViewById<EditText>(Resource.Id.editTextContent);
+            EditText descriptionEditText = dialog.FindViewById<EditText>(Resource.Id.editTextContent);
             if (preUseCheckUserFormItem.Issues != null)
             {
                 if (preUseCheckUserFormItem.Issues.Count() > 0 && preUseCheckUserFormItem.Issues.ElementAt(0) != null)
                 {
-                    editTextKeywordToBlock.Text = preUseCheckUserFormItem.Issues.ElementAt(0).Description;
+                    descriptionEditText.Text = preUseCheckUserFormItem.Issues.ElementAt(0).Description;
                 }
             }
             // The edited text is written back only when the item already has a first issue. Saving
@@ -455,7 +455,7 @@ namespace FenviRio.Adapters
                             // The EditText content is stored exactly as typed. Text made of
                             // whitespace alone is treated as no description by GetView and the
                             // delete handlers.
-                            preUseCheckUserFormItem.Issues.ElementAt(0).Description = editTextKeywordToBlock.Text;
+                            preUseCheckUserFormItem.Issues.ElementAt(0).Description = descriptionEditText.Text;
                         }
                     }
                 }

@@ -234,15 +234,15 @@ namespace FenviRio.Adapters
 
             // Answer codes map to icons: 1 defectedgreen, 0 defected, 2 predefected, anything else
             // thinner.
-            if (preUseCheckFormItem.Answer == 1)
+            if (preUseCheckFormItem.Answer == (int)CheckStatus.PASS)
             {
                 viewHolder.Answer.SetImageResource(Resource.Drawable.defectedgreen);
             }
-            else if (preUseCheckFormItem.Answer == 0)
+            else if (preUseCheckFormItem.Answer == (int)CheckStatus.FAIL)
             {
                 viewHolder.Answer.SetImageResource(Resource.Drawable.defected);
             }
-            else if (preUseCheckFormItem.Answer == 2)
+            else if (preUseCheckFormItem.Answer == (int)CheckStatus.NODE)
             {
                 viewHolder.Answer.SetImageResource(Resource.Drawable.predefected);
             }

@@ -44,7 +44,7 @@ namespace FenviRio.Fragments
 		private void LogoutAlert()
 		{
 			new AlertDialog.Builder(Activity).SetIcon(Resource.Drawable.AppIcon)
-				.SetNeutralButton("OK", (sender, EventArgs) =>
+				.SetNeutralButton("OK", (s, ea) =>
 				{
 
 					if (_preference == null)
@@ -224,8 +224,8 @@ namespace FenviRio.Fragments
 				userForm.Reg = "";
 				// Status 1 and IsSynced 2 are set for every new form before it goes to the check
 				// screen.
-				userForm.Status = 1;
-				userForm.IsSynced = 2;
+				userForm.Status = (int)Status.InComplete;
+				userForm.IsSynced = (int)UserFormSyncStatus.PendingSync;
 				userForm.UserFormItems = service.CreateUserFormItemsUsingTemplate(userForm.Id, userForm.TemplateFormId);
 
 				// The check screen reads this form from the global cache.
@@ -303,7 +303,7 @@ namespace FenviRio.Fragments
 					StartSendMileageUpdateActivity();
 					break;
 				case 3: // Report Defect
-					ReportDefectActivity();
+					StartReportDefectActivity();
 					break;
 				case 4:
 					UnderDevelopment();
@@ -325,7 +325,7 @@ namespace FenviRio.Fragments
 		private void UnderDevelopment()
 		{
 			new AlertDialog.Builder(Activity).SetIcon(Resource.Drawable.AppIcon)
-		   .SetNeutralButton("OK", (sender, EventArgs) =>
+		   .SetNeutralButton("OK", (s, ea) =>
 		   {
 			   //DO NOTHING
 		   })
@@ -344,7 +344,7 @@ namespace FenviRio.Fragments
 			StartActivity(intent);
 		}
 
-		private void ReportDefectActivity()
+		private void StartReportDefectActivity()
 		{
 			var intent = new Intent(Activity, typeof(ReportDefectActivity));
 			StartActivity(intent);

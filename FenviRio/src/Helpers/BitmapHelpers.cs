@@ -33,9 +33,7 @@ namespace FenviRio.Helpers
             // Now we will load the image and have BitmapFactory resize it for us.
             options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
-            Bitmap resizedBitmap = BitmapFactory.DecodeFile (fileName, options);
-
-            return resizedBitmap;
+            return BitmapFactory.DecodeFile (fileName, options);
         }
     }
 }

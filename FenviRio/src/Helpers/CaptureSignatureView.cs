@@ -225,7 +225,6 @@ namespace FenviRio.Helpers
         /// </summary>
         public void SaveSignature(string fileName)
         {
-            var filePath = fileName;
             Bitmap bitmap = getBitmap();
             if (bitmap != null)
             {
@@ -234,8 +233,7 @@ namespace FenviRio.Helpers
                     bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 85, stream);
                     if (stream != null && stream.Length > 0)
                     {
-                        var bitmapData = stream.ToArray();
-                        using (var file = new Java.IO.File(filePath))
+                        using (var file = new Java.IO.File(fileName))
                         {
                             try
                             {

@@ -233,7 +233,6 @@ namespace FenviRio.Helpers
         /// </summary>
         public void SaveSignature(string fileName)
         {
-            var filePath = fileName; 
             Bitmap bitmap = getBitmap();
             if (bitmap != null)
             {
@@ -243,7 +242,7 @@ namespace FenviRio.Helpers
                     if (stream != null && stream.Length > 0)
                     {
                         //save the file
-                        using (var file = new Java.IO.File(filePath))
+                        using (var file = new Java.IO.File(fileName))
                         {
                     
                             file.CreateNewFile();

@@ -248,7 +248,6 @@ namespace FenviRio.Helpers
         /// </summary>
         public void SaveVehicle(string fileName)
         {
-            var path = fileName;
             Bitmap bm = getBitmap();
             if (bm != null)
             {
@@ -258,7 +257,7 @@ namespace FenviRio.Helpers
                     if (ms != null)
                         if (ms.Length > 0)
                         {
-                            using (var ioFile = new Java.IO.File(path))
+                            using (var ioFile = new Java.IO.File(fileName))
                             {
 
                                 // CreateNewFile returns false if the file already exists, and the
