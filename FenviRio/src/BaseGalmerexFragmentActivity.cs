@@ -166,7 +166,7 @@ namespace FenviRio
                         _locationManager.BuildAlertMessageNoGps();
                     }
 
-                    _locationManager.Current.RequestLocationUpdates("fused", minTimeMs, 10, this);
+                    _locationManager.Current.RequestLocationUpdates(LocationManager.FusedProvider, minTimeMs, 10, this);
                 }
             }
             catch (Exception e)
@@ -231,7 +231,7 @@ namespace FenviRio
         protected Bitmap RotateImage(Bitmap img, int degree)
         {
             var matrix = new Matrix();
-            matrix.PostRotate((float) degree);
+            matrix.PostRotate(degree);
             // The source bitmap is recycled, so callers must use only the returned one.
             var rotatedImg = Bitmap.CreateBitmap(img, 0, 0, img.Width, img.Height, matrix, true);
             img.Recycle();
@@ -277,8 +277,7 @@ namespace FenviRio
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int) (pixelValue / Resources.DisplayMetrics.Density);
-            return dp;
+            return (int) (pixelValue / Resources.DisplayMetrics.Density);
         }
 
 

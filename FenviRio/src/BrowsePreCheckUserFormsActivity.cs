@@ -92,7 +92,7 @@ namespace FenviRio
 			logoutButton.Click += LogoutButtonOnClick;
 			homeButton.Click += HomeButtonOnClick;
 
-			barcodeScanButton.Click += async (e, h) => 
+			barcodeScanButton.Click += async (sender, e) => 
 			{
 				//Adding event handler for barcode event
 				_scanner.BarcodeCapturedEvent -= _scanner_BarcodeCapturedEvent;
@@ -106,7 +106,7 @@ namespace FenviRio
 				// until InitialiseActivity runs again.
 				SetContentView(barcodeScanner);
 			};
-			chooseDate.Click += (e,h) => ShowDialog(DATE_DIALOG_ID);
+			chooseDate.Click += (sender, e) => ShowDialog(DATE_DIALOG_ID);
 
 			//Setting Date to today and updating display.
 			date = DateTime.Today;

@@ -49,7 +49,7 @@ namespace FenviRio
 
 			SetContentView(Resource.Layout.reportdefect);
 
-			TextView temp = FindViewById<TextView>(Resource.Id.title);
+			TextView titleLabel = FindViewById<TextView>(Resource.Id.title);
 			questionInfoLabel = FindViewById<TextView>(Resource.Id.questionInfoLabel);
 			defectDetails = FindViewById<EditText>(Resource.Id.defectDetails);
 
@@ -82,7 +82,7 @@ namespace FenviRio
 				{
 					// The title gains the vehicle registration only when one is present, e.g.
 					// "Report Defect (AB12CDE)".
-					temp.Text += " (" + preUseCheckUserForm.Reg + ")";
+					titleLabel.Text += " (" + preUseCheckUserForm.Reg + ")";
 				}
 
 				PreUseCheckUserFormItem preUseCheckUserFormItem = ObviLio.Cache.GlobalCache.Resolve<PreUseCheckUserFormItem>();
@@ -507,7 +507,7 @@ namespace FenviRio
 			string body = this.Resources.GetString(Resource.String.maxImageSizeText);
 			string title = this.Resources.GetString(Resource.String.ImageTooBigValidationTitle);
 
-			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(okText, (sender, EventArgs) =>
+			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(okText, (s, ea) =>
 			{
 
 			}).SetMessage(body).SetTitle(title).Show();
@@ -524,7 +524,7 @@ namespace FenviRio
 			string body = this.Resources.GetString(Resource.String.logoutBody);
 			string title = this.Resources.GetString(Resource.String.logoutTitle);
 
-			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(homeText, (sender, EventArgs) =>
+			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(homeText, (s, ea) =>
 			{
 				// call logout.
 				GALMEREXSettings.LogOutUser(SharedPreferences);

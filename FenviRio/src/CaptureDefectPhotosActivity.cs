@@ -132,7 +132,7 @@ namespace FenviRio
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.signature_canvas_layout);
 
-			Button saveSignatureButton = FindViewById<Button>(Resource.Id.signatureButton);
+			Button takePictureButton = FindViewById<Button>(Resource.Id.signatureButton);
 			Button backButton = FindViewById<Button>(Resource.Id.cancelButton);
 			Button homeButton = FindViewById<Button>(Resource.Id.homeButton);
 			Button logoutButton = FindViewById<Button>(Resource.Id.logoutButton);
@@ -148,7 +148,7 @@ namespace FenviRio
 			if (IsThereAnAppToTakePictures())
 			{
 				CreateDirectoryForPictures();
-				saveSignatureButton.Click += TakeAPicture;
+				takePictureButton.Click += TakeAPicture;
 
 				string photo = "";
 
@@ -187,13 +187,13 @@ namespace FenviRio
 		/// </summary>
 		private void LogoutAlert()
 		{
-			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(Resources.GetString(Resource.String.okText), (sender, EventArgs) =>
+			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(Resources.GetString(Resource.String.okText), (s, ea) =>
 			{
 				// Preferences are loaded lazily because the dialog may be confirmed before
 				// OnResume has filled _preference.
 				if (_preference == null)
 				{
-					_preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, 0);
+					_preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
 				}
 				// call logout.
 				GALMEREXSettings.LogOutUser(_preference);
@@ -254,7 +254,7 @@ namespace FenviRio
 			
 			if (_preference == null)
 			{
-				_preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, 0);
+				_preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
 			}
 
 			// The login check runs on a worker thread; the awaited outer task yields the inner
@@ -272,7 +272,7 @@ namespace FenviRio
 		/// </summary>
 		public override void OnBackPressed()
 		{
-			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(Resources.GetString(Resource.String.HomeText), (sender, EventArgs) =>
+			new AlertDialog.Builder(this).SetIcon(Resource.Drawable.ic_launcher).SetNeutralButton(Resources.GetString(Resource.String.HomeText), (s, ea) =>
 			{
 				base.OnBackPressed();
 

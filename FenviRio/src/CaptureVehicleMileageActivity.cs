@@ -118,7 +118,7 @@ namespace FenviRio
 
 			new AlertDialog.Builder(this)
 				.SetIcon(Resource.Drawable.alert)
-				.SetNeutralButton(NeutralButtonTxt, (sender, EventArgs) =>
+				.SetNeutralButton(NeutralButtonTxt, (s, ea) =>
 				{
 					// The user is logged out before navigating, so LoginActivity and OnResume
 					// checks see the signed-out state.
@@ -273,7 +273,7 @@ namespace FenviRio
 
 			new AlertDialog.Builder(this)
 				.SetIcon(Resource.Drawable.alert)
-				.SetNeutralButton(NeutralButtonTxt, (sender, EventArgs) =>
+				.SetNeutralButton(NeutralButtonTxt, (s, ea) =>
 				{
 					// Calling the base implementation skips this override, so confirming does not
 					// open the dialog again.

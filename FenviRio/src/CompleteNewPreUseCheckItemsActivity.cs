@@ -82,7 +82,7 @@ namespace FenviRio
       failButton.Click += new EventHandler(failButton_Click);
       naButton.Click += new EventHandler(naButton_Click);
 
-      continueButton.Click += ContineButtonOnClick;
+      continueButton.Click += ContinueButtonOnClick;
       homeButton.Click += new EventHandler(homeButton_Click);
       logoutButton.Click += new EventHandler(logoutButton_Click);
       checkAllButton.Click += new EventHandler(checkAllButton_Click);
@@ -259,8 +259,8 @@ namespace FenviRio
     private void LogoutAlert()
     {
       var resources = this.Resources;
-      String titleCancelButton = resources.GetString(Resource.String.yes);
-      String titleProceedButton = resources.GetString(Resource.String.no);
+      String yesText = resources.GetString(Resource.String.yes);
+      String noText = resources.GetString(Resource.String.no);
       String message = resources.GetString(Resource.String.users_logout_message);
       String title = resources.GetString(Resource.String.users_logout_title);
 
@@ -268,12 +268,12 @@ namespace FenviRio
       // used for home and back.
       new AlertDialog.Builder(this)
       .SetIcon(Resource.Mipmap.ic_launcher)
-      .SetNeutralButton(titleCancelButton, (sender, EventArgs) =>
+      .SetNeutralButton(yesText, (s, ea) =>
       {
         GALMEREXSettings.LogOutUser(SharedPreferences);
         NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
       })
-      .SetNegativeButton(titleProceedButton, (s, ea) =>
+      .SetNegativeButton(noText, (s, ea) =>
       {
       })
       .SetMessage(message)
@@ -284,18 +284,18 @@ namespace FenviRio
     void homeButton_Click(object sender, EventArgs e)
     {
       var resources = this.Resources;
-      String titleCancelButton = resources.GetString(Resource.String.yes);
-      String titleProceedButton = resources.GetString(Resource.String.no);
+      String yesText = resources.GetString(Resource.String.yes);
+      String noText = resources.GetString(Resource.String.no);
       String message = resources.GetString(Resource.String.cancel_pre_use_check_message);
       String title = resources.GetString(Resource.String.cancel_pre_use_check_title);
 
       new AlertDialog.Builder(this)
       .SetIcon(Resource.Mipmap.ic_launcher)
-      .SetNeutralButton(titleCancelButton, (s, ea) =>
+      .SetNeutralButton(yesText, (s, ea) =>
       {
         NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity)));
       })
-      .SetNegativeButton(titleProceedButton, (s, ea) =>
+      .SetNegativeButton(noText, (s, ea) =>
       {
       })
       .SetMessage(message)
@@ -337,14 +337,14 @@ namespace FenviRio
     private void changeAnswerAlert(object sender, EventArgs e, int passNA)
     {
       var resources = this.Resources;
-      String titleCancelButton = resources.GetString(Resource.String.yes);
-      String titleProceedButton = resources.GetString(Resource.String.no);
+      String yesText = resources.GetString(Resource.String.yes);
+      String noText = resources.GetString(Resource.String.no);
       String message = resources.GetString(Resource.String.pre_use_change_answer_message);
       String title = resources.GetString(Resource.String.pre_use_change_answer_title);
 
       new AlertDialog.Builder(this)
       .SetIcon(Resource.Mipmap.ic_launcher)
-      .SetPositiveButton(titleCancelButton, (send, EventArgs) =>
+      .SetPositiveButton(yesText, (s, ea) =>
       {
         if (passNA == (int)CheckStatus.PASS)
         {
@@ -355,7 +355,7 @@ namespace FenviRio
           changeAnswer(sender, e, (int)CheckStatus.NODE);
         }
       })
-      .SetNegativeButton(titleProceedButton, (s, ea) =>
+      .SetNegativeButton(noText, (s, ea) =>
       {
         return;
       })
@@ -595,33 +595,33 @@ namespace FenviRio
       {
         // This Resolve is only a lookup whose failure is logged; the item is then registered
         // whether or not one was cached, so the capture screen reads the item that was passed in.
-        var tempCheckItem = GlobalCache.Resolve<PreUseCheckUserFormItem>();
+        _ = GlobalCache.Resolve<PreUseCheckUserFormItem>();
       }
       catch (Exception ex)
       {
         ObviLio.Utilities.ConsoleWriter.WriteException(ex);
       }
       GlobalCache.Register<PreUseCheckUserFormItem>(preUseCheckUserFormItem);
-      var activity2 = new Intent(this, typeof(CaptureDefectActivity));
-      this.StartActivity(activity2);
+      var intent = new Intent(this, typeof(CaptureDefectActivity));
+      this.StartActivity(intent);
     }
 
     public void ShowCaptureVehicleActivity(PreUseCheckUserFormItem preUseCheckUserFormItem)
     {
       try
       {
-        var tempCheckItem = GlobalCache.Resolve<PreUseCheckUserFormItem>();
+        _ = GlobalCache.Resolve<PreUseCheckUserFormItem>();
       }
       catch (Exception ex)
       {
         ObviLio.Utilities.ConsoleWriter.WriteException(ex);
       }
       GlobalCache.Register<PreUseCheckUserFormItem>(preUseCheckUserFormItem);
-      var activity2 = new Intent(this, typeof(VehicleDrawingActivity));
-      this.StartActivity(activity2);
+      var intent = new Intent(this, typeof(VehicleDrawingActivity));
+      this.StartActivity(intent);
     }
 
-    public void ContineButtonOnClick(object sender, EventArgs e)
+    public void ContinueButtonOnClick(object sender, EventArgs e)
     {
       // The adapter decides completeness here, separately from CheckAllMarked.
       if (preusecheckitemsAdapter.CheckAllAnswers())
@@ -655,20 +655,20 @@ namespace FenviRio
         {
         }
 
-        var activity2 = new Intent(this.BaseContext, typeof(CaptureVehicleMileageActivity));
-        activity2.PutExtra("Title", "Capture Mileage");
-        this.StartActivity(activity2);
+        var intent = new Intent(this.BaseContext, typeof(CaptureVehicleMileageActivity));
+        intent.PutExtra("Title", "Capture Mileage");
+        this.StartActivity(intent);
       }
       else
       {
         var resources = this.Resources;
-        String titleCancelButton = resources.GetString(Resource.String.proceed);
+        String proceedText = resources.GetString(Resource.String.proceed);
         String message = resources.GetString(Resource.String.all_items_must_be_checked_message);
         String title = resources.GetString(Resource.String.all_items_must_be_checked_title);
 
         new AlertDialog.Builder(this)
         .SetIcon(Resource.Mipmap.ic_launcher)
-        .SetNeutralButton(titleCancelButton, (s, ea) =>
+        .SetNeutralButton(proceedText, (s, ea) =>
         {
           return;
         })
@@ -747,18 +747,18 @@ namespace FenviRio
     public override void OnBackPressed()
     {
       var resources = this.Resources;
-      String titleCancelButton = resources.GetString(Resource.String.yes);
-      String titleProceedButton = resources.GetString(Resource.String.no);
+      String yesText = resources.GetString(Resource.String.yes);
+      String noText = resources.GetString(Resource.String.no);
       String message = resources.GetString(Resource.String.cancel_pre_use_check_message1);
       String title = resources.GetString(Resource.String.cancel_pre_use_check_title);
 
       new AlertDialog.Builder(this)
       .SetIcon(Resource.Mipmap.ic_launcher)
-      .SetNeutralButton(titleCancelButton, (sender, EventArgs) =>
+      .SetNeutralButton(yesText, (s, ea) =>
       {
         base.OnBackPressed();
       })
-      .SetNegativeButton(titleProceedButton, (s, ea) =>
+      .SetNegativeButton(noText, (s, ea) =>
       {
       })
       .SetMessage(message)

@@ -233,7 +233,7 @@ namespace FenviRio
                         // The user is fetched on a background thread with the login view model's
                         // credentials. All view and form changes are posted back with
                         // RunOnUiThread, because views may only be touched on the UI thread.
-                        Thread t = new Thread((ThreadStart)(async () => {
+                        Thread t = new Thread(async () => {
                             // A failed lookup is logged and counts as no user.
                             AppUser result = null;
                             try { result = await ObviLioSettings.GetAppUserAsync(loginViewModel.Username, loginViewModel.Password, loginViewModel.SiteID); }
@@ -277,7 +277,7 @@ namespace FenviRio
                                     }
                                 });
                             }
-                        }));
+                        });
                         t.Start();
                     }
                 }
@@ -357,13 +357,13 @@ namespace FenviRio
                 {
                     // Tablets get a 600 by 400 preview and phones get 300 by 200, keeping a 3:2
                     // ratio on both.
-                    parms.Width = 600;
-                    parms.Height = 400;
+                    parms.Width = GALMEREXHelper.TABLET_WIDTH;
+                    parms.Height = GALMEREXHelper.TABLET_HEIGHT;
                 }
                 else
                 {
-                    parms.Width = 300;
-                    parms.Height = 200;
+                    parms.Width = GALMEREXHelper.PHONE_WIDTH;
+                    parms.Height = GALMEREXHelper.PHONE_HEIGHT;
                 }
 
                 signatureImage.LayoutParameters = parms;
@@ -382,16 +382,16 @@ namespace FenviRio
             }
         }
 
-        public String GetDirectorForSignaturesPath()
+        public String GetDirectoryForSignaturesPath()
         {
             // The folder is checked again on each call, so it is recreated if it was removed after
             // OnCreate.
-            File _dir = new File(Android.OS.Environment.GetExternalStoragePublicDirectory(Environment.DirectoryPictures), "GALMEREX_Signature");
-            if (!_dir.Exists())
+            File signatureDir = new File(Android.OS.Environment.GetExternalStoragePublicDirectory(Environment.DirectoryPictures), "GALMEREX_Signature");
+            if (!signatureDir.Exists())
             {
-                _dir.Mkdirs();
+                signatureDir.Mkdirs();
             }
-            return _dir.Path;
+            return signatureDir.Path;
         }
 
         void logoutButton_Click(Object sender, EventArgs e)
@@ -403,7 +403,7 @@ namespace FenviRio
         void LogoutAlert()
         {
             var neutralButtonTitle = Resources.GetString(Resource.String.app_ok);
-            var okButtonTitle = Resources.GetString(Resource.String.app_cancel);
+            var cancelButtonTitle = Resources.GetString(Resource.String.app_cancel);
             var messageString = Resources.GetString(Resource.String.prompt_logout);
             var titleString = Resources.GetString(Resource.String.prompt_confirm);
 
@@ -414,7 +414,7 @@ namespace FenviRio
                                        GALMEREXSettings.LogOutUser(SharedPreferences);
                                        NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
                                    })
-                                   .SetNegativeButton(okButtonTitle, delegate {})
+                                   .SetNegativeButton(cancelButtonTitle, delegate {})
                                    .SetMessage(messageString)
                                    .SetTitle(titleString)
                                    .Show();
@@ -423,7 +423,7 @@ namespace FenviRio
         void homeButton_Click(object sender, EventArgs e)
         {
             var neutralButtonTitle = Resources.GetString(Resource.String.app_ok);
-            var okButtonTitle = Resources.GetString(Resource.String.app_cancel);
+            var cancelButtonTitle = Resources.GetString(Resource.String.app_cancel);
             var messageString = Resources.GetString(Resource.String.prompt_home);
             var titleString = Resources.GetString(Resource.String.prompt_confirm);
 
@@ -434,7 +434,7 @@ namespace FenviRio
                                    {
                                         NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity)));
                                    })
-                                   .SetNegativeButton(okButtonTitle, delegate { })
+                                   .SetNegativeButton(cancelButtonTitle, delegate { })
                                    .SetMessage(messageString)
                                    .SetTitle(titleString)
                                    .Show();
@@ -568,7 +568,7 @@ namespace FenviRio
                     signaturePath = DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss") + ".png";
                 }
 
-                signaturePath = System.IO.Path.Combine(GetDirectorForSignaturesPath(), signaturePath);
+                signaturePath = System.IO.Path.Combine(GetDirectoryForSignaturesPath(), signaturePath);
                 signatureView.SaveSignature(signaturePath);
 
                 // The PNG on disk is converted to Base64. The text becomes the stored signature,
@@ -653,9 +653,9 @@ namespace FenviRio
                 {
                     user = Cache.GlobalCache.Resolve<AppUser>();
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    ConsoleWriter.WriteException(e2);
+                    ConsoleWriter.WriteException(ex);
                 }
             }
 
@@ -680,9 +680,9 @@ namespace FenviRio
                 {
                     preUseCheckUserForm = Cache.GlobalCache.Resolve<PreUseCheckUserForm>();
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    ConsoleWriter.WriteException(e2);
+                    ConsoleWriter.WriteException(ex);
                 }
             }
 
@@ -741,7 +741,7 @@ namespace FenviRio
                             signaturePath = DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss") + ".png";
                         }
 
-                        signaturePath = System.IO.Path.Combine(GetDirectorForSignaturesPath(), signaturePath);
+                        signaturePath = System.IO.Path.Combine(GetDirectoryForSignaturesPath(), signaturePath);
 
                         string SecondSignature =  "";
                         // The Substring drops the last 4 characters, ".png", and appends
@@ -930,7 +930,7 @@ namespace FenviRio
                 // Unlike SaveSignature, the file name here has no username prefix, and the user
                 // record is not updated.
                 string signaturePath = DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss") + ".png";
-                signaturePath = System.IO.Path.Combine(GetDirectorForSignaturesPath(), signaturePath);
+                signaturePath = System.IO.Path.Combine(GetDirectoryForSignaturesPath(), signaturePath);
                 signatureView.SaveSignature(signaturePath);
 
                 string Signature = GALMEREXSettings.ConvertSignaturesToBase64(signaturePath);
@@ -1013,7 +1013,7 @@ namespace FenviRio
         public override void OnBackPressed()
         {
             var neutralButtonTitle = Resources.GetString(Resource.String.app_ok);
-            var okButtonTitle = Resources.GetString(Resource.String.app_cancel);
+            var cancelButtonTitle = Resources.GetString(Resource.String.app_cancel);
             var messageString = Resources.GetString(Resource.String.prompt_back_finish_galmerex);
             var titleString = Resources.GetString(Resource.String.prompt_confirm);
 
@@ -1024,7 +1024,7 @@ namespace FenviRio
                            // leaving abandons the check.
                            base.OnBackPressed();
                        })
-                       .SetNegativeButton(okButtonTitle, delegate { })
+                       .SetNegativeButton(cancelButtonTitle, delegate { })
                        .SetMessage(messageString)
                        .SetTitle(titleString)
                        .Show();

@@ -104,21 +104,21 @@ namespace FenviRio
 				ConsoleWriter.WriteException(exc);
 			}
 
-			IR2CLocalService _service = ServiceContainer.Resolve<IR2CLocalService>();
+			IR2CLocalService service = ServiceContainer.Resolve<IR2CLocalService>();
 
-			if (form != null && _service != null && form.IsSynced == (byte)ObviLio.Data.PreUseCheckUserForm.SyncType.SyncNow)
+			if (form != null && service != null && form.IsSynced == (byte)ObviLio.Data.PreUseCheckUserForm.SyncType.SyncNow)
 			{
 				try
 				{
 					form.IsSynced = (byte)ObviLio.Data.PreUseCheckUserForm.SyncType.Synced;
-					_service.SyncLocalToServer(form, true);
+					service.SyncLocalToServer(form, true);
 				}
 				catch (Exception e)
 				{
 					ConsoleWriter.WriteException(e);
 					// reset to what it was before because server failed
 					form.IsSynced = (byte)ObviLio.Data.PreUseCheckUserForm.SyncType.SyncNow;
-					_service.SaveNewUserFormLocallyFromCache();
+					service.SaveNewUserFormLocallyFromCache();
 				}
 			}
 

@@ -107,8 +107,7 @@ namespace FenviRio
         {
             // Dividing by density and truncating, for example 1080 px at density 2.625 gives 411
             // dp.
-            int dp = (int)((pixelValue) / resources.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / resources.DisplayMetrics.Density);
         }
 
         /// <summary>

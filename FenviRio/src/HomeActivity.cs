@@ -28,11 +28,11 @@ namespace FenviRio
 
             SetContentView(Resource.Layout.home);
 
-            AndroidX.Fragment.App.Fragment _menuFragment = new Fragments.AppMenuItemsFragment();
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.fragmentContainer, _menuFragment).Commit();
+            AndroidX.Fragment.App.Fragment menuFragment = new Fragments.AppMenuItemsFragment();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.fragmentContainer, menuFragment).Commit();
 
             string[] permissions = null;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 33)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 permissions = new string[] { Manifest.Permission.Camera, Manifest.Permission.AccessFineLocation, Manifest.Permission.ReadMediaImages };
             }

@@ -78,7 +78,7 @@ namespace FenviRio
                 StartActivity(chooser);
             };
 
-			internalUseDetails.Click += (e, ea) =>
+			internalUseDetails.Click += (sender, args) =>
 			{
 				string okay = this.Resources.GetString(Resource.String.btn_okay);
 				string popuptitle = this.Resources.GetString(Resource.String.deviceStatus);
@@ -93,7 +93,7 @@ namespace FenviRio
 					.Show();
 			};
 
-			btnVersionInformation.Click += (e, ea) =>
+			btnVersionInformation.Click += (sender, args) =>
 			{
 				string okay = this.Resources.GetString(Resource.String.btn_okay);
 				string popuptitle = this.Resources.GetString(Resource.String.TitleVersionDetails);
@@ -121,7 +121,7 @@ namespace FenviRio
 				loginViewModel.SiteID = siteId.Text;
 			};
 
-			GALMEREXSyncManager _galmerexSyncManager = GALMEREXSyncManager.Instance;
+			_ = GALMEREXSyncManager.Instance;
 
 			login.Click += delegate (object sender, EventArgs e) {
 				Login();
@@ -290,7 +290,7 @@ namespace FenviRio
 				{
 					new AlertDialog.Builder(this)
 						.SetIcon(Resource.Drawable.ic_logo)
-						.SetNeutralButton(okay, (sender1, EventArgs) =>
+						.SetNeutralButton(okay, (s, ea) =>
 						{ 
 						})
 						.SetMessage(popupmessage)
@@ -303,7 +303,7 @@ namespace FenviRio
                 {
                     new AlertDialog.Builder(this)
                         .SetIcon(Resource.Drawable.ic_logo)
-                        .SetNeutralButton(okay, (sender1, EventArgs) =>
+                        .SetNeutralButton(okay, (s, ea) =>
                         {
                         })
                         .SetMessage(popupmessage)
@@ -316,7 +316,7 @@ namespace FenviRio
 				{
 					new AlertDialog.Builder(this)
 						.SetIcon(Resource.Drawable.ic_logo)
-						.SetNeutralButton(okay, (sender1, EventArgs) =>
+						.SetNeutralButton(okay, (s, ea) =>
 						{
 						})
 						.SetMessage(popupmessage)
@@ -424,8 +424,8 @@ namespace FenviRio
 			// Nothing is said to be sent when nothing was (no information gathered, or a failure).
 			try
 			{
-				var _service = ServiceContainer.Resolve<IR2CLocalService>();
-				if (!await _service.SendDebugInformation(debugInfo))
+				var service = ServiceContainer.Resolve<IR2CLocalService>();
+				if (!await service.SendDebugInformation(debugInfo))
 					return;
 			}
 			catch (Exception exc)
@@ -466,15 +466,15 @@ namespace FenviRio
 
 			progressIndicator.Visibility = ViewStates.Visible;
 			AppConfig config = GlobalCache.Resolve<AppConfig>();
-			IR2CLocalService _service = ServiceContainer.Resolve<IR2CLocalService>();
+			IR2CLocalService service = ServiceContainer.Resolve<IR2CLocalService>();
 			if (config != null)
 			{
 				/*Flush database and cache when a server URL changes; only the location switch keeps the data*/
 				try
 				{
-					if (_service != null && ((config.ServerURL.Trim() != ServerDataUrl.Trim()) || (config.AuthServerURL.Trim() != ServerAuthUrl.Trim()) || (config.ServerPDFURL.Trim() != ServerPDFURL.Trim())))
+					if (service != null && ((config.ServerURL.Trim() != ServerDataUrl.Trim()) || (config.AuthServerURL.Trim() != ServerAuthUrl.Trim()) || (config.ServerPDFURL.Trim() != ServerPDFURL.Trim())))
 					{
-						await Task.Factory.StartNew(() => _service.FlushDatabase());
+						await Task.Factory.StartNew(() => service.FlushDatabase());
 					}
 				}
 				catch (Exception exc)

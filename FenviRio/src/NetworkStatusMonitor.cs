@@ -30,7 +30,7 @@ namespace FenviRio
             // Starts at Unknown. A null ConnectivityManager would throw at the next line before
             // any other state is set.
             _state = NetworkState.Unknown;
-            var connectivityManager = Android.App.Application.Context.GetSystemService("connectivity") as ConnectivityManager;
+            var connectivityManager = Android.App.Application.Context.GetSystemService(Android.Content.Context.ConnectivityService) as ConnectivityManager;
             NetworkInfo activeConnection = connectivityManager.ActiveNetworkInfo;
             if (activeConnection == null)
             {

@@ -205,7 +205,7 @@ namespace FenviRio
             }
 
             preUseCheckUserForm.Status = (int)Status.InComplete;
-            preUseCheckUserForm.IsSynced = 2;
+            preUseCheckUserForm.IsSynced = (int)UserFormSyncStatus.PendingSync;
             preUseCheckUserForm.Reg = searchRegNumber.Text;
 
             // Strips all whitespace, inner spaces included, e.g. "AB12 CDE " becomes "AB12CDE".

@@ -122,7 +122,7 @@ namespace FenviRio
 							// -1 is MatchParent for both width and height. The signatureView null
 							// check keeps a single view instance, but calling this method again
 							// would add that same view a second time.
-							signatureContainer.AddView(signatureView, -1, -1);
+							signatureContainer.AddView(signatureView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 						}
 						else
 						{
@@ -167,7 +167,7 @@ namespace FenviRio
 										{
 											signatureView = new CaptureSignatureView(this);
 										}
-										signatureContainer.AddView(signatureView, -1, -1);
+										signatureContainer.AddView(signatureView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 									}
 									else
 									{
@@ -200,11 +200,11 @@ namespace FenviRio
 			byte[] byteData;
 			UTF8Encoding encoding = new UTF8Encoding();
 			byteData = encoding.GetBytes(Signature);
-			byte[] data = Base64.Decode(byteData, 0);
-			Bitmap b = BitmapFactory.DecodeByteArray(data, 0, data.Length);
-			if (b != null)
+			byte[] data = Base64.Decode(byteData, Base64Flags.Default);
+			Bitmap signatureBitmap = BitmapFactory.DecodeByteArray(data, 0, data.Length);
+			if (signatureBitmap != null)
 			{
-				signatureImage.SetImageBitmap(b);
+				signatureImage.SetImageBitmap(signatureBitmap);
 				ResizeSignatureImage();
 			}
 		}
@@ -219,13 +219,13 @@ namespace FenviRio
 				{
 					// These are fixed pixel sizes, not dp: 600x400 on tablets and 300x200
 					// otherwise. The 3:2 ratio is the same in both cases.
-					mParam.Width = 600;
-					mParam.Height = 400;
+					mParam.Width = GALMEREXHelper.TABLET_WIDTH;
+					mParam.Height = GALMEREXHelper.TABLET_HEIGHT;
 				}
 				else
 				{
-					mParam.Width = 300;
-					mParam.Height = 200;
+					mParam.Width = GALMEREXHelper.PHONE_WIDTH;
+					mParam.Height = GALMEREXHelper.PHONE_HEIGHT;
 				}
 				signatureImage.LayoutParameters = mParam;
 			}
@@ -243,7 +243,7 @@ namespace FenviRio
 			}
 		}
 
-		public string GetDirectorForSignaturesPath()
+		public string GetDirectoryForSignaturesPath()
 		{
 			var fileDir = new Java.IO.File(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures), "GALMEREX_Signature");
 			if (!fileDir.Exists())
@@ -302,7 +302,7 @@ namespace FenviRio
 
 			new AlertDialog.Builder(this)
 				.SetIcon(Resource.Drawable.GALMEREXAlphaIcon)
-				.SetNeutralButton(yes, (sender, EventArgs) =>
+				.SetNeutralButton(yes, (s, ea) =>
 				{
 					// The user is logged out in preferences before navigating, so OnResume on any
 					// screen that remains sees a logged-out state.
@@ -388,7 +388,7 @@ namespace FenviRio
 					{
 						imagePath = DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss") + ".png";
 					}
-					var folderPath = GetDirectorForSignaturesPath();
+					var folderPath = GetDirectoryForSignaturesPath();
 					imagePath = System.IO.Path.Combine(folderPath, imagePath);
 					signatureView.SaveSignature(imagePath);
 					// The PNG is written first and then read back as Base64. The Base64 string,
@@ -474,7 +474,7 @@ namespace FenviRio
 				// If the user had a stored signature, no canvas existed yet, so one is created
 				// here the first time Clear is pressed.
 				signatureView = new CaptureSignatureView(this);
-				signatureContainer.AddView(signatureView, -1, -1);
+				signatureContainer.AddView(signatureView, ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 			}
 
 			if (user == null)
@@ -527,8 +527,8 @@ namespace FenviRio
 				}
 				// This tests only whether a choice was made, not which one. A vehicle marked
 				// defective still passes, because IsRoadWorthy then holds false rather than null.
-				bool isRoadWorthy = preUseCheckUserForm.IsRoadWorthy.HasValue;
-				if (!isRoadWorthy)
+				bool roadWorthyChosen = preUseCheckUserForm.IsRoadWorthy.HasValue;
+				if (!roadWorthyChosen)
 				{
 					var ok = Resources.GetString(Resource.String.Ok);
 					var msgSelectReportType = Resources.GetString(Resource.String.MsgSelectReportType);
@@ -611,7 +611,7 @@ namespace FenviRio
 				else
 				{
 					string imagePath = DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss") + ".png";
-					var folderPath = GetDirectorForSignaturesPath();
+					var folderPath = GetDirectoryForSignaturesPath();
 					imagePath = System.IO.Path.Combine(folderPath, imagePath);
 					signatureView.SaveSignature(imagePath);
 					string signature = GALMEREXSettings.ConvertSignaturesToBase64(imagePath);
@@ -657,7 +657,7 @@ namespace FenviRio
 				{
 					// Only the first item is stamped with these answer and status codes. The rest
 					// of UserFormItems is saved as it stands.
-					preUseCheckUserFormItem.Answer = 0;
+					preUseCheckUserFormItem.Answer = (int)CheckStatus.FAIL;
 					preUseCheckUserFormItem.Status = 2;
 					preUseCheckUserFormItem.LastModifiedDate = DateTime.Now;
 					if (service != null)
@@ -747,7 +747,7 @@ namespace FenviRio
 
 			new AlertDialog.Builder(this)
 				.SetIcon(Resource.Drawable.GALMEREXAlphaIcon)
-				.SetNeutralButton(yes, (sender, EventArgs) =>
+				.SetNeutralButton(yes, (s, ea) =>
 				{
 					base.OnBackPressed();
 				})

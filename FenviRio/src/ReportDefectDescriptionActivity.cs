@@ -66,8 +66,8 @@ namespace FenviRio
             SetContentView(Resource.Layout.reportDefectPhotoUpload);
 
             //[ Finding all con tols in the UI
-            TextView textView1 = FindViewById<TextView>(Resource.Id.regNumber);
-            TextView textView2 = FindViewById<TextView>(Resource.Id.defectTitle);
+            TextView regNumberText = FindViewById<TextView>(Resource.Id.regNumber);
+            TextView defectTitleText = FindViewById<TextView>(Resource.Id.defectTitle);
             TextView questionIdLabel = FindViewById<TextView>(Resource.Id.questionIdLabel);
             vosaRefText = FindViewById<TextView>(Resource.Id.vosaRefText);
             defectDetails = FindViewById<EditText>(Resource.Id.defectDetailEntry);
@@ -95,21 +95,21 @@ namespace FenviRio
                 if (preUseCheckUserForm != null)
                 {
                     if (!string.IsNullOrWhiteSpace(preUseCheckUserForm.Reg))
-                        textView1.Text = textView1.Text + " (" + preUseCheckUserForm.Reg + ")";
+                        regNumberText.Text = regNumberText.Text + " (" + preUseCheckUserForm.Reg + ")";
                     if (preUseCheckUserForm.UserFormItems != null
                         && preUseCheckUserForm.UserFormItems.Count > 0)
                     {
                         // This flow captures a defect for the primary check, so only the first
                         // item is used. Any further items are ignored.
-                        PreUseCheckUserFormItem task = preUseCheckUserForm.UserFormItems[0];
-                        textView2.Text = task.Title;
-                        if (task.References != null && task.References.Count() > 0 &&
-                            task.References.ElementAt(0) != null)
+                        PreUseCheckUserFormItem formItem = preUseCheckUserForm.UserFormItems[0];
+                        defectTitleText.Text = formItem.Title;
+                        if (formItem.References != null && formItem.References.Count() > 0 &&
+                            formItem.References.ElementAt(0) != null)
                         {
                             // The label reads as "[ Q" followed by the order number and "]", for
                             // example "[ Q7]" for order 7.
-                            questionIdLabel.Text = "[ Q" + task.order.ToString() + "]";
-                            vosaRefText.Text = task.References.ElementAt(0).Instruction;
+                            questionIdLabel.Text = "[ Q" + formItem.order.ToString() + "]";
+                            vosaRefText.Text = formItem.References.ElementAt(0).Instruction;
                         }
                         // The picture folder is only created when some app can handle the camera
                         // intent.
@@ -119,21 +119,21 @@ namespace FenviRio
                         }
 
                         //[ Resolving the existing issues if any exist
-                        if (task.Issues != null && task.Issues.Count() > 0 && task.Issues.ElementAt(0) != null)
+                        if (formItem.Issues != null && formItem.Issues.Count() > 0 && formItem.Issues.ElementAt(0) != null)
                         {
-                            PreUseCheckUserFormItemIssue prevItem = task.Issues.ElementAt(0);
+                            PreUseCheckUserFormItemIssue previousIssue = formItem.Issues.ElementAt(0);
                             // A previously saved issue is marked Rejected as soon as the screen
                             // opens, before the user saves anything. The cancel path in
                             // RevertChanges clears it again.
-                            prevItem.Status = (byte)PreUseUFItemIssueStatus.Rejected;  
-                            defectDetails.Text = prevItem.Description;              
-                            String rawSettingsData = task.Issues.ElementAt(0).Photo;
+                            previousIssue.Status = (byte)PreUseUFItemIssueStatus.Rejected;  
+                            defectDetails.Text = previousIssue.Description;              
+                            String storedPhoto = formItem.Issues.ElementAt(0).Photo;
 
-                            if (!string.IsNullOrWhiteSpace(rawSettingsData))
+                            if (!string.IsNullOrWhiteSpace(storedPhoto))
                             {
                                 // A stored photo is a base64 string and is decoded and scaled in
                                 // LoadPhotoIntoImageView.
-                                LoadPhotoIntoImageView(rawSettingsData);
+                                LoadPhotoIntoImageView(storedPhoto);
                                 
                             }
                         }
@@ -142,11 +142,11 @@ namespace FenviRio
                             // Creating a placeholder issue now means the photo and description
                             // code later can always update Issues[0] instead of adding a second
                             // entry.
-                            PreUseCheckUserFormItemIssue newItem = new PreUseCheckUserFormItemIssue();
-                            newItem.Status = (byte)PreUseUFItemIssueStatus.Open;
-                            if (task.Issues == null)
-                                task.Issues = new System.Collections.Generic.List<PreUseCheckUserFormItemIssue>();
-                            task.Issues.Add(newItem);
+                            PreUseCheckUserFormItemIssue newIssue = new PreUseCheckUserFormItemIssue();
+                            newIssue.Status = (byte)PreUseUFItemIssueStatus.Open;
+                            if (formItem.Issues == null)
+                                formItem.Issues = new System.Collections.Generic.List<PreUseCheckUserFormItemIssue>();
+                            formItem.Issues.Add(newIssue);
                             
                         }
                     }
@@ -390,13 +390,13 @@ namespace FenviRio
                 && primaryUserForm.UserFormItems != null
                 && primaryUserForm.UserFormItems.Count > 0)
             {
-                PreUseCheckUserFormItem task = primaryUserForm.UserFormItems[0];
-                if (task != null)
+                PreUseCheckUserFormItem formItem = primaryUserForm.UserFormItems[0];
+                if (formItem != null)
                 {
-                    task.Answer = null;
-                    if (task.Issues != null)
+                    formItem.Answer = null;
+                    if (formItem.Issues != null)
                     {
-                        task.Issues = null;
+                        formItem.Issues = null;
                     }
                 }
             }
@@ -456,14 +456,14 @@ namespace FenviRio
 
                             {
                                 //[ For now as this is the process of capturing a defect (Primary check):
-                                PreUseCheckUserFormItem task = currentForm.UserFormItems[0];
-                                if (task.Issues != null && task.Issues.Count() > 0 &&
-                                        task.Issues.ElementAt(0) != null)
+                                PreUseCheckUserFormItem formItem = currentForm.UserFormItems[0];
+                                if (formItem.Issues != null && formItem.Issues.Count() > 0 &&
+                                        formItem.Issues.ElementAt(0) != null)
                                 {
                                     // An existing issue, including the placeholder made in
                                     // OnCreate, is marked Rejected and given the new text.
-                                    task.Issues.ElementAt(0).Status = (byte)PreUseUFItemIssueStatus.Rejected;
-                                    task.Issues.ElementAt(0).Description = defectDetails;
+                                    formItem.Issues.ElementAt(0).Status = (byte)PreUseUFItemIssueStatus.Rejected;
+                                    formItem.Issues.ElementAt(0).Description = defectDetails;
                                 }
                                 else
                                 {
@@ -472,8 +472,8 @@ namespace FenviRio
                                     issue.Description = defectDetails;
                                     // This replaces the whole list, which is only reached when
                                     // Issues is null, empty or has a null first entry.
-                                    task.Issues = new System.Collections.Generic.List<PreUseCheckUserFormItemIssue>();
-                                    task.Issues.Add(issue);
+                                    formItem.Issues = new System.Collections.Generic.List<PreUseCheckUserFormItemIssue>();
+                                    formItem.Issues.Add(issue);
                                 }
                                 
                                 // Success requires the form to have at least one item. A form with

@@ -71,7 +71,7 @@ namespace FenviRio
                     // The preference store may not exist yet if the user signs out before OnResume
                     // has run, so it is created on demand here.
                     if (_preference == null)
-                        _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, 0);
+                        _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
                     GALMEREXSettings.LogOutUser(_preference);
                     // Goes back to the existing LoginActivity in the back stack rather than
                     // stacking a new one on top of this screen.
@@ -110,8 +110,8 @@ namespace FenviRio
         {
             base.OnResume();
             PreUseCheckUserForm primaryCheckForm = GlobalCache.Resolve<ObviLio.Data.PreUseCheckUserForm>();
-            IR2CLocalService _service = ServiceContainer.Resolve<IR2CLocalService>();
-            if (primaryCheckForm != null && _service != null)
+            IR2CLocalService service = ServiceContainer.Resolve<IR2CLocalService>();
+            if (primaryCheckForm != null && service != null)
             {
                 // Only a form still marked InProgress is synced. Because the status is changed
                 // before the sync, a later resume skips this block.
@@ -125,7 +125,7 @@ namespace FenviRio
                         primaryCheckForm.IsSynced = (byte)PreUseUFStatus.VPassApproved;
                         // The sync runs off the UI thread, and the await brings execution back to
                         // the activity afterwards.
-                        await Task.Factory.StartNew(() => _service.SyncLocalToServer(primaryCheckForm, true, false, true, null));
+                        await Task.Factory.StartNew(() => service.SyncLocalToServer(primaryCheckForm, true, false, true, null));
                     }
                     catch (Exception ex)
                     {

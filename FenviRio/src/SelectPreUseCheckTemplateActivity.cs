@@ -64,9 +64,9 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogLogoutBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogLogoutTitle);
 
-            var alert = new AlertDialog.Builder(this)
+            new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
-            .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
+            .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
                 // OnResume normally creates the preferences; this covers a dialog answered before
                 // that.
@@ -93,7 +93,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogHomeBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogHomeTitle);
 
-            var alert = new AlertDialog.Builder(this)
+            new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
@@ -179,14 +179,14 @@ namespace FenviRio
 
             // StartNew with a Func<Task<bool>> yields a Task<Task<bool>>. Awaiting it gives the
             // inner task, and .Result then waits on it on the calling thread.
-            Task<Task<bool>> _task = Task.Factory.StartNew<Task<bool>>((Func<Task<bool>>)(() =>
+            Task<Task<bool>> loginCheck = Task.Factory.StartNew<Task<bool>>(() =>
               {
                   return GALMEREXSettings.IsUserLoggedIn(_preference);
-              }));
+              });
 
             // Any resume without a logged-in user sends the screen to login, including a return
             // from a later screen.
-            if ((await _task).Result == false)
+            if ((await loginCheck).Result == false)
             {
                 // user is not logged in , 
                 // open login window.
@@ -208,15 +208,15 @@ namespace FenviRio
 
         public void StartNewPreUseUserForm(long usingTemplateID)
         {
-            PreUseCheckUserForm _userForm = null;
+            PreUseCheckUserForm userForm = null;
 
             IR2CLocalService service = ServiceContainer.Resolve<IR2CLocalService>();
             if (service == null)
             {
 
-                var alert_unknown_error = new AlertDialog.Builder(this)
+                new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_alert)
-                .SetNeutralButton(Resources.GetString(Resource.String.buttonOk), (sender, EventArgs) =>
+                .SetNeutralButton(Resources.GetString(Resource.String.buttonOk), (s, ea) =>
                 {
                     return;
                 })
@@ -231,11 +231,11 @@ namespace FenviRio
             // check if there is new form already registered
             try
             {
-                _userForm = GlobalCache.Resolve<PreUseCheckUserForm>();
+                userForm = GlobalCache.Resolve<PreUseCheckUserForm>();
                 // A form already in the cache is never reused; every template pick builds a fresh
                 // one below.
-                if (_userForm != null)
-                    _userForm = null;
+                if (userForm != null)
+                    userForm = null;
             }
             catch (SystemException exc)
             {
@@ -253,35 +253,35 @@ namespace FenviRio
             }
 
             // A null form from the service ends the method without a message or navigation.
-            _userForm = service.CreateUserFormUsingTemplate(usingTemplateID);
+            userForm = service.CreateUserFormUsingTemplate(usingTemplateID);
 
-            if (_userForm != null)
+            if (userForm != null)
             {
                 // Without a cached AppUser the form gets no user id, name or signature.
                 if (loggedInUser != null)
                 {
-                    _userForm.UserID = loggedInUser.UserId;
-                    _userForm.DisplayName = loggedInUser.Name;
-                    _userForm.UserName = loggedInUser.Username;
-                    _userForm.AutoLoginID = loggedInUser.AutoLoginID;
+                    userForm.UserID = loggedInUser.UserId;
+                    userForm.DisplayName = loggedInUser.Name;
+                    userForm.UserName = loggedInUser.Username;
+                    userForm.AutoLoginID = loggedInUser.AutoLoginID;
 
                     // A blank signature on the user leaves the form's own signature unchanged.
                     if (!string.IsNullOrWhiteSpace(loggedInUser.Signature))
-                        _userForm.Signature = loggedInUser.Signature;
+                        userForm.Signature = loggedInUser.Signature;
                 }
 
-                _userForm.OdometerReading = "";
-                _userForm.Reg = "";
-                _userForm.Status = 1;
-                _userForm.IsSynced = (byte)UserFormSyncStatus.PendingSync;
+                userForm.OdometerReading = "";
+                userForm.Reg = "";
+                userForm.Status = (int)Status.InComplete;
+                userForm.IsSynced = (byte)UserFormSyncStatus.PendingSync;
 
                 // Items are created after the form exists, because they are keyed by its Id and
                 // its TemplateFormId.
-                _userForm.UserFormItems = service.CreateUserFormItemsUsingTemplate(_userForm.Id, _userForm.TemplateFormId);
+                userForm.UserFormItems = service.CreateUserFormItemsUsingTemplate(userForm.Id, userForm.TemplateFormId);
 
                 // The intent carries only a title, so the cache is the only way this form reaches
                 // the next screen. It must be registered before StartActivity.
-                GlobalCache.Register<PreUseCheckUserForm>(_userForm);
+                GlobalCache.Register<PreUseCheckUserForm>(userForm);
 
                 Intent intent = new Intent(BaseContext, typeof(StartNewPreUseCheckActivity));
                 intent.PutExtra("Title", "New PreUse Check");
@@ -306,7 +306,7 @@ namespace FenviRio
             else
             {
 
-                var alert_unknown_error = new AlertDialog.Builder(this)
+                new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_alert)
                 .SetNeutralButton(Resources.GetString(Resource.String.buttonOk), (s, ea) =>
                 {
@@ -327,9 +327,9 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogBackBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogBackTitle);
 
-            var alert = new AlertDialog.Builder(this)
+            new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
-            .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
+            .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
                 // Going back happens only on Yes; No leaves the screen as it is.
                 base.OnBackPressed();

@@ -63,7 +63,7 @@ namespace FenviRio
             Button dateButton = FindViewById<Button>(Resource.Id.dateButton);
             Button homeButton = FindViewById<Button>(Resource.Id.homeButton);
             Button logoutButton = FindViewById<Button>(Resource.Id.logoutButton);
-            Button SearchButton = FindViewById<Button>(Resource.Id.submitButton);
+            Button submitButton = FindViewById<Button>(Resource.Id.submitButton);
             Button scannerButton = FindViewById<Button>(Resource.Id.scannerButton);
 
             searchRegNumber.ClearFocus();
@@ -87,7 +87,7 @@ namespace FenviRio
                 SetContentView(platformView);
             };
 
-            SearchButton.Click += SearchButtonClickEventHandler;
+            submitButton.Click += SubmitButtonClickEventHandler;
             logoutButton.Click += LogoutButtonOnClick;
             homeButton.Click += HomeButtonOnClick;
             dateButton.Click += delegate
@@ -106,7 +106,7 @@ namespace FenviRio
         private void Scanner_BarcodeCaptured(object sender, BarcodeCapturedEventArgs e)
         {
             // View changes must run on the UI thread, whichever thread raises the capture event.
-            RunOnUiThread(new Action(() =>
+            RunOnUiThread(() =>
             {
                 _scanner.TurnOffTorch();
 
@@ -118,29 +118,28 @@ namespace FenviRio
                 // EditText.
                 searchRegNumber.Text = e.BarcodeCaptured;
                 Toast.MakeText(this, toastText, ToastLength.Long).Show();
-            }));
+            });
         }
 
         /// <summary>
         /// Handles the Click event of the searchButton control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
-        /// <param name="args">The <see cref="System.EventArgs"/> instance containing the event data.</param>
-        private void SearchButtonClickEventHandler(Object sender, EventArgs e)
+        /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
+        private void SubmitButtonClickEventHandler(Object sender, EventArgs e)
         {
             // Whitespace-only registration or date text counts as empty.
             if (string.IsNullOrWhiteSpace(searchRegNumber.Text) ||
                 string.IsNullOrWhiteSpace(dateDisplay.Text))
             {
 
-                // Despite its name, message holds the OK button label.
-                string message = Resources.GetString(Resource.String.buttonOk);
+                string ok = Resources.GetString(Resource.String.buttonOk);
                 string body = Resources.GetString(Resource.String.SearchErrorBody);
                 string title = Resources.GetString(Resource.String.SearchErrorTitle);
 
-                var alert = new AlertDialog.Builder(this)
+                new AlertDialog.Builder(this)
                     .SetIcon(Resource.Drawable.ic_alert)
-                    .SetNeutralButton(message, (sender1, EventArgs) =>
+                    .SetNeutralButton(ok, (s, ea) =>
                     {
                         return;
                     })
@@ -154,14 +153,14 @@ namespace FenviRio
                 InputMethodManager input = (InputMethodManager)this.GetSystemService(Context.InputMethodService);
                 input.HideSoftInputFromWindow(searchRegNumber.WindowToken, HideSoftInputFlags.NotAlways);
 
-                SearchPreCheckUserForms();
+                StartMileageUpdate();
             }
         }
 
         /// <summary>
-        /// Searches the pre check user forms.
+        /// Starts a mileage update: a new mileage form for the typed registration and date.
         /// </summary>
-        private void SearchPreCheckUserForms()
+        private void StartMileageUpdate()
         {
 
             // check if there is new form already registered. 
@@ -188,19 +187,19 @@ namespace FenviRio
                 !ObviLioSettings.IsLocationCancelled)
             {
 
-                float _lat = SharedPreferences.GetFloat("PREF_LOCATION_LAT", 0);
-                float _long = SharedPreferences.GetFloat("PREF_LOCATION_LONG", 0);
+                float latitude = SharedPreferences.GetFloat("PREF_LOCATION_LAT", 0);
+                float longitude = SharedPreferences.GetFloat("PREF_LOCATION_LONG", 0);
 
                 // Zero means no stored fix. A position with either coordinate exactly 0 is also
                 // left off the form.
-                if (_lat != 0 && _long != 0)
+                if (latitude != 0 && longitude != 0)
                 {
-                    preUseCheckUserForm.Latitude = _lat;
-                    preUseCheckUserForm.Longitude = _long;
+                    preUseCheckUserForm.Latitude = latitude;
+                    preUseCheckUserForm.Longitude = longitude;
                 }
             }
 
-            preUseCheckUserForm.Status = 1;
+            preUseCheckUserForm.Status = (int)Status.InComplete;
             preUseCheckUserForm.IsSynced = (byte)UserFormSyncStatus.PendingSync;
             preUseCheckUserForm.Reg = searchRegNumber.Text;
             // All whitespace is stripped, including inner spaces: "AB 12 C" becomes "AB12C".
@@ -240,7 +239,7 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogHomeBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogHomeTitle);
 
-            var alert = new AlertDialog.Builder(this)
+            new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
             .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
@@ -279,7 +278,7 @@ namespace FenviRio
         private void UpdateDisplay()
         {
             // "d" is the current culture's short date pattern; the parse in
-            // SearchPreCheckUserForms depends on it.
+            // StartMileageUpdate depends on it.
             dateDisplay.Text = date.ToString("d");
         }
 
@@ -312,9 +311,9 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogBackBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogBackTitle);
 
-            var alert = new AlertDialog.Builder(this)
+            new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
-            .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
+            .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
                 base.OnBackPressed();
             })
@@ -335,9 +334,9 @@ namespace FenviRio
             string BODY = Resources.GetString(Resource.String.MessageDialogLogoutBody);
             string TITLE = Resources.GetString(Resource.String.MessageDialogLogoutTitle);
 
-            var alert = new AlertDialog.Builder(this)
+            new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.ic_alert)
-            .SetNeutralButton(BUTTON_YES, (sender, EventArgs) =>
+            .SetNeutralButton(BUTTON_YES, (s, ea) =>
             {
                 GALMEREXSettings.LogOutUser(this.SharedPreferences);
                 AndroidNavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
@@ -361,14 +360,14 @@ namespace FenviRio
             // called at every 1 second
             InitializeLocationManager(1000, true);
 
-            Task<Task<bool>> _task = Task.Factory.StartNew<Task<bool>>((Func<Task<bool>>)(() =>
+            Task<Task<bool>> loginCheck = Task.Factory.StartNew<Task<bool>>(() =>
             {
                 return GALMEREXSettings.IsUserLoggedIn(this.SharedPreferences);
-            }));
+            });
 
             // Any resume without a logged-in user, including a return from the scanner's host or a
             // later screen, sends the app to login.
-            if ((await _task).Result == false)
+            if ((await loginCheck).Result == false)
             {
                 // user is not logged in , 
                 // open login window.

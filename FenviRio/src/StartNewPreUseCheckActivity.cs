@@ -70,7 +70,7 @@ namespace FenviRio
 
             // Detach before attaching so repeated taps leave only one capture handler on the
             // shared scanner; otherwise one scan would fire several times.
-            FindViewById<Button>(Resource.Id.barcode_btn).Click += async (e, h) =>
+            FindViewById<Button>(Resource.Id.barcode_btn).Click += async (sender, e) =>
             {
                 _scanner.BarcodeCapturedEvent -= Scanner_BarcodeCaptured;
                 _scanner.BarcodeCapturedEvent += Scanner_BarcodeCaptured;
@@ -165,7 +165,7 @@ namespace FenviRio
 
             var alert = new Android.App.AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertLeave, (sender, EventArgs) =>
+            alert.SetNeutralButton(alertLeave, (s, ea) =>
             {
                 GALMEREXSettings.LogOutUser(SharedPreferences);
                 AndroidX.Core.App.NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
@@ -194,7 +194,7 @@ namespace FenviRio
 
                 var alert = new Android.App.AlertDialog.Builder(this);
                 alert.SetIcon(Resource.Drawable.ic_launcher);
-                alert.SetNeutralButton(alertOk, (sender1, EventArgs) => { });
+                alert.SetNeutralButton(alertOk, (s, ea) => { });
                 alert.SetMessage(alertMessage);
                 alert.SetTitle(alertTitle);
                 alert.Show();
@@ -242,10 +242,10 @@ namespace FenviRio
 
                         // The date shown on screen replaces ReportDate and TimeStamp set above;
                         // CheckStartTime keeps the actual current time.
-                        DateTime Dates = DateTime.Now;
-                        DateTime.TryParse(dateDisplay.Text, out Dates);
-                        preUseCheckUserForm.ReportDate = Dates;
-                        preUseCheckUserForm.TimeStamp = Dates;
+                        DateTime reportDate = DateTime.Now;
+                        DateTime.TryParse(dateDisplay.Text, out reportDate);
+                        preUseCheckUserForm.ReportDate = reportDate;
+                        preUseCheckUserForm.TimeStamp = reportDate;
 
 
                         var intent = new Intent(this.BaseContext, typeof(CompleteNewPreUseCheckItemsActivity));
@@ -282,7 +282,7 @@ namespace FenviRio
 
             var alert = new Android.App.AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertLeave, (sender, EventArgs) =>
+            alert.SetNeutralButton(alertLeave, (s, ea) =>
             {
                 base.OnBackPressed();
             });

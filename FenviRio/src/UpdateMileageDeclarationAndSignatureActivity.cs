@@ -375,13 +375,13 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
             var lp = signatureImage.LayoutParameters; // get current params
             if (GALMEREXHelper.DetectDeviceIsTablet(Resources))
             {
-                lp.Width = 600; // set your width
-                lp.Height = 400; // set your height
+                lp.Width = GALMEREXHelper.TABLET_WIDTH; // set your width
+                lp.Height = GALMEREXHelper.TABLET_HEIGHT; // set your height
             }
             else
             {
-                lp.Width = 300;
-                lp.Height = 200;
+                lp.Width = GALMEREXHelper.PHONE_WIDTH;
+                lp.Height = GALMEREXHelper.PHONE_HEIGHT;
             }
 
             signatureImage.LayoutParameters = lp; // assign
@@ -407,7 +407,7 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
     /// Builds the same folder again and recreates it if it was removed after OnCreate. The save
     /// paths depend on this, not on the cached _dir.
     /// </summary>
-    public string GetDirectorForSignaturesPath()
+    public string GetDirectoryForSignaturesPath()
     {
         File directory = new Java.IO.File(Android.OS.Environment
             .GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures), "GALMEREX_Signature");
@@ -476,7 +476,7 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
         new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.warning)
-            .SetNeutralButton(alertYes, new EventHandler<DialogClickEventArgs>(delegate
+            .SetNeutralButton(alertYes, delegate
             {
                 if (_preference == null)
                 {
@@ -486,8 +486,8 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
                 FenviRio.Classes.GALMEREXSettings.LogOutUser(_preference);
                 NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
-            }))
-            .SetNegativeButton(alertNo, new EventHandler<DialogClickEventArgs>(delegate { }))
+            })
+            .SetNegativeButton(alertNo, delegate { })
             .SetMessage(alertMessage)
             .SetTitle(alertTitle)
             .Show();
@@ -502,11 +502,11 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
         new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.warning)
-            .SetNeutralButton(alertYes, new EventHandler<DialogClickEventArgs>(delegate
+            .SetNeutralButton(alertYes, delegate
             {
                 NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity)));
-            }))
-            .SetNegativeButton(alertNo, new EventHandler<DialogClickEventArgs>(delegate { }))
+            })
+            .SetNegativeButton(alertNo, delegate { })
             .SetMessage(alertMessage)
             .SetTitle(alertTitle)
             .Show();
@@ -536,7 +536,7 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
                 new AlertDialog.Builder(this)
                     .SetIcon(Resource.Drawable.warning)
-                    .SetNeutralButton(btnOkResult, new EventHandler<DialogClickEventArgs>(delegate { }))
+                    .SetNeutralButton(btnOkResult, delegate { })
                     .SetMessage(alertMessage)
                     .SetTitle(alertTitle)
                     .Show();
@@ -555,31 +555,31 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
                     }
                 }
 
-                string uri;
+                string imagePath;
                 if (user != null)
                 {
                     // The name uses a 12-hour clock ("hh") and has no AM/PM. Two saves in the same
                     // second, or at the same clock time twelve hours apart, get the same file
                     // name.
-                    uri = $"{user.Username}_{DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss")}.png";
+                    imagePath = $"{user.Username}_{DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss")}.png";
                 }
                 else
                 {
-                    uri = $"{DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss")}.png";
+                    imagePath = $"{DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss")}.png";
                 }
 
-                uri = Path.Combine(GetDirectorForSignaturesPath(), uri);
+                imagePath = Path.Combine(GetDirectoryForSignaturesPath(), imagePath);
                 // The file must be written before the Base64 conversion below, because the
                 // conversion reads it back from this path.
-                signatureView.SaveSignature(uri);
+                signatureView.SaveSignature(imagePath);
 
 
-                var base64String = FenviRio.Classes.GALMEREXSettings.ConvertSignaturesToBase64(uri);
+                var base64String = FenviRio.Classes.GALMEREXSettings.ConvertSignaturesToBase64(imagePath);
 
                 if (user != null)
                 {
                     user.Signature = base64String;
-                    user.ImageUrl = uri;
+                    user.ImageUrl = imagePath;
 
                     // Hands the changed user to the local service so later screens see the new
                     // signature. Without this, only this activity's reference would hold it.
@@ -600,16 +600,16 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
                 if (preUseCheckUserForm != null)
                 {
                     preUseCheckUserForm.Signature = base64String;
-                    preUseCheckUserForm.ImageUrl = uri;
+                    preUseCheckUserForm.ImageUrl = imagePath;
                     // SavedSignature stays true from here on. Clearing the canvas empties
                     // Signature but does not reset this flag.
                     preUseCheckUserForm.SavedSignature = true; //Always flag as saved because user now has a new signature saved
                 }
 
-                /* Now delete the initial uri created to signature - we always use the latest signature field that is user.Signature or userpreusecheckform.Signature */
+                /* Now delete the initial file created for the signature - we always use the latest signature field that is user.Signature or userpreusecheckform.Signature */
                 try
                 {
-                    System.IO.File.Delete(uri);
+                    System.IO.File.Delete(imagePath);
                 }
                 catch
                 {
@@ -636,7 +636,7 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
         new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.warning)
-            .SetNeutralButton(btnOkResult, new EventHandler<DialogClickEventArgs>(delegate { }))
+            .SetNeutralButton(btnOkResult, delegate { })
             .SetMessage(alertMessage)
             .SetTitle(alertTitle)
             .Show();
@@ -732,7 +732,7 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
                 new AlertDialog.Builder(this)
                     .SetIcon(Resource.Drawable.warning)
-                    .SetNeutralButton(btnOkResult, new EventHandler<DialogClickEventArgs>(delegate { }))
+                    .SetNeutralButton(btnOkResult, delegate { })
                     .SetMessage(alertMessage)
                     .SetTitle(alertTitle)
                     .Show();
@@ -790,17 +790,17 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
                 new AlertDialog.Builder(this)
                     .SetIcon(Resource.Drawable.warning)
-                    .SetNeutralButton(btnOkResult, new EventHandler<DialogClickEventArgs>(delegate { }))
+                    .SetNeutralButton(btnOkResult, delegate { })
                     .SetMessage(alertMessage)
                     .SetTitle(alertTitle)
                     .Show();
             }
             else //We start saving the signature first by writing to the dir then update the user form
             {
-                var uri = $"{DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss")}.png";
-                uri = Path.Combine(GetDirectorForSignaturesPath(), uri);
-                signatureView.SaveSignature(uri);
-                var base64String = FenviRio.Classes.GALMEREXSettings.ConvertSignaturesToBase64(uri);
+                var imagePath = $"{DateTime.Now.ToString("MM_dd_yyyy_hh_mm_ss")}.png";
+                imagePath = Path.Combine(GetDirectoryForSignaturesPath(), imagePath);
+                signatureView.SaveSignature(imagePath);
+                var base64String = FenviRio.Classes.GALMEREXSettings.ConvertSignaturesToBase64(imagePath);
 
                 /*Load signature and display */
                 LoadSignature(base64String);
@@ -818,14 +818,14 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
                 if (preUseCheckUserForm != null)
                 {
                     preUseCheckUserForm.Signature = base64String;
-                    preUseCheckUserForm.ImageUrl = uri;
+                    preUseCheckUserForm.ImageUrl = imagePath;
                     preUseCheckUserForm.SavedSignature = true; //Always flag as saved because user now has a new signature saved
                 }
 
-                /* Now delete the initial uri created to signature - we always use the latest signature field that is user.Signature or userpreusecheckform.Signature */
+                /* Now delete the initial file created for the signature - we always use the latest signature field that is user.Signature or userpreusecheckform.Signature */
                 try
                 {
-                    System.IO.File.Delete(uri);
+                    System.IO.File.Delete(imagePath);
                 }
                 catch
                 {
@@ -938,8 +938,8 @@ public class UpdateMileageDeclarationAndSignatureActivity : Activity, ILocationL
 
         new AlertDialog.Builder(this)
             .SetIcon(Resource.Drawable.warning)
-            .SetNeutralButton(alertYes, new EventHandler<DialogClickEventArgs>(delegate { base.OnBackPressed(); }))
-            .SetNegativeButton(alertNo, new EventHandler<DialogClickEventArgs>(delegate { }))
+            .SetNeutralButton(alertYes, delegate { base.OnBackPressed(); })
+            .SetNegativeButton(alertNo, delegate { })
             .SetMessage(alertMessage)
             .SetTitle(alertTitle)
             .Show();

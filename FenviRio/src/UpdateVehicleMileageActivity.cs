@@ -175,7 +175,7 @@ namespace FenviRio
                 {
                     int mileage = 0;
                     int.TryParse(odoReading.Text, out mileage);
-                    SubmitPreUserCheckForm();
+                    SubmitPreUseCheckForm();
                 }
             }
             catch (SystemException se)
@@ -188,7 +188,7 @@ namespace FenviRio
         /// async void means exceptions thrown after the first await are not seen by
         /// SignButtonOnClick's catch, and the caller does not wait for the save to finish.
         /// </summary>
-        private async void SubmitPreUserCheckForm()
+        private async void SubmitPreUseCheckForm()
         {
             if (preUseCheckUserForm == null)
             {

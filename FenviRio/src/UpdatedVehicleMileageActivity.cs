@@ -59,7 +59,7 @@ namespace FenviRio
 
             var alert = new AlertDialog.Builder(this);
             alert.SetIcon(Resource.Drawable.ic_launcher);
-            alert.SetNeutralButton(alertLeave, (sender, EventArgs) =>
+            alert.SetNeutralButton(alertLeave, (s, ea) =>
             {
                 if (_preference == null)
                 {
@@ -102,29 +102,29 @@ namespace FenviRio
             base.OnResume();
 
             PreUseCheckUserForm preUseCheckUserForm = null;
-            IR2CLocalService _service = null;
+            IR2CLocalService service = null;
             try
             {
                 preUseCheckUserForm = GlobalCache.Resolve<PreUseCheckUserForm>();
-                _service = ServiceContainer.Resolve<IR2CLocalService>();
+                service = ServiceContainer.Resolve<IR2CLocalService>();
             }
             catch (Exception ex)
             {
                 ConsoleWriter.WriteException(ex);
             }
 
-            if (preUseCheckUserForm != null && _service != null)
+            if (preUseCheckUserForm != null && service != null)
             {
-                if (preUseCheckUserForm.IsSynced == 2)
+                if (preUseCheckUserForm.IsSynced == (int)PreUseCheckUserForm.SyncType.SyncNow)
                 {
                     try
                     {
                         // The status changes before the sync starts, so a second resume while it
                         // runs does not start a second sync of the same form.
-                        preUseCheckUserForm.IsSynced = 4;
+                        preUseCheckUserForm.IsSynced = (int)PreUseCheckUserForm.SyncType.Synced;
                         // Runs off the UI thread; a failure is only logged and the screen stays as
                         // it is.
-                        await Task.Factory.StartNew(() => _service.SyncLocalToServer(preUseCheckUserForm, true, false, false, null));
+                        await Task.Factory.StartNew(() => service.SyncLocalToServer(preUseCheckUserForm, true, false, false, null));
                     }
                     catch (Exception ex)
                     {

@@ -114,13 +114,13 @@ namespace FenviRio
                 var layout = signatureImage.LayoutParameters;
                 if (GALMEREXHelper.DetectDeviceIsTablet(Resources))
                 {
-                    layout.Width = 600;
-                    layout.Height = 400;
+                    layout.Width = GALMEREXHelper.TABLET_WIDTH;
+                    layout.Height = GALMEREXHelper.TABLET_HEIGHT;
                 }
                 else
                 {
-                    layout.Width = 300;
-                    layout.Height = 200;
+                    layout.Width = GALMEREXHelper.PHONE_WIDTH;
+                    layout.Height = GALMEREXHelper.PHONE_HEIGHT;
                 }
                 signatureImage.LayoutParameters = layout;
             }

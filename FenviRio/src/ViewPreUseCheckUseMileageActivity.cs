@@ -47,10 +47,10 @@ namespace FenviRio
             Button backButton = FindViewById<Button>(Resource.Id.back);
             Button nextButton = FindViewById<Button>(Resource.Id.next);
 
-            homeButton.Click += new EventHandler(homeButton_Click);
-            logoutButton.Click += new EventHandler(logoutButton_Click);
-            backButton.Click += new EventHandler(backButton_Click);
-            nextButton.Click += new EventHandler(nextButton_Click);
+            homeButton.Click += homeButton_Click;
+            logoutButton.Click += logoutButton_Click;
+            backButton.Click += backButton_Click;
+            nextButton.Click += nextButton_Click;
 
             try
             {
@@ -116,13 +116,13 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(YesButton, (sender, EventArgs) =>
+                .SetNeutralButton(YesButton, (s, ea) =>
                 {
                     // Preferences may still be null if logout is tapped before OnResume has loaded
                     // them.
                     if (_preference == null)
                     {
-                        _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, (FileCreationMode)FileCreationMode.Private);
+                        _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
                     }
                     GALMEREXSettings.LogOutUser(_preference);
                     // Navigating up to login takes the user out of this screen after the session
@@ -144,7 +144,7 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(YesButton, (sender, EventArgs) =>
+                .SetNeutralButton(YesButton, (s, ea) =>
                 {
                     NavUtils.NavigateUpTo(this, new Intent(this, typeof(HomeActivity)));
                 })
@@ -159,16 +159,16 @@ namespace FenviRio
             base.OnResume();
             if (_preference == null)
             {
-                _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, (FileCreationMode)FileCreationMode.Private);
+                _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
             }
 
             // The login check runs off the UI thread. The awaited value is a Task, so .Result on
             // it does not block.
-            bool flag = (await Task.Factory.StartNew(() => GALMEREXSettings.IsUserLoggedIn(_preference))).Result;
+            bool isLoggedIn = (await Task.Factory.StartNew(() => GALMEREXSettings.IsUserLoggedIn(_preference))).Result;
 
             // A user who logged out elsewhere is sent to login every time this screen returns to
             // the foreground.
-            if (!flag)
+            if (!isLoggedIn)
             {
                 NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
             }
@@ -186,7 +186,7 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(YesButton, (sender, EventArgs) =>
+                .SetNeutralButton(YesButton, (s, ea) =>
                 {
                     base.OnBackPressed();
                 })

@@ -63,10 +63,10 @@ namespace FenviRio
             preUseCheckUserFormListView.ItemClick += preUseCheckUserFormListView_ItemClick;
             preUseCheckUserFormDefectListView.SetOnTouchListener(this);
             preUseCheckUserFormDefectListView.ItemClick += preUseCheckUserFormDefectListView_ItemClick;
-            homeButton.Click += new EventHandler(homeButton_Click);
-            logoutButton.Click += new EventHandler(logoutButton_Click);
-            backButton.Click += new EventHandler(backButton_Click);
-            nextButton.Click += new EventHandler(nextButton_Click);
+            homeButton.Click += homeButton_Click;
+            logoutButton.Click += logoutButton_Click;
+            backButton.Click += backButton_Click;
+            nextButton.Click += nextButton_Click;
 
             if (ObviLioSettings.PreUseCheckUserForm != null)
             {
@@ -89,7 +89,7 @@ namespace FenviRio
 
                     // Items whose Answer is 0 form the defect list. With no such items the defect
                     // section is hidden below.
-                    preUseCheckUserFormItemDefectList = ObviLioSettings.PreUseCheckUserForm.UserFormItems.Where(u => u.Answer == 0).ToList();
+                    preUseCheckUserFormItemDefectList = ObviLioSettings.PreUseCheckUserForm.UserFormItems.Where(u => u.Answer == (int)ObviLio.Data.CheckStatus.FAIL).ToList();
 
                     if (ObviLioSettings.PreUseCheckUserForm.UserFormItems != null && ObviLioSettings.PreUseCheckUserForm.UserFormItems.Count > 0)
                     {
@@ -103,10 +103,10 @@ namespace FenviRio
                         // and height 0 let the weight decide its size.
                         defectLayout.Visibility = ViewStates.Gone;
                         preUseCheckUserFormListView.Visibility = ViewStates.Gone;
-                        LinearLayout.LayoutParams layoutParams1 = (LinearLayout.LayoutParams)preUseCheckDefectMainLayout.LayoutParameters;
-                        layoutParams1.Weight = 2;
-                        layoutParams1.Height = 0;
-                        preUseCheckDefectMainLayout.LayoutParameters = layoutParams1;
+                        LinearLayout.LayoutParams defectListLayoutParams = (LinearLayout.LayoutParams)preUseCheckDefectMainLayout.LayoutParameters;
+                        defectListLayoutParams.Weight = 2;
+                        defectListLayoutParams.Height = 0;
+                        preUseCheckDefectMainLayout.LayoutParameters = defectListLayoutParams;
                     }
 
                     if (preUseCheckUserFormItemDefectList != null && preUseCheckUserFormItemDefectList.Count > 0)
@@ -126,10 +126,10 @@ namespace FenviRio
                     // weight. Otherwise it is sized from its rows so that both lists fit.
                     if (preUseCheckDefectMainLayout.Visibility == ViewStates.Gone)
                     {
-                        LinearLayout.LayoutParams layoutParams2 = (LinearLayout.LayoutParams)preUseCheckMainLayout.LayoutParameters;
-                        layoutParams2.Weight = 2;
-                        layoutParams2.Height = 0;
-                        preUseCheckMainLayout.LayoutParameters = layoutParams2;
+                        LinearLayout.LayoutParams mainListLayoutParams = (LinearLayout.LayoutParams)preUseCheckMainLayout.LayoutParameters;
+                        mainListLayoutParams.Weight = 2;
+                        mainListLayoutParams.Height = 0;
+                        preUseCheckMainLayout.LayoutParameters = mainListLayoutParams;
                     }
                     else
                     {
@@ -172,26 +172,26 @@ namespace FenviRio
                     return;
 
                 var view = e.View as LinearLayout;
-                LinearLayout insplLayout = null;
+                LinearLayout detailLayout = null;
 
                 if (view != null)
                 {
-                    insplLayout = view.GetChildAt(1) as LinearLayout;
+                    detailLayout = view.GetChildAt(1) as LinearLayout;
 
                     var item = view.GetChildAt(0);
                 }
 
-                if (insplLayout != null)
+                if (detailLayout != null)
                 {
-                    if (insplLayout.Visibility == ViewStates.Gone)
+                    if (detailLayout.Visibility == ViewStates.Gone)
                     {
-                        insplLayout.Visibility = ViewStates.Visible;
+                        detailLayout.Visibility = ViewStates.Visible;
                         _viewPreUseCheckUserFormDefectAdapter.SetSelectedPosition(e.Position);
                         defectIndex = e.Position;
                     }
                     else
                     {
-                        insplLayout.Visibility = ViewStates.Gone;
+                        detailLayout.Visibility = ViewStates.Gone;
                         _viewPreUseCheckUserFormDefectAdapter.SetSelectedPosition(-1);
                         defectIndex = -1;
                     }
@@ -241,11 +241,11 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(YesButton, (sender, EventArgs) =>
+                .SetNeutralButton(YesButton, (s, ea) =>
                 {
                     if (_preference == null)
                     {
-                        _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, (FileCreationMode)FileCreationMode.Private);
+                        _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
                     }
                     FenviRio.Classes.GALMEREXSettings.LogOutUser(_preference);
                     // The cached form and form list are cleared on logout and on going home, so a
@@ -269,7 +269,7 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(YesButton, (sender, EventArgs) =>
+                .SetNeutralButton(YesButton, (s, ea) =>
                 {
                     ObviLioSettings.DisposePreUseCheckUserForm();
                     ObviLioSettings.DisposePreUseCheckUserForms();
@@ -293,24 +293,24 @@ namespace FenviRio
                     return;
 
                 var view = e.View as LinearLayout;
-                LinearLayout insplLayout = null;
+                LinearLayout detailLayout = null;
 
                 if (view != null)
                 {
-                    insplLayout = view.GetChildAt(1) as LinearLayout;
+                    detailLayout = view.GetChildAt(1) as LinearLayout;
                 }
 
-                if (insplLayout != null)
+                if (detailLayout != null)
                 {
-                    if (insplLayout.Visibility == ViewStates.Gone)
+                    if (detailLayout.Visibility == ViewStates.Gone)
                     {
-                        insplLayout.Visibility = ViewStates.Visible;
+                        detailLayout.Visibility = ViewStates.Visible;
                         _viewPreUseCheckUserFormAdapter.SetSelectedPosition(e.Position);
                         index = e.Position;
                     }
                     else
                     {
-                        insplLayout.Visibility = ViewStates.Gone;
+                        detailLayout.Visibility = ViewStates.Gone;
                         _viewPreUseCheckUserFormAdapter.SetSelectedPosition(-1);
                         index = -1;
                     }
@@ -350,7 +350,7 @@ namespace FenviRio
 
             new AlertDialog.Builder(this)
                 .SetIcon(Resource.Drawable.ic_launcher)
-                .SetNeutralButton(YesButton, (sender, EventArgs) =>
+                .SetNeutralButton(YesButton, (s, ea) =>
                 {
                     // Only the single cached form is cleared when going back, so the browse list
                     // it came from stays available.
@@ -368,13 +368,13 @@ namespace FenviRio
             base.OnResume();
             if (_preference == null)
             {
-                _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, (FileCreationMode)FileCreationMode.Private);
+                _preference = ApplicationContext.GetSharedPreferences(ObviLioSettings.APP_NAME, FileCreationMode.Private);
             }
 
             // Same login check as on the mileage screen: a logged-out user is sent to login.
-            bool flag = (await Task.Factory.StartNew(() => GALMEREXSettings.IsUserLoggedIn(_preference))).Result;
+            bool isLoggedIn = (await Task.Factory.StartNew(() => GALMEREXSettings.IsUserLoggedIn(_preference))).Result;
 
-            if (!flag)
+            if (!isLoggedIn)
             {
                 NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
             }

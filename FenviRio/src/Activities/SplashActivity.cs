@@ -53,7 +53,7 @@ namespace FenviRio.Activities
                 }).Result)
                 {
                     // Reading Instance brings the sync manager into being before Home opens.
-                    var  _sync = GALMEREXSyncManager.Instance;
+                    _ = GALMEREXSyncManager.Instance;
                     RunOnUiThread(() =>
                     {
                         this.StartActivity(new Intent(this, typeof(HomeActivity)));

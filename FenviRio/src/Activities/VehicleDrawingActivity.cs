@@ -70,7 +70,7 @@ public class VehicleDrawingActivity : AndroidX.Fragment.App.FragmentActivity
         try
         {
             preUseCheckUserForm = ObviLio.Cache.GlobalCache.Resolve<PreUseCheckUserForm>();
-            var prevUserFormItems = ObviLio.Cache.GlobalCache.Resolve<PreUseCheckUserFormItem>();
+            _ = ObviLio.Cache.GlobalCache.Resolve<PreUseCheckUserFormItem>();
 
         }
         catch (SystemException ex)
@@ -195,12 +195,12 @@ public class VehicleDrawingActivity : AndroidX.Fragment.App.FragmentActivity
     {
         string yes = Resources.GetString(Resource.String.Yes);
         string no = Resources.GetString(Resource.String.No);
-        string resourceText = Resources.GetString(Resource.String.logoutconfirmationtext);
-        string labelText = Resources.GetString(Resource.String.labelLogout);
+        string message = Resources.GetString(Resource.String.logoutconfirmationtext);
+        string title = Resources.GetString(Resource.String.labelLogout);
 
         new Android.App.AlertDialog.Builder(this)
                                 .SetIcon(Resource.Drawable.AppLogo)
-                                .SetNeutralButton(yes, delegate (object sender, DialogClickEventArgs EventArgs)
+                                .SetNeutralButton(yes, delegate (object s, DialogClickEventArgs ea)
                                 {
                                     if (_preference == null)
                                     {
@@ -211,8 +211,8 @@ public class VehicleDrawingActivity : AndroidX.Fragment.App.FragmentActivity
                                     NavUtils.NavigateUpTo(this, new Intent(this, typeof(LoginActivity)));
                                 })
                                 .SetNegativeButton(no, delegate (object s, DialogClickEventArgs ea) { })
-                        .SetMessage(resourceText)
-                        .SetTitle(labelText)
+                        .SetMessage(message)
+                        .SetTitle(title)
                         .Show();
     }
 
@@ -291,7 +291,7 @@ public class VehicleDrawingActivity : AndroidX.Fragment.App.FragmentActivity
                 {
                     if (preUseCheckUserFormItem != null)
                     {
-                        preUseCheckUserFormItem.Answer = 1;
+                        preUseCheckUserFormItem.Answer = (int)CheckStatus.PASS;
                         if (preUseCheckUserFormItem.Issues != null)
                         {
                             preUseCheckUserFormItem.Issues = null;

@@ -74,7 +74,7 @@ namespace FenviRio.Classes
 				// Not cancelable, so the user must pick OK or Cancel and the flag is always set
 				// one way or the other.
 				new AlertDialog.Builder(context).SetIcon(Resource.Drawable.AppIcon).SetCancelable(false)
-						.SetNeutralButton(ok, (sender, EventArgs) =>
+						.SetNeutralButton(ok, (s, ea) =>
 						{
 							ObviLioSettings.IsLocationCancelled = false;
 							context.StartActivity(new Intent(Android.Provider.Settings.ActionLocationSourceSettings));

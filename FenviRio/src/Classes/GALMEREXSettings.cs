@@ -42,10 +42,9 @@ namespace FenviRio.Classes
 		/// <summary>
 		/// Returns an empty string when the file is missing or empty.
 		/// </summary>
-		public static string ConvertSignaturesToBase64(string fileName)
+		public static string ConvertSignaturesToBase64(string filePath)
 		{
 			string result = string.Empty;
-			var filePath = fileName;
 
 			using (var imageFile = new Java.IO.File(filePath))
 			{
@@ -72,31 +71,31 @@ namespace FenviRio.Classes
 
 		public static bool GetIsLocationAllowed()
 		{
-			bool isLocationAllwoed = false;
+			bool isLocationAllowed = false;
 
-			var _preference = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
-			if (_preference != null)
-				isLocationAllwoed = _preference.GetBoolean("PREF_LOCATION_ALLOWED", true);
+			var preferences = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
+			if (preferences != null)
+				isLocationAllowed = preferences.GetBoolean("PREF_LOCATION_ALLOWED", true);
 
-			return isLocationAllwoed && !IsLocationCancelled;
+			return isLocationAllowed && !IsLocationCancelled;
 		}
 
 		public static float GetLastLatitude()
 		{
-			var _preference = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
-			if (_preference != null)
+			var preferences = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
+			if (preferences != null)
 			{
-				return _preference.GetFloat("PREF_LOCATION_LAT", 0);
+				return preferences.GetFloat("PREF_LOCATION_LAT", 0);
 			}
 
 			return 0;
 		}
 		public static float GetLastLongitude()
 		{
-			var _preference = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
-			if (_preference != null)
+			var preferences = Application.Context.GetSharedPreferences(APP_NAME, FileCreationMode.Private);
+			if (preferences != null)
 			{
-				return _preference.GetFloat("PREF_LOCATION_LONG", 0);
+				return preferences.GetFloat("PREF_LOCATION_LONG", 0);
 			}
 
 			return 0;
@@ -105,7 +104,7 @@ namespace FenviRio.Classes
 		/// Uses the cached user when there is one; otherwise tries a stored login from preferences
 		/// and caches the result.
 		/// </summary>
-		public static async Task<bool> IsUserLoggedIn(ISharedPreferences _preference)
+		public static async Task<bool> IsUserLoggedIn(ISharedPreferences preferences)
 		{
 			bool IsUserLogin = false;
 			AppUser user = null;
@@ -128,9 +127,9 @@ namespace FenviRio.Classes
 					string UserName;
 					string Password;
 					string SiteId;
-					if (_preference != null)
+					if (preferences != null)
 					{
-						Password = _preference.GetString("PASSWORD", null);
+						Password = preferences.GetString("PASSWORD", null);
 
 						// No stored password means the user logged out, because LogOutUser removes
 						// only PASSWORD.
@@ -140,8 +139,8 @@ namespace FenviRio.Classes
 						}
 						else
 						{
-							UserName = _preference.GetString("USERNAME", null);
-							SiteId = _preference.GetString("SITEID", null);
+							UserName = preferences.GetString("USERNAME", null);
+							SiteId = preferences.GetString("SITEID", null);
 
 							if (string.IsNullOrWhiteSpace(UserName) || string.IsNullOrWhiteSpace(SiteId))
 							{
@@ -195,13 +194,13 @@ namespace FenviRio.Classes
 			return Convert.ToBase64String(hash);
 		}
 
-		public static void LogOutUser(ISharedPreferences _preference)
+		public static void LogOutUser(ISharedPreferences preferences)
 		{
 			try
 			{
-				if (_preference != null)
+				if (preferences != null)
 				{
-					var edit = _preference.Edit();
+					var edit = preferences.Edit();
 					if (edit != null)
 					{
 						edit.Remove("PASSWORD");

@@ -44,8 +44,8 @@ namespace FenviRio.Services
                         Title = formTemplate.Title,                    
                         SiteID = formTemplate.SiteID,
                         Type = "DriverPreUseCheck",
-                        Status = 1,
-                        IsSynced = 2,
+                        Status = (int)Status.InComplete,
+                        IsSynced = (int)UserFormSyncStatus.PendingSync,
                         DoubleSignature = formTemplate.DoubleSignature
                     };
                    
