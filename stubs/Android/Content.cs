@@ -20,7 +20,7 @@ namespace Android.Content
         };
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => Prefs.Get(name);
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Shared;
-        public virtual Context ApplicationContext => (Context)DeviceState.Application ?? this;
+        public virtual Context ApplicationContext => DeviceState.Application ?? this;
         public virtual Android.Content.PM.ApplicationInfo ApplicationInfo => new Android.Content.PM.ApplicationInfo();
         public virtual Android.Content.PM.PackageManager PackageManager => new Android.Content.PM.DevicePackageManager();
         public virtual void StartActivity(Intent intent) => Activities.Start(intent, this, -1);

@@ -98,7 +98,7 @@ namespace AndroidStandIn
             UiThread.Invoke(() =>
             {
                 var (caller, code, intent) = Pending ?? throw new InvalidOperationException("no app is waiting for a picture");
-                var output = (intent.Extra("output") as Android.Net.Uri)?.StandInFile;
+                var output = (intent.Extra(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri)?.StandInFile;
                 if (output != null) File.Copy(imageFile, output, true);
                 Pending = null;
                 Activities.Return(caller, code, Result.Ok);
@@ -248,7 +248,7 @@ namespace AndroidStandIn
                 Camera.Pending = (caller, requestCode, intent);
                 if (caller.State == Life.Resumed) caller.LcPause();
                 caller.LcStop();
-                line = "camera: waiting for a picture -> " + ((intent.Extra("output") as Android.Net.Uri)?.StandInFile ?? "(no file)");
+                line = "camera: waiting for a picture -> " + ((intent.Extra(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri)?.StandInFile ?? "(no file)");
             }
             lock (DeviceState.ExternalIntents) DeviceState.ExternalIntents.Add(line);
         }
@@ -259,10 +259,10 @@ namespace AndroidStandIn
     // Registered receivers; delivery is posted to the UI thread, as Android does.
     internal static class Broadcasts
     {
-        static readonly List<(Context ctx, BroadcastReceiver r, IntentFilter f)> list = new List<(Context, BroadcastReceiver, IntentFilter)>();
+        static readonly List<(Context ctx, BroadcastReceiver r, IntentFilter f)> receivers = new List<(Context, BroadcastReceiver, IntentFilter)>();
         internal static Intent Register(Context ctx, BroadcastReceiver r, IntentFilter f)
         {
-            if (r != null) lock (list) list.Add((ctx, r, f));
+            if (r != null) lock (receivers) receivers.Add((ctx, r, f));
             if (f.Action != Intent.ActionBatteryChanged) return null;
             var b = new Intent(Intent.ActionBatteryChanged);
             b.Put("level", DeviceState.BatteryLevel); b.Put("scale", 100);
@@ -272,15 +272,15 @@ namespace AndroidStandIn
         }
         internal static void Unregister(BroadcastReceiver r)
         {
-            lock (list) if (list.RemoveAll(e => e.r == r) == 0) throw new ArgumentException("Receiver not registered: " + r);
+            lock (receivers) if (receivers.RemoveAll(e => e.r == r) == 0) throw new ArgumentException("Receiver not registered: " + r);
         }
-        internal static void UnregisterAll(Context ctx) { lock (list) list.RemoveAll(e => e.ctx == ctx); }
-        internal static void Clear() { lock (list) list.Clear(); }
+        internal static void UnregisterAll(Context ctx) { lock (receivers) receivers.RemoveAll(e => e.ctx == ctx); }
+        internal static void Clear() { lock (receivers) receivers.Clear(); }
         internal static void Send(Intent intent)
         {
-            lock (list)
-                foreach (var (ctx, r, f) in list.Where(e => e.f.Action == intent.Action).ToArray())
-                    UiThread.Post(() => { lock (list) if (!list.Any(e => e.r == r)) return; r.OnReceive(ctx, intent); });
+            lock (receivers)
+                foreach (var (ctx, r, f) in receivers.Where(e => e.f.Action == intent.Action).ToArray())
+                    UiThread.Post(() => { lock (receivers) if (!receivers.Any(e => e.r == r)) return; r.OnReceive(ctx, intent); });
         }
     }
 

@@ -29,7 +29,7 @@ namespace AndroidStandIn
             lock (queue) { queue.Enqueue(a); lastWork = Stopwatch.GetTimestamp(); Monitor.PulseAll(queue); }
         }
 
-        // Runs a on the UI thread and waits for it; its exception is rethrown here.
+        // Runs f on the UI thread and waits for it; its exception is rethrown here.
         public static T Invoke<T>(Func<T> f)
         {
             if (IsCurrent) return f();
@@ -51,7 +51,7 @@ namespace AndroidStandIn
         // Waits until the queue is empty, no async void handler or app worker is pending and nothing was posted for SettleMs.
         public static void RunUntilIdle()
         {
-            if (IsCurrent) throw new InvalidOperationException("RunUntilIdle is called from outside the UI thread");
+            if (IsCurrent) throw new InvalidOperationException("RunUntilIdle must be called from outside the UI thread");
             var start = Stopwatch.GetTimestamp();
             lock (queue)
                 while (Stopwatch.GetElapsedTime(start).TotalMilliseconds < MaxWaitMs)

@@ -74,8 +74,8 @@ namespace AndroidStandIn
                     case "orientation": if (v is LinearLayout l) l.IsVertical = s == "vertical"; break;
                     case "inputType": if (v is TextView p && s.Contains("assword")) p.Password = true; break;
                     case "clickable": v.ClickableAttr = s == "true"; break;
-                    case "textOn": if (v is ToggleButton t1) { t1.On = ResourceTable.Text(s); t1.Checked = t1.Checked; } break;
-                    case "textOff": if (v is ToggleButton t0) { t0.Off = ResourceTable.Text(s); t0.Checked = t0.Checked; } break;
+                    case "textOn": if (v is ToggleButton textOnToggle) { textOnToggle.On = ResourceTable.Text(s); textOnToggle.Checked = textOnToggle.Checked; } break;
+                    case "textOff": if (v is ToggleButton textOffToggle) { textOffToggle.Off = ResourceTable.Text(s); textOffToggle.Checked = textOffToggle.Checked; } break;
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace AndroidStandIn
             Decor = new Group(ctx) { StandInKind = "DecorView" };
             Content = new Group(ctx) { StandInKind = "FrameLayout" };
             Decor.ParentRef = new ViewRoot(Decor);
-            Decor.StandInAdd(Content, new ViewGroup.LayoutParams(-1, -1));
+            Decor.StandInAdd(Content, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
         }
         public void SetContentView(int layoutId)
         {
@@ -109,7 +109,7 @@ namespace AndroidStandIn
         {
             Content.StandInRemoveAll();
             if (v.ParentRef is ViewGroup g) g.StandInRemove(v);
-            Content.StandInAdd(v, new ViewGroup.LayoutParams(-1, -1));
+            Content.StandInAdd(v, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
         }
         public View FindViewById(int id) => Decor.FindViewById<View>(id);
     }
@@ -146,12 +146,12 @@ namespace AndroidStandIn
     {
         static int Mode(int s) => s & unchecked((int)0xC0000000);
         static int Size(int s) => s & 0x3FFFFFFF;
-        internal static int Avail(int spec, int fallback) => Mode(spec) == 0 ? fallback : Size(spec);
+        internal static int Avail(int spec, int fallback) => Mode(spec) == (int)MeasureSpecMode.Unspecified ? fallback : Size(spec);
         // Android's getChildMeasureSpec, simplified: fixed sizes are exact, match_parent fills, wrap_content is bounded.
         internal static int Child(int lp, int avail, int parentSpec)
         {
             if (lp >= 0) return View.MeasureSpec.MakeMeasureSpec(lp, MeasureSpecMode.Exactly);
-            if (Mode(parentSpec) == 0) return 0;
+            if (Mode(parentSpec) == (int)MeasureSpecMode.Unspecified) return 0;
             return View.MeasureSpec.MakeMeasureSpec(avail, lp == ViewGroup.LayoutParams.MatchParent ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost);
         }
         internal static int Resolve(int natural, int spec)

@@ -169,7 +169,7 @@ namespace AndroidStandIn
             Element = e;
             StandInName = e.StandInName;
             StandInKind = e.GetType().Name;
-            foreach (var c in e.StandInChildren) StandInAdd(new MauiView(ctx, c, handlers), new Android.Widget.LinearLayout.LayoutParams(-1, e.StandInChildren.Count() == 1 ? -1 : -2));
+            foreach (var c in e.StandInChildren) StandInAdd(new MauiView(ctx, c, handlers), new Android.Widget.LinearLayout.LayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, e.StandInChildren.Count() == 1 ? Android.Views.ViewGroup.LayoutParams.MatchParent : Android.Views.ViewGroup.LayoutParams.WrapContent));
             if (e is Microsoft.Maui.Controls.ImageButton b) Click += (s, a) => b.SendClicked();
         }
         internal override bool Linear => true;

@@ -28,8 +28,8 @@ namespace AndroidStandIn
             {
                 if (complete) return;
                 var rc = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant")).FirstOrDefault(t => t != null);
-                var n = new Dictionary<int, string>();
-                var i = new Dictionary<string, int>();
+                var namesById = new Dictionary<int, string>();
+                var idsByName = new Dictionary<string, int>();
                 void Add(Type holder, string prefix, bool snake)
                 {
                     foreach (var nt in holder.GetNestedTypes())
@@ -37,8 +37,8 @@ namespace AndroidStandIn
                         {
                             var key = prefix + (kinds.TryGetValue(nt.Name, out var k) ? k : nt.Name.ToLowerInvariant()) + "/" + (snake ? Regex.Replace(f.Name, "(?<=[a-z0-9])([A-Z])", "_$1").ToLowerInvariant() : f.Name);
                             int v = (int)f.GetValue(null);
-                            n.TryAdd(v, key);
-                            i[key] = v;
+                            namesById.TryAdd(v, key);
+                            idsByName[key] = v;
                         }
                 }
                 Add(typeof(Android.Resource), "android:", true);
@@ -52,7 +52,7 @@ namespace AndroidStandIn
                             var type = e.Name.LocalName == "item" ? (string)e.Attribute("type") : e.Name.LocalName;
                             if (type != null && e.Attribute("name") != null) vals[type + "/" + (string)e.Attribute("name")] = e.Value;
                         }
-                values = vals; ids = i; names = n;
+                values = vals; ids = idsByName; names = namesById;
                 complete = rc != null;
             }
         }

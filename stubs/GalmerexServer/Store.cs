@@ -77,7 +77,7 @@ public class Store
     /// The sketch of the vehicle item (Type 11) in the last report for this registration.
     /// </summary>
     public string LastVanImage(string reg) => ReportsFor(reg)
-        .Select(r => r.Descendants("ReportItem").Where(i => (int?)i.Element("Type") == 11)
+        .Select(r => r.Descendants("ReportItem").Where(i => (int?)i.Element("Type") == (int)ObviLio.Data.PreUseCheckUserFormItemTypeEnum.Vehicle)
             .Descendants("Photo").Select(p => p.Value).FirstOrDefault(p => p.Length > 0))
         .LastOrDefault(p => p != null);
 

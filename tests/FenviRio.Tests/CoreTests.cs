@@ -46,7 +46,7 @@ public class CoreTests
     {
         await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateForm { TemplateFormId = 501, SiteID = "NORTH", Title = "Van check" });
         await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateItem { ItemId = 9001, TemplateFormId = 501, order = 1, Title = "Tyres", Type = 1, NAStatus = true, AutoFail = true });
-        await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateItem { ItemId = 9002, TemplateFormId = 501, order = 2, Title = "Bodywork", Type = 11 });
+        await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateItem { ItemId = 9002, TemplateFormId = 501, order = 2, Title = "Bodywork", Type = (int)PreUseCheckUserFormItemTypeEnum.Vehicle });
         await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateItem { ItemId = 9003, TemplateFormId = 777, order = 1, Title = "Other template" });
         await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateItemReference { TemplateItemId = 9001, ReferenceId = "T1", Instruction = "Tread depth" });
         await service.SaveAnyObjectToDatabase(new PreUseCheckTemplateItemReference { TemplateItemId = 9001, ReferenceId = "T2", Instruction = "Pressure" });
@@ -71,10 +71,10 @@ public class CoreTests
         GlobalCache.Register(user);
         var day = new DateTime(2026, 3, 2);
         var form = new PreUseCheckUserForm { Type = "DriverPreUseCheck", Title = "Van check", Reg = "AB12CDE", ReportDate = day, TimeStamp = day, UserID = 8, UserName = "sam", SiteID = "EAST" };
-        form.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormItemId = 9001, Title = "Tyres", Answer = 1 });
+        form.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormItemId = 9001, Title = "Tyres", Answer = (int)CheckStatus.PASS });
         form.UserFormItems.Add(new PreUseCheckUserFormItem
         {
-            UserFormItemId = 9002, Title = "Mirror", Answer = 0,
+            UserFormItemId = 9002, Title = "Mirror", Answer = (int)CheckStatus.FAIL,
             Issues = new List<PreUseCheckUserFormItemIssue> { new PreUseCheckUserFormItemIssue { Description = "Cracked", SafetyRelated = true } },
         });
         GlobalCache.Register(form);
@@ -131,10 +131,10 @@ public class CoreTests
     {
         var check = NewForm("DriverPreUseCheck");
         check.TemplateFormId = 501;
-        check.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormItemId = 9001, Title = "Tyres", Answer = 1 });
+        check.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormItemId = 9001, Title = "Tyres", Answer = (int)CheckStatus.PASS });
         check.UserFormItems.Add(new PreUseCheckUserFormItem
         {
-            UserFormItemId = 9002, Title = "Mirror", Answer = 0,
+            UserFormItemId = 9002, Title = "Mirror", Answer = (int)CheckStatus.FAIL,
             Issues = new List<PreUseCheckUserFormItemIssue> { new PreUseCheckUserFormItemIssue { Description = "Cracked", Photo = "AAEC", SafetyRelated = true } },
         });
         check.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormItemId = 9003, Title = "Horn" });

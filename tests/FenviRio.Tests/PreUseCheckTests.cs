@@ -42,7 +42,7 @@ public class PreUseCheckTests : AppTest
         // N/A moves on to the vehicle item, which opens its drawing; saving it empty passes it.
         Assert.Contains("== VehicleDrawingActivity", Phone.Tap("naButton"));
         Assert.Equal("Mirrors", Selected(Phone.Tap("saveButton")));
-        // Mend 7: the answer after the vehicle item fails nothing and opens no capture screen.
+        // The answer after the vehicle item fails nothing and opens no capture screen.
         Assert.Contains("continueBtn Button", Phone.Tap("passButton"));
         Phone.Tap("continueBtn");
         Phone.Item("odoUnit", 1);
@@ -60,7 +60,7 @@ public class PreUseCheckTests : AppTest
         Assert.StartsWith("iVBORw0KGgo", (string)report.Element("Signature"));
         Assert.StartsWith("iVBORw0KGgo", (string)report.Element("SecondSignature"));
         var form = Forms().Single(f => f.Reg == "VN26ABC");
-        Assert.Equal((1, DateTime.Today), (form.IsSynced, form.ReportDate.Date));
+        Assert.Equal(((int)SyncStatus.SYNCED, DateTime.Today), (form.IsSynced, form.ReportDate.Date));
         Assert.Same(report, Server.Store.Report(form.ServerId));
         Assert.Equal(5, Database.GetConnection().Table<PreUseCheckUserFormItem>().Where(i => i.UserFormId == form.Id).CountAsync().Result);
     }

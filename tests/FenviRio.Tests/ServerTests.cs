@@ -122,15 +122,15 @@ public class ServerTests : IClassFixture<ServerFixture>
         var now = DateTime.Now;
         var form = new PreUseCheckUserForm
         {
-            Type = "DriverPreUseCheck", TemplateFormId = 101, Title = "Van daily check", Reg = reg, Status = 1, IsSynced = 2,
+            Type = "DriverPreUseCheck", TemplateFormId = 101, Title = "Van daily check", Reg = reg, Status = (int)Status.InComplete, IsSynced = (int)SyncStatus.NOT_SYNCED,
             UserID = 1001, UserName = "alex", DisplayName = "Alex Driver", SiteID = "DEPOT1", Signature = "c2ln",
             ReportDate = now, TimeStamp = now, CheckStartTime = now, IsRoadWorthy = true,
         };
         await service.SaveAnyObjectToDatabase(form);
-        form.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormId = form.Id, UserFormItemId = 1101, Title = "Tyres", order = 1, Type = 1, Answer = 1 });
+        form.UserFormItems.Add(new PreUseCheckUserFormItem { UserFormId = form.Id, UserFormItemId = 1101, Title = "Tyres", order = 1, Type = 1, Answer = (int)CheckStatus.PASS });
         form.UserFormItems.Add(new PreUseCheckUserFormItem
         {
-            UserFormId = form.Id, UserFormItemId = 1104, Title = "Bodywork", order = 2, Type = 11, Answer = 0,
+            UserFormId = form.Id, UserFormItemId = 1104, Title = "Bodywork", order = 2, Type = (int)PreUseCheckUserFormItemTypeEnum.Vehicle, Answer = (int)CheckStatus.FAIL,
             Issues = new List<PreUseCheckUserFormItemIssue> { new PreUseCheckUserFormItemIssue { Description = "Dent on the side door", Photo = "iVBORw0KGgo=" } },
         });
         foreach (var item in form.UserFormItems) await service.SaveAnyObjectToDatabase(item);
@@ -146,12 +146,12 @@ public class ServerTests : IClassFixture<ServerFixture>
         await service.SyncLocalToServer(form);
 
         PreUseCheckUserForm stored = null;
-        for (int i = 0; i < 100 && stored?.IsSynced != 1; i++)
+        for (int i = 0; i < 100 && stored?.IsSynced != (int)SyncStatus.SYNCED; i++)
         {
             await Task.Delay(50);
             stored = await Database.GetConnection().GetAsync<PreUseCheckUserForm>(form.Id);
         }
-        Assert.Equal(1, stored.IsSynced);
+        Assert.Equal((int)SyncStatus.SYNCED, stored.IsSynced);
         Assert.True(stored.ServerId > 0);
         return stored;
     }
